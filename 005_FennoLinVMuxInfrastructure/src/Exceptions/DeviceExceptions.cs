@@ -1,0 +1,21 @@
+using System;
+
+namespace FennoLin.VMux.Infrastructure.Exceptions
+{
+	/// <summary>
+	/// Carries only a message, like the other device errors.
+	/// </summary>
+	public class BleUsbDeviceException : Exception
+	{
+		public BleUsbDeviceException(string message) : base(message)
+		{
+		}
+	}
+
+	public class VirtualChannelException : Exception
+	{
+		public VirtualChannelException(string message) : base(message)
+		{
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using FennoLin.VMux.Infrastructure.Interfaces;
+
+namespace FennoLin.VMux.Infrastructure.Models.Channels.Views
+{
+    /// <summary>
+    /// Interaction logic for UsbProbeConfigView.xaml
+    /// </summary>
+    public partial class UsbProbeConfigView : IUsbProbeConfigView
+    {
+        public UsbProbeConfigView()
+        {
+            InitializeComponent();
+        }
+
+        #region Selection
+
+        /// <summary>
+        /// A click on the channel list clears its whole selection unless the hit test result's own
+        /// type is ListViewItem.
+        /// </summary>
+        private void ListViewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            HitTestResult result = VisualTreeHelper.HitTest(this, e.GetPosition(this));
+
+            if (result.GetType() == typeof(ListViewItem))
+            {
+                return;
+            }
+
+            UsbChannelListView.UnselectAll();
+        }
+
+        #endregion
+    }
+}

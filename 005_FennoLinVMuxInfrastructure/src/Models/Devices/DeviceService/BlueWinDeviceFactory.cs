@@ -1,0 +1,506 @@
+using System;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using FennoLin.Common.Logger;
+using FennoLin.VMux.Core;
+using FennoLin.VMux.Core.Enums;
+using FennoLin.VMux.Core.Interfaces;
+using FennoLin.VMux.Infrastructure.Exceptions;
+using FennoLin.VMux.Infrastructure.Interfaces;
+using FennoLin.VMux.Infrastructure.Models.Channels;
+using FennoLin.VMux.Protocols.Hct;
+using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.HctDcDg;
+using FennoLin.VMux.Protocols.HctDcDg.Enums;
+using Microsoft.Practices.Prism.PubSubEvents;
+
+namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
+{
+    public class BlueWinDeviceFactory : IBlueWinDeviceFactory
+    {
+        private readonly IVirtualMuxExecutor _virtualMuxExecutor;
+        private readonly IAppSettings _appSettings;
+        private readonly IPortFactory _portFactory;
+        private readonly IDeviceStringParseFactory _deviceStringParseFactory;
+        private readonly IEventAggregator _eventAggregator;
+
+        public BlueWinDeviceFactory(IVirtualMuxExecutor virtualMuxExecutor,
+                                    IAppSettings appSettings, IPortFactory portFactory, IDeviceStringParseFactory deviceStringParseFactory, IEventAggregator eventAggregator)
+        {
+            _virtualMuxExecutor = virtualMuxExecutor;
+            _appSettings = appSettings;
+            _portFactory = portFactory;
+            _deviceStringParseFactory = deviceStringParseFactory;
+            _eventAggregator = eventAggregator;
+        }
+        #region public
+        public void Build()
+        {
+            // Only one Bluetooth receiver may exist per executor. Every device in the list is cast
+            // to IConnect, so a device that does not implement it makes this check throw
+            // InvalidCastException.
+            if(_virtualMuxExecutor.Devices.Any(d => ((IConnect)d).DeviceType == ParserTypes.VmuxBleWin))
+                throw new BluetoothDeviceAlreadyInUseException();
+
+            var dev = new BleWinDevice(_portFactory, _deviceStringParseFactory, _appSettings, _eventAggregator);
+            _virtualMuxExecutor.AddDevices(dev);
+        }
+
+        /// <summary>
+        /// Rebuilds the receiver from one saved device object. Missing properties keep the values
+        /// the constructor set. A channel entry that cannot be read is logged and skipped, so one
+        /// bad entry never drops the whole device.
+        /// </summary>
+        public void Recover(JsonElement root)
+        {
+            BleWinDevice dev;
+            
+            try
+            {
+                // If construction fails, the error is logged and nothing is added to the executor.
+                dev = new BleWinDevice(_portFactory, _deviceStringParseFactory, _appSettings, _eventAggregator);
+            }
+            catch (Exception e)
+            {
+                MessageLogger<BlueWinDeviceFactory>.LogError(e, nameof(Recover), "Main Exception Handler ");
+                return;
+            }
+            
+            if (root.TryGetProperty("DeviceName", out JsonElement deviceName))
+                dev.DeviceName = deviceName.GetString();
+            if (root.TryGetProperty("Guid", out JsonElement guid))
+                dev.Guid = guid.GetGuid();
+
+            // A missing Channels property still adds the device, with no channels.
+            if (root.TryGetProperty("Channels", out JsonElement channels))
+            {
+                // A Channels value that is present but not an array ends recovery here, and the
+                // device is not added to the executor.
+                if (channels.ValueKind != JsonValueKind.Array)
+                    return;
+                
+                foreach (JsonElement b in channels.EnumerateArray())
+                {
+                    // Entries without Parser.ParseName are skipped silently, without a log line.
+                    if (!b.TryGetProperty("Parser", out JsonElement parser)) 
+                        continue;
+                    if (!parser.TryGetProperty("ParseName", out JsonElement parseName)) 
+                        continue;
+
+                    try
+                    {
+                        // ParseName holds the numeric ParserTypes value. A number with no case in
+                        // GetBleWinChannels throws ArgumentOutOfRangeException, which is caught
+                        // below. A value that is not a 16-bit integer throws from GetInt16 and
+                        // lands in the general catch.
+                        var parserType = (ParserTypes)parseName.GetInt16();
+                        IChannel ch = GetBleWinChannels(b, parserType, dev);
+                        // Null means the entry lacked a required type property or held an
+                        // unsupported sub-type. It is skipped quietly here because the detail was
+                        // already logged, or there was none to log.
+                        if (ch == null)
+                            continue;
+                        // The channel is enabled before it is added to the device, so the device
+                        // never holds a recovered channel that has not been enabled.
+                        ch.Enable();
+                        dev.Channels.Add(ch);
+                        
+                        // Torque wrench channels carry a second angle channel. It is named after
+                        // the wrench, for example "Wrench 1" gives "Wrench 1-Angle". This must run
+                        // after GetBleWinChannels has set DeviceName, or the suffix would go onto
+                        // the constructor default.
+                        var chanHctPriralor = ch as BleHctWrenchBaseChannel;
+                        if (chanHctPriralor != null)
+                            chanHctPriralor.AngleChannel.DeviceName = chanHctPriralor.DeviceName + "-Angle";
+                        
+                    }
+                    catch (ArgumentOutOfRangeException e)
+                    {
+                        // This catches unknown parser types and unknown torque wrench modes thrown
+                        // from SetTorqueWrench. Only this entry is lost.
+                        MessageLogger<BlueWinDeviceFactory>.LogError(e, "Recover channels: argument out of range");
+                    }
+                    catch (Exception e)
+                    {
+                        MessageLogger<BlueWinDeviceFactory>.LogError(e, "Recover channels unhandled exception");
+                    }
+                }
+            }
+            
+            // Reached even when every channel entry failed, so an empty device is still
+            // registered.
+            _virtualMuxExecutor.AddDevices(dev);
+        }
+
+        #endregion
+
+        #region private
+
+        /// <summary>
+        /// Maps one saved channel entry to a channel of the given parser type. It then applies the
+        /// common settings. Returns null when a sub-factory rejects the entry.
+        /// </summary>
+        private IChannel GetBleWinChannels(JsonElement b, ParserTypes c, BleWinDevice d)
+        {
+            BleWinChannel channel;
+            switch (c)
+            {
+                case ParserTypes.Ant:
+                    channel = new BleEliasWinChannel(_deviceStringParseFactory) {ParentDevice = d};
+                    break;
+                case ParserTypes.Tesa:
+                    channel = new BleTesaWinChannel(_deviceStringParseFactory) {ParentDevice = d};
+                    break;
+                case ParserTypes.Sylvac:
+                    channel = new BleSylvacWinChannel(_deviceStringParseFactory) {ParentDevice = d};
+                    break;
+                case ParserTypes.Hct:
+                    channel = new BleHctCaliperChannel(_deviceStringParseFactory) {ParentDevice = d};
+                    break;
+                case ParserTypes.HctPriralorTorqueWrench:
+                    channel = GetHctPriralorBleWin(b, d);
+                    break;
+                case ParserTypes.Mitutoyo:
+                    channel = new BleMitutoyoWinChannel(_deviceStringParseFactory) {ParentDevice = d};
+                    break;
+                case ParserTypes.BleTestoSmartProbe:
+                    channel = GetBleTestoSmartProbeWinChannel(b, d);
+                    break;
+                
+                default:
+                    throw new ArgumentOutOfRangeException("parserType", c, null);
+            }
+            // Common settings apply only after the type-specific construction has succeeded.
+            if (channel is null) return null;
+            if (b.TryGetProperty("Address", out JsonElement ad))
+                channel.Address = ad.GetUInt64();
+            // The name falls back from DeviceName to Description, and then to the fixed text
+            // "N.N.", so a recovered channel always has a name.
+            if (b.TryGetProperty("DeviceName", out JsonElement dn))
+                channel.DeviceName = dn.GetString();
+            else if (b.TryGetProperty("Description", out JsonElement desc))
+                channel.DeviceName = desc.GetString();
+            else
+                channel.DeviceName = "N.N.";
+            if (b.TryGetProperty("IsActive", out JsonElement ca))
+                channel.IsActive = ca.GetBoolean();
+            // VirtualChannelNumber and MeasureUnit are stored as 16-bit integers. MeasureUnit is
+            // cast to Unit without a range check.
+            if (b.TryGetProperty("VirtualChannelNumber", out JsonElement vict))
+                channel.VirtualChannelNumber = vict.GetInt16();
+            if (b.TryGetProperty("MeasureUnit", out JsonElement priv))
+                channel.MeasureUnit = (Unit) priv.GetInt16();
+            if (b.TryGetProperty("SerialNumber", out JsonElement hjk))
+                channel.SerialNumber = hjk.GetString();
+            
+            return channel;
+        }
+        
+        /// <summary>
+        /// Builds a probe channel with optional climate sub-channel settings.
+        /// </summary>
+        private BleWinChannel GetBleTestoSmartProbeWinChannel(JsonElement channelObject, BleWinDevice bleWinDevice)
+        {
+            var bleTestoSmartProbeChannel = new BleTestoSmartProbeChannel(_deviceStringParseFactory)
+            {
+                ParentDevice = bleWinDevice
+            };
+            if (channelObject.TryGetProperty("HasAdditionalChannel", out JsonElement dv))
+                bleTestoSmartProbeChannel.HasAdditionalChannel = dv.GetBoolean();
+
+            if (channelObject.TryGetProperty("AdditionalChannelEnum", out JsonElement ads))
+                bleTestoSmartProbeChannel.AdditionalChannelEnum = (ClimateElements) ads.GetInt16();
+
+            // This runs after both optional properties are read. The extra channel is then active
+            // exactly when HasAdditionalChannel is true, whether that value was loaded or kept as
+            // its default.
+            bleTestoSmartProbeChannel.AdditionalChannel.IsActive = bleTestoSmartProbeChannel.HasAdditionalChannel;
+                
+            
+            return bleTestoSmartProbeChannel;
+        }
+        
+        /// <summary>
+        /// The HCT/Priralor parser covers several tool kinds, and ToolType selects one. A missing
+        /// ToolType, Unknown, or any number outside the listed cases returns null.
+        /// </summary>
+        private BleWinChannel GetHctPriralorBleWin(JsonElement b, BleWinDevice c)
+        {
+            if (!b.TryGetProperty("ToolType", out JsonElement toolTypeElement))
+                return null;
+
+            var toolType = (ToolType) toolTypeElement.GetInt16();
+            
+            BleWinChannel channel = null;
+            switch (toolType)
+            {
+                case ToolType.GarantTw:
+                    channel = GetGarantTorqueWrench(b, c);
+                    break;
+                case ToolType.PriralorTw:
+                    channel = GetPriralorTorqueWrench(b, c);
+                    break;
+                case ToolType.Caliper:
+                    channel = GetHctPriralorCaliper(b, c);
+                    break;
+                case  ToolType.DialGauge:
+                    channel = GetHctPriralorDialGauge(b, c);
+                    break;
+                case ToolType.MicroMeter:
+                    channel = GetHctPriralorMicrometer(b, c);
+                    break;
+                
+                case ToolType.Unknown:
+                    break;
+            }
+            return channel;
+        }
+
+        /// <summary>
+        /// The micrometer, dial gauge and caliper builders share one pattern. The sub-type is
+        /// required. An undefined numeric sub-type is thrown and caught locally, and returns null
+        /// instead of reaching Recover.
+        /// </summary>
+        private BleWinChannel GetHctPriralorMicrometer(JsonElement channelObject, BleWinDevice bleWinDevice)
+        {
+            if (!channelObject.TryGetProperty("HctPriralorMicroMeterType", out JsonElement ab))
+                return null;
+
+            var microMeterType = (HctPriralorMicroMeterType) ab.GetInt16();
+            
+            var bleHctPriralorMicroMeterChannel =
+                new BleHctPriralorMicroMeterChannel(_deviceStringParseFactory) {ParentDevice = bleWinDevice};
+            
+            // DeviceSubTypeId is applied before the sub-type is validated. If the sub-type is
+            // rejected, the channel is discarded anyway.
+            if (channelObject.TryGetProperty("DeviceSubTypeId", out JsonElement dt))
+                bleHctPriralorMicroMeterChannel.DeviceSubTypeId = (DeviceSubType) dt.GetInt16();
+            try
+            {
+                switch (microMeterType)
+                {
+                    case HctPriralorMicroMeterType.Small:
+                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.Small;
+                        // Every micrometer sub-type uses ValueFormat.Type3. The switch exists to
+                        // reject values that are not defined.
+                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.Type3;
+                        break;
+
+                    case HctPriralorMicroMeterType.Middle:
+                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.Middle;
+                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.Type3;
+                        break;
+
+                    case HctPriralorMicroMeterType.Large:
+                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.Large;
+                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.Type3;
+                        break;
+
+                    case HctPriralorMicroMeterType.Inches:
+                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.Inches;
+                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.Type3;
+                        break;
+                    default:
+                        throw new ArgumentOutOfRangeException(nameof(microMeterType), microMeterType, null);
+                }
+            }
+            catch (ArgumentOutOfRangeException e)
+            {
+                MessageLogger<BlueWinDeviceFactory>.LogError(e, nameof(GetHctPriralorMicrometer),
+                    "Argument out of range exception handling: ");
+                return null;
+            }
+            catch (Exception e)
+            {
+                MessageLogger<BlueWinDeviceFactory>.LogError(e, nameof(GetHctPriralorMicrometer),
+                    "Main exception handling: ");
+                return null;
+            }
+            return bleHctPriralorMicroMeterChannel;
+        }
+        
+        private BleWinChannel GetHctPriralorDialGauge(JsonElement channelObject, BleWinDevice bleWinDevice)
+        {
+            if (!channelObject.TryGetProperty("HctPriralorDialGaugeType", out JsonElement ab))
+                return null;
+
+            var gaugeType = (HctPriralorDialGaugeType) ab.GetInt16();
+            
+            var bleHctPriralorDialGaugeChannel =
+                new BleHctPriralorDialGaugeChannel(_deviceStringParseFactory) {ParentDevice = bleWinDevice};
+
+            if (channelObject.TryGetProperty("DeviceSubTypeId", out JsonElement dt))
+                bleHctPriralorDialGaugeChannel.DeviceSubTypeId = (DeviceSubType) dt.GetInt16();
+            try
+            {
+                switch (gaugeType)
+                {
+                    case HctPriralorDialGaugeType.Mtn:
+                        bleHctPriralorDialGaugeChannel.HctPriralorDialGaugeType = HctPriralorDialGaugeType.Mtn;
+                        // Both dial gauge sub-types use ValueFormat.Type3.
+                        bleHctPriralorDialGaugeChannel.ValueFormat = ValueFormat.Type3;
+                        
+                        break;
+
+                    case HctPriralorDialGaugeType.Dau:
+                        bleHctPriralorDialGaugeChannel.HctPriralorDialGaugeType = HctPriralorDialGaugeType.Dau;
+                        bleHctPriralorDialGaugeChannel.ValueFormat = ValueFormat.Type3;
+                        break;
+                    default:
+                        throw new ArgumentOutOfRangeException(nameof(gaugeType), gaugeType, null);
+                }
+            }
+            catch (ArgumentOutOfRangeException e)
+            {
+                MessageLogger<BlueWinDeviceFactory>.LogError(e, nameof(GetHctPriralorDialGauge),
+                    "Argument out of range exception handling: ");
+                return null;
+            }
+            catch (Exception e)
+            {
+                MessageLogger<BlueWinDeviceFactory>.LogError(e, nameof(GetHctPriralorDialGauge),
+                    "Main exception handling: ");
+                return null;
+            }
+            return bleHctPriralorDialGaugeChannel;
+        }
+
+        private BleWinChannel GetHctPriralorCaliper(JsonElement channelObject, BleWinDevice bleWinDevice)
+        {
+            if (!channelObject.TryGetProperty("HctPriralorCaliperType", out JsonElement ab))
+                return null;
+
+            var caliper = (HctPriralorCaliperType) ab.GetInt16();
+            
+            var bleHctPriralorCaliperChannel =
+                new BleHctPriralorCaliperChannel(_deviceStringParseFactory) {ParentDevice = bleWinDevice};
+
+            if (channelObject.TryGetProperty("DeviceSubTypeId", out JsonElement dt))
+                bleHctPriralorCaliperChannel.DeviceSubTypeId = (DeviceSubType) dt.GetInt16();
+            try
+            {
+                switch (caliper)
+                {
+                    case HctPriralorCaliperType.Type1:
+                        bleHctPriralorCaliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.Type1;
+                        // All caliper sub-types use ValueFormat.Type2.
+                        bleHctPriralorCaliperChannel.ValueFormat = ValueFormat.Type2;
+                        
+                        break;
+
+                    case HctPriralorCaliperType.Type2:
+                        bleHctPriralorCaliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.Type2;
+                        bleHctPriralorCaliperChannel.ValueFormat = ValueFormat.Type2;
+                        break;
+                    
+                    case HctPriralorCaliperType.Type3:
+                        bleHctPriralorCaliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.Type3;
+                        bleHctPriralorCaliperChannel.ValueFormat = ValueFormat.Type2;
+                        break;
+                    default:
+                        throw new ArgumentOutOfRangeException(nameof(caliper), caliper, null);
+                }
+            }
+            catch (ArgumentOutOfRangeException e)
+            {
+                MessageLogger<BlueWinDeviceFactory>.LogError(e, nameof(GetHctPriralorCaliper),
+                    "Argument out of range exception handling: ");
+                return null;
+            }
+            catch (Exception e)
+            {
+                MessageLogger<BlueWinDeviceFactory>.LogError(e, nameof(GetHctPriralorCaliper),
+                    "Main exception handling: ");
+                return null;
+            }
+            return bleHctPriralorCaliperChannel;
+        }
+        
+
+        /// <summary>
+        /// Priralor and Garant wrenches read the same HctTorqueWrenchType property. They differ only
+        /// in the channel class created.
+        /// </summary>
+        private BleWinChannel GetPriralorTorqueWrench(JsonElement b, BleWinDevice c)
+        {
+            if (!b.TryGetProperty("HctTorqueWrenchType", out JsonElement torqueWrenchTypeElement))
+                return null;
+            
+            var torqueWrenchTypeNumber = torqueWrenchTypeElement.GetInt16();
+
+            var bleHctWrenchChannel = new BleHctWrenchChannel(_deviceStringParseFactory) {ParentDevice = c};
+            // SetTorqueWrench throws for an unknown mode and catches nothing here. The exception
+            // reaches Recover, which logs it and skips the entry.
+            SetTorqueWrench((HctTorqueWrenchType) torqueWrenchTypeNumber, bleHctWrenchChannel, b);
+            return bleHctWrenchChannel;
+        }
+        private BleWinChannel GetGarantTorqueWrench(JsonElement channelObject, BleWinDevice bleWinDevice)
+        {
+            if (!channelObject.TryGetProperty("HctTorqueWrenchType", out JsonElement ab))
+                return null;
+
+            var torqueWrenchTypeNumber = ab.GetInt16();
+            var gTw = new BleGarantWrenchChannel(_deviceStringParseFactory) {ParentDevice = bleWinDevice};
+            SetTorqueWrench((HctTorqueWrenchType) torqueWrenchTypeNumber, gTw, channelObject);
+            return gTw;
+        }
+
+        /// <summary>
+        /// Sets the value format according to the wrench mode. Garant manual 1 uses Type0, the
+        /// other Garant modes use Type2, and all Priralor modes use Type1. The mode type does not need
+        /// to match the channel class, so a Garant channel accepts a Priralor mode.
+        /// </summary>
+        private static void SetTorqueWrench(HctTorqueWrenchType hctTorqueWrenchType, BleHctWrenchBaseChannel wrench, 
+            JsonElement channelObject)
+        {
+            switch (hctTorqueWrenchType)
+            {
+                case HctTorqueWrenchType.GarantModeProtokollManual1:
+                    wrench.ValueFormat = ValueFormat.Type0;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.GarantModeProtokollManual1;
+                    break;
+
+                case HctTorqueWrenchType.GarantModeProtokollManual2:
+                    wrench.ValueFormat = ValueFormat.Type2;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.GarantModeProtokollManual2;
+                    break;
+                
+                case HctTorqueWrenchType.GarantModeAutomatic:
+                    wrench.ValueFormat = ValueFormat.Type2;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.GarantModeAutomatic;
+                    break;
+                
+                case HctTorqueWrenchType.GarantModeBatchControl:
+                    wrench.ValueFormat = ValueFormat.Type2;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.GarantModeBatchControl;
+                    break;
+                
+                case HctTorqueWrenchType.PriralorModeProtokollManual1:
+                    wrench.ValueFormat = ValueFormat.Type1;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.PriralorModeProtokollManual1;
+                    break;
+
+                case HctTorqueWrenchType.PriralorModeProtokollManual2:
+                    wrench.ValueFormat = ValueFormat.Type1;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.PriralorModeProtokollManual2;
+                    break;
+
+                case HctTorqueWrenchType.PriralorModeAutomatic:
+                    wrench.ValueFormat = ValueFormat.Type1;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.PriralorModeAutomatic;
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException(
+                        "GetGarantTorqueWrenchByName : wrench type " + hctTorqueWrenchType + " unknown");
+            }
+            
+            // IsManualSendData is read only after a valid mode. An unknown mode throws before this
+            // line.
+            if (channelObject.TryGetProperty("IsManualSendData", out JsonElement mdf))
+                wrench.IsManualSendData = mdf.GetBoolean();
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,13 @@
+using System.Text.Json;
+
+namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
+{
+    /// <summary>
+    /// Builds devices of this family and restores them from saved JSON settings.
+    /// </summary>
+    public interface IBlueWinDeviceFactory
+    {
+        void Build();
+        void Recover(JsonElement root);
+    }
+}

@@ -1,0 +1,21 @@
+using FennoLin.VMux.Protocols.Garant.Enums;
+using FennoLin.VMux.Protocols.Hct.Enums;
+
+namespace FennoLin.VMux.Protocols.Garant.Events
+{
+    public class DataSavingSetupEventArgs : GarantMainEventArgs
+    {
+        /// <summary>
+        /// Keeps the payload only for the base hex dump; no fields are decoded.
+        /// </summary>
+        public DataSavingSetupEventArgs(byte[] dataArray, GarantProtocolAddresses address, MessageFlag flag) :
+            base(dataArray, address, flag)
+        {
+        }
+
+        public override string ToString()
+        {
+            return "not used";
+        }
+    }
+}

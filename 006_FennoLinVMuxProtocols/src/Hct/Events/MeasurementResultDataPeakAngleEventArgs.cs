@@ -1,0 +1,25 @@
+namespace FennoLin.VMux.Protocols.Hct.Events
+{
+    using System;
+
+    /// <summary>
+    /// MeasurementResultDataPeakAngle
+    /// </summary>
+    /// <seealso cref="FennoLin.VMux.Protocols.Hct.Events.HctMainEventArgs" />
+    public class MeasurementResultDataPeakAngleEventArgs : HctMainEventArgs
+    {
+        /// <summary>
+        /// Gets the value.
+        /// </summary>
+        public double Value => BitConverter.ToDouble(DataArray, 0);
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="MeasurementResultDataPeakAngleEventArgs"/> class.
+        /// </summary>
+        /// <param name="dataArray">The data array.</param>
+        /// <param name="address">The address.</param>
+        /// <param name="flag">The flag.</param>
+        public MeasurementResultDataPeakAngleEventArgs(byte[] dataArray, HctProtocolAddresses address, Enums.MessageFlag flag) : base(dataArray, address, flag)
+        { }
+    }
+}

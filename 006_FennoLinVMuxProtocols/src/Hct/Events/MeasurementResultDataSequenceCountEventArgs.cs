@@ -1,0 +1,25 @@
+namespace FennoLin.VMux.Protocols.Hct.Events
+{
+    using System;
+
+    /// <summary>
+    /// MeasurementResultDataSequenceCount
+    /// </summary>
+    /// <seealso cref="FennoLin.VMux.Protocols.Hct.Events.HctMainEventArgs" />
+    public class MeasurementResultDataSequenceCountEventArgs : HctMainEventArgs
+    {
+        /// <summary>
+        /// Gets the count.
+        /// </summary>
+        public int Count => BitConverter.ToInt16(DataArray, 0);
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="MeasurementResultDataSequenceCountEventArgs"/> class.
+        /// </summary>
+        /// <param name="dataArray">The data array.</param>
+        /// <param name="address">The address.</param>
+        /// <param name="flag">The flag.</param>
+        public MeasurementResultDataSequenceCountEventArgs(byte[] dataArray, HctProtocolAddresses address, Enums.MessageFlag flag) : base(dataArray, address, flag)
+        { }
+    }
+}

@@ -1,0 +1,25 @@
+namespace FennoLin.VMux.Protocols.Hct.Events
+{
+    using System;
+
+    /// <summary>
+    /// Sequence Counter
+    /// </summary>
+    /// <seealso cref="FennoLin.VMux.Protocols.Hct.Events.HctMainEventArgs" />
+    public class SequenceCounterEventArgs : HctMainEventArgs
+    {
+        /// <summary>
+        /// Gets the count.
+        /// </summary>
+        public int Count => BitConverter.ToUInt16(DataArray, 0);
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SequenceCounterEventArgs"/> class.
+        /// </summary>
+        /// <param name="dataArray">The data array.</param>
+        /// <param name="address">The address.</param>
+        /// <param name="flag">The flag.</param>
+        public SequenceCounterEventArgs(byte[] dataArray, HctProtocolAddresses address, Enums.MessageFlag flag) : base(dataArray, address, flag)
+        { }
+    }
+}

@@ -1,0 +1,25 @@
+namespace FennoLin.VMux.Protocols.Hct.Events
+{
+    using System;
+
+    /// <summary>
+    /// Session id
+    /// </summary>
+    /// <seealso cref="FennoLin.VMux.Protocols.Hct.Events.HctMainEventArgs" />
+    public class SessionIdEventArgs : HctMainEventArgs
+    {
+        /// <summary>
+        /// Gets the identifier.
+        /// </summary>
+        public int Id => BitConverter.ToInt32(DataArray, 0);
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SessionIdEventArgs"/> class.
+        /// </summary>
+        /// <param name="dataArray">The data array.</param>
+        /// <param name="address">The address.</param>
+        /// <param name="flag">The flag.</param>
+        public SessionIdEventArgs(byte[] dataArray, HctProtocolAddresses address, Enums.MessageFlag flag) : base(dataArray, address, flag)
+        { }
+    }
+}

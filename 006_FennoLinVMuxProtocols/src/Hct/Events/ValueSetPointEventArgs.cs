@@ -1,0 +1,25 @@
+namespace FennoLin.VMux.Protocols.Hct.Events
+{
+    using System;
+
+    /// <summary>
+    /// ValueSetPoint
+    /// </summary>
+    /// <seealso cref="FennoLin.VMux.Protocols.Hct.Events.HctMainEventArgs" />
+    public class ValueSetPointEventArgs : HctMainEventArgs
+    {
+        /// <summary>
+        /// Gets the value.
+        /// </summary>
+        public double Value => BitConverter.ToSingle(DataArray, 0);
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ValueSetPointEventArgs"/> class.
+        /// </summary>
+        /// <param name="dataArray">The data array.</param>
+        /// <param name="address">The address.</param>
+        /// <param name="flag">The flag.</param>
+        public ValueSetPointEventArgs(byte[] dataArray, HctProtocolAddresses address, Enums.MessageFlag flag) : base(dataArray, address, flag)
+        { }
+    }
+}
