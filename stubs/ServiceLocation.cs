@@ -1,0 +1,15 @@
+// Stands in for Microsoft.Practices.ServiceLocation (ServiceLocator); hands on to the served CommonServiceLocator package.
+using CommonServiceLocator;
+
+namespace Microsoft.Practices.ServiceLocation
+{
+    public static class ServiceLocator
+    {
+        public static IServiceLocator Current => CommonServiceLocator.ServiceLocator.Current;
+
+        public static void SetLocatorProvider(ServiceLocatorProvider newProvider)
+        {
+            CommonServiceLocator.ServiceLocator.SetLocatorProvider(newProvider);
+        }
+    }
+}
