@@ -1,0 +1,128 @@
+// Stands in for Prism 5's Microsoft.Practices.Prism.Regions (region manager; single-active regions holding views).
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.Practices.Prism.Regions
+{
+    public interface IRegionManager
+    {
+        IRegionCollection Regions { get; }
+    }
+
+    public interface IRegionCollection
+    {
+        IRegion this[string regionName] { get; }
+    }
+
+    public interface IRegion
+    {
+        IEnumerable<object> ActiveViews { get; }
+
+        void Add(object view);
+
+        void Add(object view, string viewName);
+
+        void Remove(object view);
+
+        void Activate(object view);
+
+        void Deactivate(object view);
+
+        object GetView(string viewName);
+    }
+
+    public class RegionManager : IRegionManager
+    {
+        public IRegionCollection Regions { get; } = new RegionCollection();
+
+        // No shell declares the regions here, so a region comes into being when first asked for.
+        private class RegionCollection : IRegionCollection
+        {
+            private readonly Dictionary<string, IRegion> _regions = new Dictionary<string, IRegion>();
+
+            public IRegion this[string regionName]
+            {
+                get
+                {
+                    lock (_regions)
+                    {
+                        if (!_regions.TryGetValue(regionName, out IRegion region))
+                        {
+                            region = new Region();
+                            _regions.Add(regionName, region);
+                        }
+                        return region;
+                    }
+                }
+            }
+        }
+    }
+
+    public class Region : IRegion
+    {
+        private readonly List<object> _views = new List<object>();
+        private readonly Dictionary<string, object> _names = new Dictionary<string, object>();
+        private object _activeView;
+
+        public IEnumerable<object> ActiveViews => _activeView == null ? new object[0] : new[] { _activeView };
+
+        public void Add(object view)
+        {
+            Add(view, null);
+        }
+
+        public void Add(object view, string viewName)
+        {
+            if (_views.Contains(view) || (viewName != null && _names.ContainsKey(viewName)))
+            {
+                throw new InvalidOperationException("The region already contains this view or view name.");
+            }
+            _views.Add(view);
+            if (viewName != null)
+            {
+                _names.Add(viewName, view);
+            }
+        }
+
+        public void Remove(object view)
+        {
+            Deactivate(view);
+            _views.Remove(view);
+            foreach (var name in new List<string>(_names.Keys))
+            {
+                if (_names[name] == view)
+                {
+                    _names.Remove(name);
+                }
+            }
+        }
+
+        public void Activate(object view)
+        {
+            CheckContains(view);
+            _activeView = view;
+        }
+
+        public void Deactivate(object view)
+        {
+            CheckContains(view);
+            if (_activeView == view)
+            {
+                _activeView = null;
+            }
+        }
+
+        public object GetView(string viewName)
+        {
+            return _names.TryGetValue(viewName, out object view) ? view : null;
+        }
+
+        private void CheckContains(object view)
+        {
+            if (!_views.Contains(view))
+            {
+                throw new ArgumentException("The region does not contain the specified view.", nameof(view));
+            }
+        }
+    }
+}
