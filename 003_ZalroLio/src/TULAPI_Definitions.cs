@@ -23,7 +23,16 @@ namespace ZalroLio
 
         CAP_ADDED,
         CAP_REMOVED,
-        CAP_DATA
+        CAP_DATA,
+
+        // Named by TesaTwinPort; ManageCommunication raises none of these.
+        SEND_LAST_VAL,
+        BASE_BT_STATE,
+        BASE_USB_STATE,
+        BASE_CAPTEUR_START_NEW_PIECE,
+        BASE_CAPTEUR_END_PIECE,
+        BASE_CAPTEUR_END_SEQUENCE,
+        NEW_COMMAND
     }
 
 

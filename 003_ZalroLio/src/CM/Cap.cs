@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ZalroLio.CM
 {
@@ -39,12 +40,12 @@ namespace ZalroLio.CM
         {
             IsNewMeasurement = false;
 
-            // Dots become commas before decimal.TryParse, which uses the current culture. This
-            // matches cultures that use a comma as the decimal separator.
-            message = message.Replace('.', ',');
+            // Commas become dots before decimal.TryParse, which reads a dot as the decimal
+            // separator whatever the current culture.
+            message = message.Replace(',', '.');
 
             decimal dec;
-            if (decimal.TryParse(message, out dec))
+            if (decimal.TryParse(message, NumberStyles.Number, CultureInfo.InvariantCulture, out dec))
             {
                 MeasuredValue = dec;
                 IsNewMeasurement = true;

@@ -401,7 +401,7 @@ namespace ZalroLio.CM
 
                 case TULApi.EventId.TUL_EVENT_CAP_REMOVED:
                     // The _caps list is read and changed here without locker.
-                    var removeResult = _caps.FirstOrDefault(x => x.Id == valuesList[0] && x.Slot == Conversions.StringToSlot(valuesList[1]));
+                    var removeResult = _caps.FirstOrDefault(x => x.ParentSerialNumber == valuesList[0] && x.Slot == Conversions.StringToSlot(valuesList[1]));
                     if (removeResult != null)
                     {
                         _caps.Remove(removeResult);

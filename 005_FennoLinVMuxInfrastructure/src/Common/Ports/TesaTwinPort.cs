@@ -88,28 +88,28 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
         {
             switch ( eventId )
             {
-                case EVENT_ID.ADD_BOX:
+                case EVENT_ID.BOX_ADDED:
                     // Searching pauses once a box is found and resumes when one is removed.
                     _tesaTwinManager.SearchBase_Pause();
                     MessageLogger<TesaTwinPort>.Log("Box added event occured ... ");
                     break;
-                case EVENT_ID.REMOVE_BOX:
+                case EVENT_ID.BOX_REMOVED:
                     _tesaTwinManager.SearchBase_Resume();
                     MessageLogger<TesaTwinPort>.Log("Box removed event occured ... ");
                     break;
 
-                case EVENT_ID.VAL_BOX:
+                case EVENT_ID.MEASURED_VALUE:
                 case EVENT_ID.SEND_LAST_VAL:
                 case EVENT_ID.BASE_BT_STATE:
                 case EVENT_ID.BASE_USB_STATE:
                 case EVENT_ID.BASE_CAPTEUR_START_NEW_PIECE:
                 case EVENT_ID.BASE_CAPTEUR_END_PIECE:
                 case EVENT_ID.BASE_CAPTEUR_END_SEQUENCE:
-                case EVENT_ID.EVENT_KEY_DOWN:
+                case EVENT_ID.IND_INPUT:
                 case EVENT_ID.NEW_COMMAND:
-                case EVENT_ID.TRANS_ERR:
-                case EVENT_ID.WIRELESS_CONNECT:
-                case EVENT_ID.WIRELESS_DISCONNECT:
+                case EVENT_ID.ERROR:
+                case EVENT_ID.SLOT_ATTACHED:
+                case EVENT_ID.SLOT_DETACHED:
                     break;
                 default:
                     // Any event ID not listed here throws on the manager's callback thread.
@@ -177,7 +177,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
             // number. With no message, a timeout reply is produced locally instead.
             if (messageOwner is TesaTwinCapChannel channel && !string.IsNullOrEmpty( message ))
             {
-                var slot = Conversions.ByteToSlot( BASE.BP1000 , channel.ChannelNumber );
+                var slot = Conversions.ByteToSlot( BASE.TWIN_CAP , channel.ChannelNumber );
                 var sentResult = TULApi.TUL_WirelessCapSendData(baseId , Conversions.SlotToString(slot) , message);
                 if (sentResult == false)
                 {

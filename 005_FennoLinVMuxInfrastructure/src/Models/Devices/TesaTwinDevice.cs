@@ -162,7 +162,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
                     }
                     break;
                 }
-                case EVENT_ID.CAP_DATA_RECIVED:
+                case EVENT_ID.CAP_DATA:
                 {
                     try
                     {
@@ -217,7 +217,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
                     channel.Disconnect();
                     channel.ChannelNumber = ZalroLio.Conversions.SlotToByte(cap.Slot);
                     break;
-                case EVENT_ID.CAP_DATA_RECIVED:
+                case EVENT_ID.CAP_DATA:
                     {
                         // Only new measurements are forwarded, so an empty value sent after a
                         // filter change never reaches the virtual port.

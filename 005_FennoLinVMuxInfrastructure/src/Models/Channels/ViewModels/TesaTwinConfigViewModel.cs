@@ -295,7 +295,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                     }
                     switch (eventId)
                     {
-                        case EVENT_ID.CAP_ADD:
+                        case EVENT_ID.CAP_ADDED:
                             // A cap that is already listed is not added again, so repeated add
                             // events are harmless.
                             if (findChannel != null)
@@ -330,7 +330,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                             break;
 
-                        case EVENT_ID.CAP_NUMBER_CHANGED:
+                        case EVENT_ID.CAP_DATA:
 
                             // Count changes for unknown caps are ignored.
                             if (findChannel == null)
@@ -359,7 +359,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                 }
                 switch (eventId)
                 {
-                    case EVENT_ID.BOX_ADD:
+                    case EVENT_ID.BOX_ADDED:
                         NewMessage($"Box {Resources.Recognized} ...");
                         foreach (var t in info1)
                         {
@@ -384,7 +384,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                         }
                         break;
 
-                    case EVENT_ID.SYNC_TERMINATE:
+                    case EVENT_ID.SYNC_END:
                         NewMessage($"Sync {Resources.Terminated} ...");
                         foreach (var t in info1)
                         {
@@ -400,7 +400,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                         }
                         break;
 
-                    case EVENT_ID.INDEX_SET_INPUT:
+                    case EVENT_ID.IND_INPUT:
                         NewMessage($"Ind {Resources.Input} ...");
                         foreach (var t in info1)
                         {
@@ -408,7 +408,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                         }
                         break;
 
-                    case EVENT_ID.INDEX_SET_VALUE:
+                    case EVENT_ID.MEASURED_VALUE:
                         NewMessage($"{Resources.MeasuredValue} ...");
                         foreach (var t in info1)
                         {
@@ -416,7 +416,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                         }
                         break;
 
-                    case EVENT_ID.INDEX_BATTERY_LOW:
+                    case EVENT_ID.BATTERY_LOW:
                         NewMessage($"{Resources.BatteryLow}");
                         foreach (var t in info1)
                         {
@@ -424,7 +424,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                         }
                         break;
 
-                    case EVENT_ID.INDEX_TIME_OUT:
+                    case EVENT_ID.TIMEOUT:
                         NewMessage($"Timeout ...");
                         foreach (var t in info1)
                         {
@@ -440,7 +440,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                         }
                         break;
 
-                    case EVENT_ID.SLOT_ADD:
+                    case EVENT_ID.SLOT_ATTACHED:
                         Messages.Add($"Slot {Resources.Recognized} ...");
                         foreach (var t in info1)
                         {
@@ -448,7 +448,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                         }
                         break;
 
-                    case EVENT_ID.SLOT_REMOVED:
+                    case EVENT_ID.SLOT_DETACHED:
                         Messages.Add($"Slot {Resources.Removed} ...");
                         foreach (var t in info1)
                         {
@@ -457,7 +457,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                         break;
 
                     //LIST Callback
-                    case EVENT_ID.CAP_ADD:
+                    case EVENT_ID.CAP_ADDED:
                         Messages.Add($"LIST: CAP {Resources.Added} ...");
                         foreach (var t in info1)
                         {
@@ -474,7 +474,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                             // This matches the removed probe by slot, not by ID. The slot is read
                             // from info1[1], so the list must hold at least two entries. The last
                             // match wins if several channels share a slot.
-                            foreach (var x in NewChannels.Where(x => Conversions.ByteToSlot(BASE.Twin, x.ChannelNumber) == Conversions.StringToSlot(info1[1])))
+                            foreach (var x in NewChannels.Where(x => Conversions.ByteToSlot(BASE.TWIN_CAP, x.ChannelNumber) == Conversions.StringToSlot(info1[1])))
                             {
                                 search = x;
                             }
@@ -496,7 +496,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                         break;
 
                     //LIST Callback
-                    case EVENT_ID.CAP_NUMBER_CHANGED:
+                    case EVENT_ID.CAP_DATA:
                         Messages.Add($"LIST:  CAP {Resources.Data} ...");
                         foreach (var t in info1)
                         {
