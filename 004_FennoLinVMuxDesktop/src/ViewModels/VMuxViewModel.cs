@@ -376,7 +376,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
             {
                 // Only a real COM port has a name to show; for other port kinds the previous name
                 // is kept.
-                if (communication.OutputPortType == OutputPortType.Port)
+                if (communication.OutputPortType == OutputPortType.ComPort)
                     _outputPortName = communication.PortName;
 
                 // Update baudrate, bits and OutputPortName
@@ -986,7 +986,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
                     
                     // For virtual serial output the load button is switched off before
                     // disconnecting.
-                    if (OutputPortType == OutputPortType.VirtualSerial)
+                    if (OutputPortType == OutputPortType.ComPort)
                     {
                         _virtualMuxExecutor?.EnableDisableVirtualLoadButton(false);
                     }
@@ -1193,7 +1193,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
             // hint, for example a channel numbered 10 under BX1; any other combination leaves the
             // hint empty.
             if (_virtualMuxExecutor?.VirtualChannels?.Any(ch => ch.DeviceChannel.VirtualChannelNumber > 9) == true
-                && (OutputProtocolType == OutputProtocolType.BX1 || OutputProtocolType == OutputProtocolType.BXVMUX))
+                && (OutputProtocolType == OutputProtocolType.Mux10 || OutputProtocolType == OutputProtocolType.Mux50))
             {
                 InfoMessage = Resources.ProtocolMux10Mux50ForwardingMessage;
             }

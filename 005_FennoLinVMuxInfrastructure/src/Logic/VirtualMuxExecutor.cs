@@ -452,7 +452,7 @@ namespace FennoLin.VMux.Infrastructure.Logic
         {
             // Only the RS232 output port is watched for removal. Without a port name there is
             // nothing to match, so the event is ignored.
-            var communicationOutputPort = CommunicationOutputFactory.GetOutputPortByOutputPortType(OutputPortType.RS232);
+            var communicationOutputPort = CommunicationOutputFactory.GetOutputPortByOutputPortType(OutputPortType.ComPort);
             if (communicationOutputPort == null || string.IsNullOrEmpty(communicationOutputPort.PortName))
                 return;
             switch (obj.ComportMonitorEventType)
@@ -857,7 +857,7 @@ namespace FennoLin.VMux.Infrastructure.Logic
             {
                 // The load button exists only for the virtual output port, and only while that
                 // port is open.
-                if (Port?.OutputPortType != OutputPortType.Virtual)
+                if (Port?.OutputPortType != OutputPortType.ComPort)
                     return;
 
                 if (!IsPortOpen)
@@ -865,7 +865,7 @@ namespace FennoLin.VMux.Infrastructure.Logic
 
                 // The factory's RS232-type port is cast to VirtualOutputComPort. If it is of
                 // another type, the cast throws and the error is reported through the catch below.
-                outputVirtualLoad = (VirtualOutputComPort) CommunicationOutputFactory?.GetOutputPortByOutputPortType(OutputPortType.RS232);
+                outputVirtualLoad = (VirtualOutputComPort) CommunicationOutputFactory?.GetOutputPortByOutputPortType(OutputPortType.ComPort);
 
                 if (enabled)
                 {

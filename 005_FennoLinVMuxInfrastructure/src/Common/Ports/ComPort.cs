@@ -55,7 +55,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
             NewLineCharOut = config.NewLineCharStringOut;
             Parity = config.Parity;
 
-            OutputPortType = Core.Enums.OutputPortType.NONE;
+            OutputPortType = Core.Enums.OutputPortType.Unknown;
 
 			// Port stays null when the configuration has no PortName; Connect then only logs a
 			// warning and returns.

@@ -23,7 +23,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
             // Only Serial and Service devices are checked against COM port names. A device with no
             // CommunicationPort compares as null and is always reported missing.
             List<string> errorList = virtualMuxExecutor.Devices.Where(device =>
-                                                                       (device.DeviceType == ParserTypes.Serial || device.DeviceType == ParserTypes.Service) && !comportRepository.GetComportNames().Contains(device.CommunicationPort?.PortName))
+                                                                       (device.DeviceType == ParserTypes.Valvanex || device.DeviceType == ParserTypes.Fischer) && !comportRepository.GetComportNames().Contains(device.CommunicationPort?.PortName))
                                                         .Select(device => Resources.Port + " " + device.CommunicationPort?.PortName + " " + Resources.OfDevice + " " + device.DeviceName + " " + Resources.IsNotAvailable).ToList();
 
             // Keyboard output has no COM port, so only the device checks apply.

@@ -125,12 +125,12 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
                 // These types share one registry keyed by the port object itself. Removing the
                 // port is enough to make its name free for the duplicate checks in the Register
                 // methods.
-                case ParserTypes.TesaPackUsb:
-                case ParserTypes.OptocontrolUsb:
-                case ParserTypes.SmartTestCore:
-                case ParserTypes.Irp :
-                case ParserTypes.Irg:
-                case ParserTypes.Plc6:
+                case ParserTypes.Fischer:
+                case ParserTypes.Valvanex:
+                case ParserTypes.TesaTwin:
+                case ParserTypes.BleWin :
+                case ParserTypes.UsbDevice:
+                case ParserTypes.PeterHirtUsb:
                     try
                     {
                         bool removeSuccessful = _usbPortRegistry.Remove(device.CommunicationPort);
@@ -155,7 +155,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
                     }
 
                     break;
-                case ParserTypes.UsbAntAgent:
+                case ParserTypes.Mahr:
                     var antPort = device.CommunicationPort as AntUsbPort;
                     // A port that is not an AntUsbPort has nothing to remove from the ANT list and
                     // is reported as Successful.
@@ -163,7 +163,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
 
                     // This key is built from StickPosition, while AddAntUsbPortToList and
                     // RemoveAntUsbPortFromList build theirs from SerialNumber.
-                    var antPortListKey = $"{ParserTypes.UsbAntAgent}{antPort.StickPosition}";
+                    var antPortListKey = $"{ParserTypes.Mahr}{antPort.StickPosition}";
 
                     if (!_antUsbList.ContainsKey(antPortListKey))
                     {
@@ -194,21 +194,21 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
 
             switch (device.DeviceType)
             {
-                case ParserTypes.OptocontrolUsb:
-                case ParserTypes.TesaPackUsb:
-                case ParserTypes.Plc6:
+                case ParserTypes.Valvanex:
+                case ParserTypes.Fischer:
+                case ParserTypes.PeterHirtUsb:
                     port = RegisterCommonUsbPorts(device);
                     break;
-                case ParserTypes.UsbAntAgent:
+                case ParserTypes.Mahr:
                     port = RegisterAntUsbPort();
                     break;
-                case ParserTypes.SmartTestCore:
+                case ParserTypes.TesaTwin:
                     port = RegisterTesaTwinPort(device);
                     break;
-                case ParserTypes.Irp:
+                case ParserTypes.BleWin:
                     port = RegisterCommunicationIrp(device);
                     break;
-                case ParserTypes.Irg:
+                case ParserTypes.UsbDevice:
                     port = RegisterCommunicationIrg(device);
                     break;
                 default:
@@ -426,7 +426,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
                 return;
             }
 
-            var key = $"{ParserTypes.UsbAntAgent}{antPort.SerialNumber}";
+            var key = $"{ParserTypes.Mahr}{antPort.SerialNumber}";
             // Re-adding a port with the same serial number replaces the earlier entry, so the list
             // never holds duplicates per serial number.
             if (_antUsbList.ContainsKey(key))
@@ -446,7 +446,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
                 return;
             }
 
-            var key = $"{ParserTypes.UsbAntAgent}{antPort.SerialNumber}";
+            var key = $"{ParserTypes.Mahr}{antPort.SerialNumber}";
             // Removing a port that is not in the list is a silent no-op.
             if (!_antUsbList.ContainsKey(key))
             {

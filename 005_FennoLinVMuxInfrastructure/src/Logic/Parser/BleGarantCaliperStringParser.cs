@@ -23,7 +23,7 @@ namespace FennoLin.VMux.Infrastructure.Logic.Parser
         /// </summary>
         public sealed override void Initialize()
         {
-            this.ParseName = ParserTypes.BleGarantCaliper;
+            this.ParseName = ParserTypes.HctBle;
             // Empty open and close strings mean no channel command is sent around a reading.
             this.OpenChannelString = String.Empty;
             this.CloseChannelString = String.Empty;

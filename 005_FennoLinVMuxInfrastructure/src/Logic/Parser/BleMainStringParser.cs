@@ -30,7 +30,7 @@ namespace FennoLin.VMux.Infrastructure.Logic.Parser
 
         public sealed override void Initialize()
         {
-            this.ParseName = ParserTypes.Ble;
+            this.ParseName = ParserTypes.BleWin;
             this.OpenChannelString = String.Empty;
             this.CloseChannelString = String.Empty;
         }

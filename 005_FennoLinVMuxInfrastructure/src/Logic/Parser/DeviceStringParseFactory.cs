@@ -29,7 +29,7 @@ namespace FennoLin.VMux.Infrastructure.Logic.Parser
 
             switch (parserTypes)
             {
-                case ParserTypes.EuroMuxParser:
+                case ParserTypes.Valvanex:
                     returnValue = new ValvanexStringParser(this.eventAggregator, this.outputProtocolStrategyFactory);
                     break;
 
@@ -61,7 +61,7 @@ namespace FennoLin.VMux.Infrastructure.Logic.Parser
                     returnValue = new HctStringParser(this.eventAggregator, this.outputProtocolStrategyFactory);
                     break;
 
-                case ParserTypes.Ble:
+                case ParserTypes.BleWin:
                     returnValue = new BleMainStringParser(this.eventAggregator, this.outputProtocolStrategyFactory);
                     break;
 
@@ -73,7 +73,7 @@ namespace FennoLin.VMux.Infrastructure.Logic.Parser
                     returnValue = new PeterHirtUsbChannelParser(this.eventAggregator, this.outputProtocolStrategyFactory);
                     break;
 
-                case ParserTypes.BleGarantCaliper:
+                case ParserTypes.HctBle:
                     returnValue = new BleGarantCaliperStringParser(this.eventAggregator, this.outputProtocolStrategyFactory);
                     break;
 

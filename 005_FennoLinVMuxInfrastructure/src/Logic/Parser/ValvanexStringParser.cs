@@ -33,7 +33,7 @@ namespace FennoLin.VMux.Infrastructure.Logic.Parser
 
         public sealed override void Initialize()
         {
-            this.ParseName = ParserTypes.EuroMuxParser;
+            this.ParseName = ParserTypes.Valvanex;
             this.CloseChannelString = "D";
             this.OpenChannelString = "E";
         }

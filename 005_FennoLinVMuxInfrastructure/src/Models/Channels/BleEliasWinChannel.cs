@@ -24,7 +24,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
     {
         public BleEliasWinChannel(IDeviceStringParseFactory deviceStringParseFactory)
         {
-            Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.ElrBluetoothParser);
+            Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.BleElias);
 
             EnableDisableCommand = new ActionCommand(
                 _ =>

@@ -41,7 +41,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
             // The Garant string parser comes from the factory, while the protocol parser is
             // created directly for this channel.
-            Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.Garant);
+            Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.HctBle);
 
             ValueFormatHelper = new FennoLin.VMux.Protocols.Hct.ValueFormatHelper();
             AngleChannel = new BleHctWrenchAngleChannel();

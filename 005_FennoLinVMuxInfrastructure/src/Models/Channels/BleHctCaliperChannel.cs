@@ -9,7 +9,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         {
             // Replaces the parser chosen by the base constructor, so readings are parsed with the
             // Hct string parser instead.
-            Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.HctStringParser);
+            Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.Hct);
         }
     }
 }

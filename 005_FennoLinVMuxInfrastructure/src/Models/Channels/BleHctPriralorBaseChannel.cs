@@ -444,11 +444,11 @@ public abstract class BleHctPriralorBaseChannel : BleWinChannel
 
     /// <summary>
     /// The HCT parser is taken from the factory, so the factory must have one registered for
-    /// ParserTypes.Hct.
+    /// ParserTypes.HctBle.
     /// </summary>
     protected BleHctPriralorBaseChannel(IDeviceStringParseFactory deviceStringParseFactory) : base()
     {
-        Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.Hct);
+        Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.HctBle);
         ProtocolDcDgParser = new HctProtocolDcDgParser();
         // The command toggles on IsActive and can always execute.
         EnableDisableCommand = new ActionCommand(x =>

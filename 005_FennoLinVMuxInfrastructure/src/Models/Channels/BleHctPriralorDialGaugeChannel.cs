@@ -87,7 +87,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     ValueFormat = ValueFormat.Mmm;
                     await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                     {
-                        MeasureUnit = Unit.Mm;
+                        MeasureUnit = Unit.Millimeter;
                     });
                     break;
                 case MeasurementUnit.Inch:
@@ -115,7 +115,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     ValueFormat = ValueFormat.Mmm;
                     await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                     {
-                        MeasureUnit = Unit.Mm;
+                        MeasureUnit = Unit.Millimeter;
                     });
                     break;
                 case MeasurementUnit.Inch:

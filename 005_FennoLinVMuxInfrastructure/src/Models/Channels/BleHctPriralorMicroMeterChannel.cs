@@ -88,7 +88,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
                     await Application.Current.Dispatcher.InvokeAsync(() =>
                     {
-                        MeasureUnit = Unit.Inches;
+                        MeasureUnit = Unit.Inch;
                     });
 
                     break;
@@ -98,7 +98,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     ValueFormat = ValueFormat.Metrical;
                     await Application.Current.Dispatcher.InvokeAsync(() =>
                     {
-                        MeasureUnit = Unit.mm;
+                        MeasureUnit = Unit.Millimeter;
                     });
 
                     break;
@@ -123,7 +123,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
                     await Application.Current.Dispatcher.InvokeAsync(() =>
                     {
-                        MeasureUnit = Unit.Inches;
+                        MeasureUnit = Unit.Inch;
                     });
 
                     break;
@@ -133,7 +133,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     ValueFormat = ValueFormat.Metrical;
                     await Application.Current.Dispatcher.InvokeAsync(() =>
                     {
-                        MeasureUnit = Unit.mm;
+                        MeasureUnit = Unit.Millimeter;
                     });
 
                     break;

@@ -26,7 +26,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         {
             this.mitutoyoProtocolParser = new MitutoyoProtocolParser();
             this.mitutoyoProtocolParser.MitutoyoMainEvent += MitutoyoProtocolParserOnMainEvent;
-            this.Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.Mitutoyo_BLE);
+            this.Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.Mitutoyo);
             this.EnableDisableCommand = new ActionCommand(EnableDisable, b => true);
         }
 

@@ -114,11 +114,11 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
       switch (measurementUnit)
       {
         case MeasurementUnit.Undefined:
-          MeasureUnit = Unit.None;
+          MeasureUnit = Unit.Unknown;
           MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(OnMeasurementUnitChanged), DeviceName, "undefined unit");
           break;
         case MeasurementUnit.MilliMeter:
-          MeasureUnit = Unit.MilliMeter;
+          MeasureUnit = Unit.Millimeter;
           MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(OnMeasurementUnitChanged), DeviceName, "unit mm");
           break;
         case MeasurementUnit.Inch:
@@ -130,11 +130,11 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         case MeasurementUnit.PoundsPerSquareInch:
         case MeasurementUnit.KiloPascal:
         case MeasurementUnit.UnitsOfMass:
-          MeasureUnit = Unit.None;
+          MeasureUnit = Unit.Unknown;
           MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(OnMeasurementUnitChanged), DeviceName, $"unit unknown {measurementUnit.ToString()}");
           break;
         default:
-          MeasureUnit = Unit.None;
+          MeasureUnit = Unit.Unknown;
           MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(OnMeasurementUnitChanged), DeviceName, $"default {measurementUnit.ToString()}");
           break;
       }
@@ -142,7 +142,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
     public BleSylvacWinChannel(IDeviceStringParseFactory deviceStringParseFactory)
     {
-      Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.SylvacBle);
+      Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.Sylvac);
       // The live parameter starts from the protocol default, so readings that arrive before the
       // first parameter notification are still scaled and formatted.
       _converterLiveParameter = new SylvacLiveParameter(SylvacBleGlobals.LiveDefaultParameter);

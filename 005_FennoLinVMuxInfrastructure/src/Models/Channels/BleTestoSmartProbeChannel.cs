@@ -32,7 +32,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         public BleTestoSmartProbeChannel(IDeviceStringParseFactory deviceStringParseFactory): base()
         {
             // Parser init
-            Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.USBISO_WBKS);
+            Parser = deviceStringParseFactory.GetParserByParserType(ParserTypes.Testo);
             // The protocol parser is owned by this channel. Its event is detached again in
             // Dispose.
             ProtocolParser = new TestoProtocolParser();

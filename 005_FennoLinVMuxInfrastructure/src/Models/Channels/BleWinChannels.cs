@@ -23,7 +23,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
         public BleTesaWinChannel(Core.Interfaces.IDeviceStringParseFactory deviceStringParseFactory)
         {
-            Parser = deviceStringParseFactory.GetParserByParserType(Core.Enums.ParserTypes.BleTesaConnect);
+            Parser = deviceStringParseFactory.GetParserByParserType(Core.Enums.ParserTypes.BleTesa);
 
             EnableDisableCommand = new ActionCommand(p =>
                 {

@@ -47,7 +47,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         #region ctor
         public UsbProbeChannel(IPortFactory portFactory, IDeviceStringParseFactory deviceStringParseFactory)
         {
-            DeviceType = ParserTypes.Usbprobe;
+            DeviceType = ParserTypes.PeterHirtUsb;
             DeviceName = @"-";
 
             _portFactory = portFactory;

@@ -45,8 +45,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             _portFactory = portFactory;
             _appSettings = appSettings;
             _eventAggregator = eventAggregator;
-            DeviceType = ParserTypes.Ble;
-            MainDeviceType = MainDeviceTypes.Ble;
+            DeviceType = ParserTypes.BleWin;
+            MainDeviceType = MainDeviceTypes.BlueWin;
             DeviceName = "Bluetooth";
             Description = "Bluetooth";
             _samplingInterval = _appSettings.SamplingInterval;

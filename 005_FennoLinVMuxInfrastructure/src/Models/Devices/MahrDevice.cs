@@ -23,8 +23,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             IAppSettings appSettings,
             IEventAggregator eventAggregator)
         {
-            DeviceType = ParserTypes.MahrMarConnect;
-            MainDeviceType = MainDeviceTypes.RS232;
+            DeviceType = ParserTypes.Mahr;
+            MainDeviceType = MainDeviceTypes.Mahr;
             DeviceName = "MAHR iStick";
 
             _portFactory = portFactory;

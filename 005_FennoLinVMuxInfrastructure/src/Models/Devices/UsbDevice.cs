@@ -19,8 +19,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             _appSettings = appSettings;
             _eventAggregator = eventAggregator;
 
-            DeviceType = ParserTypes.USBDevice;
-            MainDeviceType = MainDeviceTypes.USB;
+            DeviceType = ParserTypes.UsbDevice;
+            MainDeviceType = MainDeviceTypes.Usb;
 
             // The port is created here, before Initialize, so Connect always finds a non-null port
             // in normal construction.

@@ -6,9 +6,9 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports.Output
     {
         public UnknownOutputPort()
         {
-            // Placeholder for OutputPortType.NONE. Connect, Disconnect and InitializePort do
+            // Placeholder for OutputPortType.Unknown. Connect, Disconnect and InitializePort do
             // nothing, so selecting it sends nothing anywhere.
-            OutputPortType = OutputPortType.NONE;
+            OutputPortType = OutputPortType.Unknown;
         }
 
         public override void Connect()

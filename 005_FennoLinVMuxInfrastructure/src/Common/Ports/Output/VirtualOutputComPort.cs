@@ -39,7 +39,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports.Output
             :base(portConfig)
 		{
 			_theLock = new object();
-			OutputPortType = OutputPortType.COM;
+			OutputPortType = OutputPortType.ComPort;
             _portMessageBuilder = new StringBuilder();
 		}
 

@@ -54,7 +54,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
             // Construction fails early when no ASCII parser is registered, because the probe
             // channels built by this screen need one.
-            if (_deviceStringParseFactory.GetParserByParserType(ParserTypes.ASCII) == null)
+            if (_deviceStringParseFactory.GetParserByParserType(ParserTypes.PeterHirtUsb) == null)
             {
                 throw new NullReferenceException("parser");
             }
@@ -119,7 +119,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                 var usbProbeChannel = new UsbProbeChannel(_portFactory, _deviceStringParseFactory)
                 {
                     IsActive = true,
-                    MeasureUnit = Unit.mm,
+                    MeasureUnit = Unit.Millimeter,
                     ParentDevice = _device,
                 };
 
@@ -268,7 +268,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                     PortConfig = usb.UsbProbeChannel.PortConfig,
                     CommunicationPort = usb.UsbProbeChannel.CommunicationPort,
                     SerialNumber = usb.SerialNumber,
-                    VirtualChannelNumber = _virtualMuxExecutor.GetAvailableVirtualChannelNumber(new DummyChannel(), Core.Enums.PortType.COM),
+                    VirtualChannelNumber = _virtualMuxExecutor.GetAvailableVirtualChannelNumber(new DummyChannel(), (int)Core.Enums.PortType.COM),
                     DeviceName = usb.UsbProbeChannel.DeviceName,
                     TelegramString = usb.UsbProbeChannel.TelegramString,
                     ParentDevice = _device,

@@ -40,7 +40,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             // Only one Bluetooth receiver may exist per executor. Every device in the list is cast
             // to IConnect, so a device that does not implement it makes this check throw
             // InvalidCastException.
-            if(_virtualMuxExecutor.Devices.Any(d => ((IConnect)d).DeviceType == ParserTypes.VmuxBleWin))
+            if(_virtualMuxExecutor.Devices.Any(d => ((IConnect)d).DeviceType == ParserTypes.BleWin))
                 throw new BluetoothDeviceAlreadyInUseException();
 
             var dev = new BleWinDevice(_portFactory, _deviceStringParseFactory, _appSettings, _eventAggregator);
@@ -146,10 +146,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             BleWinChannel channel;
             switch (c)
             {
-                case ParserTypes.Ant:
+                case ParserTypes.BleElias:
                     channel = new BleEliasWinChannel(_deviceStringParseFactory) {ParentDevice = d};
                     break;
-                case ParserTypes.Tesa:
+                case ParserTypes.BleTesa:
                     channel = new BleTesaWinChannel(_deviceStringParseFactory) {ParentDevice = d};
                     break;
                 case ParserTypes.Sylvac:
@@ -158,13 +158,13 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                 case ParserTypes.Hct:
                     channel = new BleHctCaliperChannel(_deviceStringParseFactory) {ParentDevice = d};
                     break;
-                case ParserTypes.HctPriralorTorqueWrench:
+                case ParserTypes.HctBle:
                     channel = GetHctPriralorBleWin(b, d);
                     break;
                 case ParserTypes.Mitutoyo:
                     channel = new BleMitutoyoWinChannel(_deviceStringParseFactory) {ParentDevice = d};
                     break;
-                case ParserTypes.BleTestoSmartProbe:
+                case ParserTypes.Testo:
                     channel = GetBleTestoSmartProbeWinChannel(b, d);
                     break;
                 

@@ -44,7 +44,7 @@ public class UsbDeviceFactory : IUsbDeviceFactory
         try
         {
             //find device by given value
-            if (_virtualMuxExecutor.Devices.Any(d => d.DeviceType == ParserTypes.UsbAdapter))
+            if (_virtualMuxExecutor.Devices.Any(d => d.DeviceType == ParserTypes.UsbDevice))
                 throw new OneDeviceInstanceOnlyException(Resources.OneDeviceInstanceOnly);
 
             var device = new UsbDevice(_appSettings, _eventAggregator);

@@ -1,0 +1,10 @@
+namespace FennoLin.VMux.Core.Enums
+{
+    public enum LanguageType
+    {
+        De,
+        En,
+        Fr,
+        It
+    }
+}

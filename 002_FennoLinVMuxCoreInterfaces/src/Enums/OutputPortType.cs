@@ -1,0 +1,9 @@
+namespace FennoLin.VMux.Core.Enums
+{
+    public enum OutputPortType
+    {
+        Unknown,
+        ComPort,
+        Keyboard
+    }
+}
