@@ -33,7 +33,7 @@ namespace FennoLin.VMux.Protocols.Globals
         public static string DisableChannel = "D";
         public static string MinorSoftwareInformation = "i";
         public static string MajorSoftwareInformation = "I";
-        public static string ResetSoftware = "^C";
+        public static string ResetSoftware = $"{'\u0003'}";
         public static string FootSwitchCheck = "F";
         public static string GetAllMeasurements = "00";
 

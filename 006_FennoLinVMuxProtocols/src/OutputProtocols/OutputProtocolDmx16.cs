@@ -166,7 +166,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             IChannel channel = null;
             // Device.Channels must be an ObservableCollection<object> whose items are IChannel.
             // Otherwise the casts throw InvalidCastException.
-            if (int.TryParse(message.Substring(0, channelNumber - 1).Trim(' '), out num))
+            if (int.TryParse(message.Substring(0, System.Math.Max(channelNumber - 1, 0)).Trim(' '), out num))
                 channel = (from IChannel tmpChannel in (ObservableCollection<object>)device.Channels
                     where tmpChannel.ChannelNumber == num
                     select tmpChannel).FirstOrDefault();
@@ -225,11 +225,11 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
                 // blank.
                 switch (measureUnit)
                 {
-                    case Unit.mm:
+                    case Unit.Millimeter:
                         outputString.Append(" mm    ");
                         break;
 
-                    case Unit.inch:
+                    case Unit.Inch:
                         outputString.Append(" inch  ");
                         break;
 
@@ -256,7 +256,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             var measure = RegexMeasureKey.Match(message);
             return ParseError(virtualChannelNumber,
                 !measure.Success
-                    ? Dmx16Globals.TimeOutTemplateString
+                    ? " 0 " + Dmx16Globals.TimeOutTemplateString
                     : message);
         }
 

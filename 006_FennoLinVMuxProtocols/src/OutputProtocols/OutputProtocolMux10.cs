@@ -139,7 +139,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             int channelNumberParsed;
 
             //please remember not to modify the original message
-            if (int.TryParse(message.Substring(0, msgIndex - 1).Trim(' '), out channelNumberParsed))
+            if (int.TryParse(message.Substring(0, Math.Max(msgIndex - 1, 0)).Trim(' '), out channelNumberParsed))
             {
                 destinationChannel = device.Channels.Cast<IChannel>().FirstOrDefault(c => c.ChannelNumber == channelNumberParsed);
             }

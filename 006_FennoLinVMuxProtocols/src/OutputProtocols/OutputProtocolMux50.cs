@@ -52,7 +52,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             else if (receivedString.ToUpper().Contains(Mux50Globals.DisableChannel) && receivedString.Length == 2 || receivedString.ToUpper().Contains(Mux50Globals.DisableChannel) && receivedString.Length == 3)
             {
                 int channelNumber;
-                if (int.TryParse(receivedString.Substring(1, 1), out channelNumber))
+                if (int.TryParse(receivedString.Substring(1), out channelNumber))
                 {
                     if (channelNumber > 0)
                     {
@@ -73,7 +73,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             else if (receivedString.ToUpper().Contains(Mux50Globals.EnableChannel) && receivedString.Length == 2 || receivedString.ToUpper().Contains(Mux50Globals.EnableChannel) && receivedString.Length == 3)
             {
                 int channelNumber;
-                if (int.TryParse(receivedString.Substring(1, 1), out channelNumber))
+                if (int.TryParse(receivedString.Substring(1), out channelNumber))
                 {
                     if (channelNumber > 0)
                     {
@@ -134,7 +134,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             int channelNumberParsed;
 
             // please remember not to modify the original message
-            if (int.TryParse(message.Substring(0, msgIndex - 1).Trim(' '), out channelNumberParsed))
+            if (int.TryParse(message.Substring(0, Math.Max(msgIndex - 1, 0)).Trim(' '), out channelNumberParsed))
             {
                 destinationChannel = device.Channels.Cast<IChannel>().FirstOrDefault(c => c.ChannelNumber == channelNumberParsed);
             }

@@ -13,7 +13,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
         {
             switch (protocolType)
             {
-                case OutputProtocolType.EuroMus:
+                case OutputProtocolType.EuroMux:
                     return new OutputProtocolEuroMux();
                 case OutputProtocolType.Mux10:
                     return new OutputProtocolMux10();
