@@ -1,0 +1,11 @@
+namespace FennoLin.Common.Exceptions
+{
+    using System;
+
+    public class ApplicationDoubleRunException : Exception
+    {
+        public ApplicationDoubleRunException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace FennoLin.VMux.Core
+{
+    public enum AppSpecialFolder
+    {
+        UsersApplicationData,
+        Trace,
+        Log,
+        Config
+    }
+}

@@ -1,0 +1,19 @@
+using System.IO;
+using System.Text.Json;
+
+namespace FennoLin.VMux.Core.Serializations
+{
+    // Saves and loads objects as <path>.json with System.Text.Json.
+    public static class JsonSerializerCoreHelper
+    {
+        public static void SerializeObject<T>(T obj, string path)
+        {
+            File.WriteAllText(path + ".json", JsonSerializer.Serialize(obj));
+        }
+
+        public static T DeserializeDevice<T>(string path)
+        {
+            return JsonSerializer.Deserialize<T>(File.ReadAllText(path + ".json"));
+        }
+    }
+}
