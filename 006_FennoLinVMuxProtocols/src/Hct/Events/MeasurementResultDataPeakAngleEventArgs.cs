@@ -11,7 +11,7 @@ namespace FennoLin.VMux.Protocols.Hct.Events
         /// <summary>
         /// Gets the value.
         /// </summary>
-        public double Value => BitConverter.ToDouble(DataArray, 0);
+        public double Value => BitConverter.ToSingle(DataArray, 0);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="MeasurementResultDataPeakAngleEventArgs"/> class.

@@ -1,0 +1,12 @@
+using FennoLin.VMux.Protocols.Hct.Enums;
+
+namespace FennoLin.VMux.Protocols.HctDcDg.Events
+{
+    public class DeviceAppearanceSetup : HctMainDcDgEventArgs
+    {
+        public DeviceAppearanceSetup(byte[] dataArray, HctProtocolDcDgAddresses address, MessageFlag flag)
+            : base(dataArray, address, flag)
+        {
+        }
+    }
+}
