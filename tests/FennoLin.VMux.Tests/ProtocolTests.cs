@@ -4,6 +4,8 @@ namespace FennoLin.VMux.Tests
     using System.Collections.Generic;
     using System.Linq;
     using FennoLin.VMux.Core.Enums;
+    using FennoLin.VMux.Protocols.Garant;
+    using FennoLin.VMux.Protocols.Garant.Events;
     using FennoLin.VMux.Protocols.Hct;
     using FennoLin.VMux.Protocols.Hct.Events;
     using FennoLin.VMux.Protocols.HctDcDg;
@@ -103,6 +105,43 @@ namespace FennoLin.VMux.Tests
             parser.Parse(new byte[6]);
 
             Assert.Empty(events);
+        }
+
+        [Fact]
+        public void GarantBlocksRaiseTheirEvents()
+        {
+            var parser = new GarantProtocolParser();
+            var events = Collect<GarantMainEventArgs>(h => parser.GarantMainEvent += h);
+            byte[] block = F(1.5f).Concat(F(12.5f)).Concat(F(30f)).Concat(F(45f)).Append((byte)1).ToArray();
+            byte[] info = new byte[] { 2, 0, 0, 0, 0, 0, 1, 3, 0 }.Concat(BitConverter.GetBytes(1000)).Concat(BitConverter.GetBytes(7)).ToArray();
+
+            ((HctProtocolMainParser)parser).Parse(Frame(0xB00, Publish, block));
+            parser.Parse(Frame(0x508, Publish, 1));
+            parser.Parse(Frame(0x800, Response, 1, 80, 0, 0, 0));
+            parser.Parse(Frame(0x00, Response, info));
+
+            var measurement = Assert.IsType<MeasurementDataBlockEventArgs>(events[0]);
+            Assert.Equal((1.5, 12.5, 30.0, 45.0, true), (measurement.ActualTorque, measurement.PeakTorque, measurement.TighteningAngle, measurement.PeakAngle, measurement.IsOk));
+            Assert.True(Assert.IsType<AdConfigActiveOnDeviceEventArgs>(events[1]).IsConfigOnToolOpen);
+            Assert.Equal(80, Assert.IsType<DeviceStatusEventArgs>(events[2]).BatteryLevel);
+            var device = Assert.IsType<Protocols.Garant.Events.DeviceInformationEventArgs>(events[3]);
+            Assert.Equal((3, 1000, 7), (device.ProtocolVersion, device.LifeTimeCounter, device.OverloadCounter));
+        }
+
+        [Fact]
+        public void GarantRequestsUnknownAddressesAndShortFramesRaiseNothing()
+        {
+            var parser = new GarantProtocolParser();
+            var events = Collect<GarantMainEventArgs>(h => parser.GarantMainEvent += h);
+
+            parser.Parse(Frame(0xB00, Request));
+            parser.Parse(Frame(0xB04, Publish, 1, 2, 3, 4));
+            parser.Parse(Frame(0xB00, BadFlag, 1));
+            parser.Parse(new byte[] { 0, 0xB, 0 });
+            parser.Parse(Frame(0xB00, Publish, 1, 2));
+
+            Assert.False(Assert.IsType<MeasurementDataBlockEventArgs>(events.Single()).IsWholeMessage);
+            Assert.Throws<ArgumentNullException>(() => parser.Parse(null));
         }
 
         [Theory]

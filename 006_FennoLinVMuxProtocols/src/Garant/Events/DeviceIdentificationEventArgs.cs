@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using FennoLin.VMux.Protocols.Garant.Enums;
 using FennoLin.VMux.Protocols.Hct.Enums;
-using FennoLin.Common.Tracer;
+using FennoLin.Common.Logger;
 
 namespace FennoLin.VMux.Protocols.Garant.Events
 {
@@ -21,12 +21,12 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         /// <summary>
         /// D2 formats each byte in decimal, not hex, so 0xAB shows as "171".
         /// </summary>
-        public string MacAddress => IsWholeMessage ? String.Format("{0:D2}:{1:D2}:{2:D2}:{3:D2}:{4:D2}:{5:D2}", DataArray[5], DataArray[6], DataArray[7], DataArray[8], DataArray[9], DataArray[10]) : @"xx:xx:xx:xx:xx:xx";
+        public string MacAddress => IsWholeMessage ? String.Format("{0:D2}:{1:D2}:{2:D2}:{3:D2}:{4:D2}:{5:D2}", DataArray[6], DataArray[7], DataArray[8], DataArray[9], DataArray[10], DataArray[11]) : @"xx:xx:xx:xx:xx:xx";
         /// <summary>
-        /// Uses five bytes starting at 11, so the full identity layout extends well past the bytes
+        /// Uses five bytes starting at 12, so the full identity layout extends well past the bytes
         /// read here.
         /// </summary>
-        public ulong SerialNumber => IsWholeMessage ? (ulong)ToUint64(DataArray, 11) : 0;
+        public ulong SerialNumber => IsWholeMessage ? (ulong)ToUint64(DataArray, 12) : 0;
 
         public DeviceIdentificationEventArgs(byte[] dataArray, GarantProtocolAddresses address, MessageFlag flag) : base(dataArray, address, flag)
         {
@@ -50,7 +50,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
             }
             catch (Exception e)
             {
-                Tracer<DeviceIdentificationEventArgs>.WriteError("Get serial number : Error occurred! Details: " + e.Message);
+                MessageLogger<DeviceIdentificationEventArgs>.LogError(e, "Get serial number : Error occurred! Details: " + e.Message);
                 return 0;
             }
         }

@@ -25,16 +25,15 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         public int ProtocolVersion => IsWholeMessage ? BitConverter.ToInt16(DataArray, 7) : -999;
 
         /// <summary>
-        /// The lifetime counter occupies bytes 8 to 11, which overlaps byte 8 of the version field.
+        /// The lifetime counter occupies bytes 9 to 12, right after the version field.
         /// </summary>
-        public int LifeTimeCounter => IsWholeMessage ? BitConverter.ToInt32(DataArray, 8) : -999;
+        public int LifeTimeCounter => IsWholeMessage ? BitConverter.ToInt32(DataArray, 9) : -999;
 
-        public int OverloadCounter => IsWholeMessage ? BitConverter.ToInt32(DataArray, 12) : -999;
+        public int OverloadCounter => IsWholeMessage ? BitConverter.ToInt32(DataArray, 13) : -999;
 
         public DeviceInformationEventArgs(byte[] dataArray, GarantProtocolAddresses address, MessageFlag flag) : base(dataArray, address, flag)
         {
-            // The overload counter ends at byte 15, so 16 bytes would already cover every read
-            // here.
+            // The overload counter ends at byte 16, so 17 bytes cover every read here.
             IsWholeMessage = dataArray.Length >= 17;
         }
 
