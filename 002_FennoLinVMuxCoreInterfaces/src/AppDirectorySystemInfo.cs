@@ -12,7 +12,7 @@ namespace FennoLin.VMux.Core
         // The program's folder under the user's application data (or a sub folder of it), created on demand.
         public static string AppDataPath(AppSpecialFolder folder)
         {
-            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppNamePrefix);
+            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), AppNamePrefix);
             if (folder != AppSpecialFolder.UsersApplicationData)
                 path = Path.Combine(path, folder.ToString());
 
