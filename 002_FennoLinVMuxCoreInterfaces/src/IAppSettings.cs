@@ -25,6 +25,7 @@ namespace FennoLin.VMux.Core.Interfaces
         short InRangeThresholdInDBm { get; }
         short OutRangeThresholdInDBm { get; }
         int MaxBtChannels { get; }
+        WindowsInput.Events.KeyCode VirtualKeyCode { get; }
         void SaveSettings();
     }
 }

@@ -12,6 +12,10 @@ namespace FennoLin.VMux.Infrastructure.Exceptions
 		}
 	}
 
+	public class BluetoothDeviceAlreadyInUseException : Exception
+	{
+	}
+
 	public class VirtualChannelException : Exception
 	{
 		public VirtualChannelException(string message) : base(message)

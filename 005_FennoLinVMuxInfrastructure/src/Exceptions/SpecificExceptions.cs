@@ -65,5 +65,13 @@ namespace FennoLin.VMux.Infrastructure.Exceptions
         public BleReadByGroupTypeException(string s) : base(s) { }
     }
 
+    class BleWinCharacteristicNotSupportingNotificationException : Exception
+    {
+        public BleWinCharacteristicNotSupportingNotificationException(string exc) : base(exc) { }
+    }
 
+    class BleWinRequestMeasurementFailedException : Exception
+    {
+        public BleWinRequestMeasurementFailedException(string exc) : base(exc) { }
+    }
 }

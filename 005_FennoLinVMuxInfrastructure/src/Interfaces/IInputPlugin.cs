@@ -18,4 +18,8 @@ namespace FennoLin.VMux.Infrastructure.Interfaces
         void UnloadPlugin();
         void SavePluginSettings();
     }
+
+    public interface IInputPluginBase
+    {
+    }
 }

@@ -457,7 +457,7 @@ namespace FennoLin.VMux.Infrastructure.Logic
                 return;
             switch (obj.ComportMonitorEventType)
             {
-                case ComportMonitorEventType.Addition:
+                case ComportMonitorEventType.Insertion:
                     break;
                 case ComportMonitorEventType.Removal:
 
@@ -690,7 +690,7 @@ namespace FennoLin.VMux.Infrastructure.Logic
 
             MessageLogger<VirtualMuxExecutor>.LogVerbose("Get all measurements request by foot switch");
             // A foot-switch press is handled like the host's get-all-measurements command.
-            GetAllMeasurementsEventHandler(this, new VmuxGetAllMeasurementsEventArgs(MessageType.VmuxGetAllMeasurements));
+            GetAllMeasurementsEventHandler(this, new VmuxGetAllMeasurementsEventArgs(MessageType.GetAllMeasurements));
         }
 
 

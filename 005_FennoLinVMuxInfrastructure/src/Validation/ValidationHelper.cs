@@ -6,7 +6,6 @@ namespace FennoLin.VMux.Infrastructure.Validation
     using System.Runtime.CompilerServices;
     using FennoLin.VMux.Infrastructure.Interfaces;
     using FennoLin.VMux.Protocols.Globals;
-    using FennoLin.VMux.Protocols.Events;
 
     /// <summary>
     /// Class for handling the validation of main actions.

@@ -67,7 +67,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
 
             switch (e.ComportMonitorEventType)
             {
-                case ComportMonitorEventType.NoChange:
+                case ComportMonitorEventType.Insertion:
                     break;
 
                 case ComportMonitorEventType.Removal:

@@ -1,5 +1,4 @@
 using System;
-using FennoLin.Common.GenericConverter;
 using FennoLin.VMux.Core;
 using FennoLin.VMux.Core.Enums;
 using FennoLin.VMux.Core.Interfaces;

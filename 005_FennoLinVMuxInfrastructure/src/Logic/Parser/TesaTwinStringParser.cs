@@ -1,4 +1,3 @@
-using FennoLin.Common.GenericConverter;
 using FennoLin.VMux.Core.Enums;
 using FennoLin.VMux.Core.Interfaces;
 using FennoLin.VMux.Infrastructure.Models.Channels;

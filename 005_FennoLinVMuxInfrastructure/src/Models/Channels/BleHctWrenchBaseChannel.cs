@@ -7,7 +7,7 @@ using Windows.Security.Cryptography;
 using Windows.Storage.Streams;
 using FennoLin.Common.Logger;
 using FennoLin.VMux.Core.Extensions;
-using FennoLin.VMux.Infrastructure.Devices;
+using FennoLin.VMux.Infrastructure.Exceptions;
 using FennoLin.VMux.Infrastructure.Extensions;
 using FennoLin.VMux.Infrastructure.Models.Devices;
 using FennoLin.VMux.Infrastructure.Properties;
@@ -444,7 +444,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             {
                 switch (MeasureMode)
                 {
-                    case MeasureMode.PeakTorque:
+                    case MeasureMode.TorqueTriggeringNoSupervision:
                     {
                         // ValueFormat's string form is used as the numeric format string.
                         // InvariantCulture keeps '.' as the decimal separator on every locale;
@@ -457,14 +457,14 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                         OnDataReceived(this, value);
                         break;
                     }
-                    case MeasureMode.ActualTorque:
+                    case MeasureMode.TorqueIndicating:
                     {
                         var value = Parser.ParseChannel(this, ActualTorque.ToString(ValueFormat.ToString(), CultureInfo.InvariantCulture));
                         if (string.IsNullOrEmpty(value)) return;
                         OnDataReceived(this, value);
                         break;
                     }
-                    case MeasureMode.TorqueAndAngle:
+                    case MeasureMode.TorqueTriggeringWithAngleSupervision:
                     {
                         var value = Parser.ParseChannel(this, ActualTorque.ToString(ValueFormat.ToString(), CultureInfo.InvariantCulture));
                         if (string.IsNullOrEmpty(value)) return;
@@ -478,7 +478,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                         OnDataReceived(this, angle);
                         break;
                     }
-                    case MeasureMode.PeakTorqueAndAngle:
+                    case MeasureMode.AngleNoSupervision:
                     {
                         var value = Parser.ParseChannel(this, ActualTorque.ToString(ValueFormat.ToString(), CultureInfo.InvariantCulture));
                         if (string.IsNullOrEmpty(value)) return;
@@ -489,7 +489,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                         OnDataReceived(this, angle);
                         break;
                     }
-                    case MeasureMode.PeakTorqueAndAngleRelative:
+                    case MeasureMode.AngleWithTorqueSupervision:
                     {
                         var value = Parser.ParseChannel(this, ActualTorque.ToString(ValueFormat.ToString(), CultureInfo.InvariantCulture));
                         if (string.IsNullOrEmpty(value)) return;
@@ -500,7 +500,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                         OnDataReceived(this, angle);
                         break;
                     }
-                    case MeasureMode.Unknown:
+                    case MeasureMode.UnKnown:
                         MessageLogger<BleHctWrenchBaseChannel>.LogWarning(nameof(FireSendMeasurementAsync), DeviceName, "HCT BASE MeasureMode is unknown");
                         break;
                     default:
@@ -606,8 +606,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             IsActive = true;
             // The angle channel is activated only in the three modes that also send an angle
             // value. It must already exist, normally through AddTighteningChannelToDevice.
-            if (MeasureMode is MeasureMode.PeakTorqueAndAngle or MeasureMode.TorqueAndAngle
-                or MeasureMode.PeakTorqueAndAngleRelative)
+            if (MeasureMode is MeasureMode.AngleNoSupervision or MeasureMode.TorqueTriggeringWithAngleSupervision
+                or MeasureMode.AngleWithTorqueSupervision)
             {
                 AngleChannel.IsActive = true;
             }

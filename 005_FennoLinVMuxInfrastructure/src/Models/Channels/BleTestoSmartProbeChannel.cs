@@ -3,6 +3,7 @@ using FennoLin.Common.Logger;
 using FennoLin.VMux.Core.Enums;
 using FennoLin.VMux.Core.Extensions;
 using FennoLin.VMux.Core.Interfaces;
+using FennoLin.VMux.Infrastructure.Exceptions;
 using FennoLin.VMux.Infrastructure.Extensions;
 using FennoLin.VMux.Infrastructure.Models.Devices;
 using FennoLin.VMux.Protocols.Globals;
@@ -300,6 +301,11 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         {
             base.Enable();
             AdditionalChannel.Enable();
+        }
+
+        public override async Task ConnectAsync()
+        {
+            await InitializeChannelAsync(TestoGlobals.TestoMainServiceUuid, TestoGlobals.TestoRxCharacteristicUuid, TestoGlobals.TestoTxCharacteristicUuid);
         }
 
         protected override async Task InitializeTxCharacteristicAsync()

@@ -8,7 +8,6 @@ using FennoLin.Common.Logger;
 using FennoLin.VMux.Core.Helper;
 using FennoLin.VMux.Infrastructure.Extensions;
 using FennoLin.VMux.Protocols.Globals;
-using FennoLin.VMux.Protocols.Telegrams.Commands;
 using Windows.Devices.Bluetooth;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
 using Windows.Foundation;

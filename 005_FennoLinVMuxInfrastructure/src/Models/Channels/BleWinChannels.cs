@@ -3,10 +3,8 @@ using System.Text;
 using System.Threading.Tasks;
 using FennoLin.Common.HelperClasses;
 using FennoLin.Common.Logger;
-using FennoLin.VMux.Infrastructure.DataStructures;
-using FennoLin.VMux.Infrastructure.DataStructures.Ble;
+using FennoLin.VMux.Infrastructure.Exceptions;
 using FennoLin.VMux.Infrastructure.Extensions;
-using FennoLin.VMux.Protocols.DataStructures;
 using FennoLin.VMux.Protocols.Globals;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
 using Windows.Security.Cryptography;
@@ -49,20 +47,19 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         /// </summary>
         public override async Task ConnectAsync()
         {
-            await Device
+            BleDevice = await Windows.Devices.Bluetooth.BluetoothLEDevice.FromBluetoothAddressAsync(Address)
                 .AsTask();
 
             // Null is replaced by an empty BleWinDevice so later code never holds a null Device;
             // characteristics are left uninitialised, which makes later polls report the timeout
             // reading.
-            if (Device == null)
+            if (BleDevice == null)
             {
-                Device = new BleWinDevice(null);
                 MessageLogger<BleTesaWinChannel>.LogWarning("ConnectAsync", DeviceName, "Could not connect to the device");
             }
             else
             {
-                InitializeCharacteristicsFromDevice();
+                await InitializeChannelAsync(TesaBleGlobals.TesaMainServiceUuid, TesaBleGlobals.TesaRxCharacteristicUuid, TesaBleGlobals.TesaTxCharacteristicUuid);
             }
         }
 
@@ -95,7 +92,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     // gauge.
                     lock (LockObject)
                     {
-                        ChannelState = Protocols.Globals.BleDeviceState.Down;
+                        ChannelState = Protocols.Globals.BleDeviceState.Disconnected;
                         IsAlive = false;
                     }
                 }
@@ -104,7 +101,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     MessageLogger<BleTesaWinChannel>.LogError(ex, "EnableAsync", DeviceName, "Exception Handling");
                     lock (LockObject)
                     {
-                        ChannelState = Protocols.Globals.BleDeviceState.Down;
+                        ChannelState = Protocols.Globals.BleDeviceState.Disconnected;
                         IsAlive = false;
                     }
                 }
@@ -160,7 +157,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
                 // The state becomes Up only after the subscription succeeded.
                 lock (LockObject)
-                    ChannelState = Protocols.Globals.BleDeviceState.Up;
+                    ChannelState = Protocols.Globals.BleDeviceState.Connected;
             }
             catch (Exception ex)
             {

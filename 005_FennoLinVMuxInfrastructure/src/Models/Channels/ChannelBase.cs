@@ -10,8 +10,6 @@ using FennoLin.VMux.Infrastructure.Annotations;
 using FennoLin.VMux.Infrastructure.Interfaces;
 using ANT_Managed_Library;
 using FennoLin.VMux.Infrastructure.Common;
-using FennoLin.VMux.Infrastructure.Common.A2LReader;
-using FennoLin.VMux.Infrastructure.Enums;
 
 namespace FennoLin.VMux.Infrastructure.Models.Channels
 {

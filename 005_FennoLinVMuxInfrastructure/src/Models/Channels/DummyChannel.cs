@@ -1,7 +1,6 @@
 using FennoLin.Common.Logger;
 using FennoLin.VMux.Core.Enums;
 using FennoLin.VMux.Core.Interfaces;
-using FennoLin.VMux.Infrastructure.Base;
 using FennoLin.VMux.Infrastructure.Properties;
 using FennoLin.VMux.Infrastructure.Services.UserDialogServices;
 

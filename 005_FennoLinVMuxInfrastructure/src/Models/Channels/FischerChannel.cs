@@ -1,14 +1,10 @@
 namespace FennoLin.VMux.Infrastructure.Models.Channels
 {
     using FennoLin.VMux.Core.Interfaces;
-    using FennoLin.VMux.Core.Models.Channels;
-    using FennoLin.VMux.Core.Models.Devices;
     using FennoLin.VMux.Infrastructure.Interfaces;
-    using Common.Logger.Properties;
     using FennoLin.Common.HelperClasses;
     using Microsoft.Practices.ServiceLocation;
     using System.Windows.Threading;
-    using FennoLin.VMux.Core.Events;
     using Microsoft.Practices.Prism.PubSubEvents;
 
     #region Test Channel

@@ -211,6 +211,33 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
         /// channelWatchingList is not alive, and stops when all of them are alive or the list is
         /// empty.
         /// </summary>
+        private void StartWatching()
+        {
+            lock (sync)
+            {
+                channelWatchingList.Clear();
+                channelWatchingList.AddRange(Channels.OfType<BleWinChannel>());
+            }
+
+            if (m_watcher == null)
+            {
+                m_watcher = new BluetoothLEAdvertisementWatcher { ScanningMode = BluetoothLEScanningMode.Active };
+                m_watcher.SignalStrengthFilter.InRangeThresholdInDBm = _threshold;
+                m_watcher.SignalStrengthFilter.OutOfRangeThresholdInDBm = _outThreshold;
+                m_watcher.SignalStrengthFilter.OutOfRangeTimeout = TimeSpan.FromMilliseconds(_out);
+                m_watcher.SignalStrengthFilter.SamplingInterval = TimeSpan.FromMilliseconds(_samplingInterval);
+                m_watcher.Received += Watcher_Received;
+                m_watcher.Stopped += m_Watcher_Stopped;
+            }
+
+            m_watcher.Start();
+        }
+
+        private void Stop()
+        {
+            m_watcher?.Stop();
+        }
+
         private void OnCIsChangedEvent(object sender, bool isAlive)
         {
             lock (sync)

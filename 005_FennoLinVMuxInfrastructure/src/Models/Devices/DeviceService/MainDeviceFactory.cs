@@ -76,7 +76,7 @@ public class MainDeviceFactory : IDeviceFactory
                 if (root.ValueKind != JsonValueKind.Object) continue;
 
                 //serializer properties
-                if (!root.TryGetProperty(nameof(IConnect.MainDeviceType), out var typeProperty)) continue;
+                if (!root.TryGetProperty(nameof(IDevice.MainDeviceType), out var typeProperty)) continue;
                 if (typeProperty.ValueKind != JsonValueKind.Number) continue;
 
                 // GetInt16 throws if the number does not fit a short, which lands in the catch

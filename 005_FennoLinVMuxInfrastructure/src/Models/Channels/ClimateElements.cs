@@ -1,0 +1,7 @@
+namespace FennoLin.VMux.Infrastructure.Models.Channels
+{
+    public enum ClimateElements
+    {
+        Humidity
+    }
+}
