@@ -8,7 +8,7 @@ namespace FennoLin.VMux.Core.Serializations
     {
         public static void SerializeObject<T>(T obj, string path)
         {
-            File.WriteAllText(path + ".json", JsonSerializer.Serialize(obj));
+            File.WriteAllText(path + ".json", JsonSerializer.Serialize(obj, new JsonSerializerOptions { DefaultIgnoreCondition = System.Text.Json.Serialization.JsonIgnoreCondition.WhenWritingNull }));
         }
 
         public static T DeserializeDevice<T>(string path)

@@ -115,7 +115,7 @@ namespace FennoLin.VMux.Infrastructure.Logic
             // otherwise 1 is free and is tried first. With channels 1, 2 and 3 and counter 1, the
             // first candidate is 4.
             var min = VirtualChannels.Count > 0 ? VirtualChannels.Min(ch => ch.DeviceChannel.VirtualChannelNumber) : 1;
-            var availableVirtualNumber = min == 1 ? VirtualChannels.Count + counter : 1;
+            var availableVirtualNumber = min == 1 ? VirtualChannels.Count + counter : counter;
 
             // Virtual channel numbers are sent as two digits, so anything above 99 cannot be
             // addressed; -1 tells the caller that no number is available.

@@ -21,6 +21,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             // DeviceType comes from the Fischer parser's ParseName, not from a fixed enum.
             Parser = deviceStringParseFactory.GetParserByParserType(Core.Enums.ParserTypes.Fischer);
             DeviceType = Parser.ParseName;
+            MainDeviceType = Core.Enums.MainDeviceTypes.Fischer;
             Initialize();
         }
 
@@ -81,6 +82,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             // connect all channels. 
             foreach (var c in Channels.Cast<FischerChannel>())
             {
+                c.ParentDevice = this;
                 c.Connect();
             }
         }
