@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using FennoLin.VMux.Core.Enums;
+using WindowsInput.Events;
 
 namespace FennoLin.VMux.Core.Interfaces
 {
@@ -25,6 +26,7 @@ namespace FennoLin.VMux.Core.Interfaces
         short InRangeThresholdInDBm { get; }
         short OutRangeThresholdInDBm { get; }
         int MaxBtChannels { get; }
+        KeyCode VirtualKeyCode { get; }
         void SaveSettings();
     }
 }
