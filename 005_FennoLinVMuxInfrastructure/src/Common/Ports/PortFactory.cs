@@ -161,9 +161,9 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
                     // is reported as Successful.
                     if (antPort == null) return UnregisterState.Successful;
 
-                    // This key is built from StickPosition, while AddAntUsbPortToList and
-                    // RemoveAntUsbPortFromList build theirs from SerialNumber.
-                    var antPortListKey = $"{ParserTypes.Mahr}{antPort.StickPosition}";
+                    // The key is built from SerialNumber, as AddAntUsbPortToList and
+                    // RemoveAntUsbPortFromList build theirs.
+                    var antPortListKey = $"{ParserTypes.Mahr}{antPort.SerialNumber}";
 
                     if (!_antUsbList.ContainsKey(antPortListKey))
                     {
