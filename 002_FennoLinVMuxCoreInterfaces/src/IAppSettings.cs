@@ -27,6 +27,7 @@ namespace FennoLin.VMux.Core.Interfaces
         short OutRangeThresholdInDBm { get; }
         int MaxBtChannels { get; }
         KeyCode VirtualKeyCode { get; }
+        IList<string> PortnamesToUse => null;
         void SaveSettings();
     }
 }

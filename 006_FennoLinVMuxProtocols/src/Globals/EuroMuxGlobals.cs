@@ -51,6 +51,8 @@ namespace FennoLin.VMux.Protocols.Globals
 
         public static string ValvanexMuxView = "ValvanexView";
 
+        public static string ValvanexDeviceFactoryView = "IValvanexDeviceFactoryView";
+
         public static string EuroMuxTimeOutString = "TO 999999.99 mm";
     }
 }

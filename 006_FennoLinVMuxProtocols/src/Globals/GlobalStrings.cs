@@ -44,5 +44,11 @@ namespace FennoLin.VMux.Protocols.Globals
 
         //Version Info
         public static string MajorVersion = "VALVANEX V3.0";
+
+        public static string HyphenSpaced = " - ";
+        public static string ProductNameValvanex = "EuroMux";
+        public static string ManufacturerNameValvanex = "Valvanex";
+        public static string ProductNameTesaTwin = "TWIN STATION";
+        public static string ManufacturerNameTesaTwin = "TESA";
     }
 }

@@ -6,5 +6,7 @@ namespace FennoLin.VMux.Protocols.Globals
         /// This is a view key, so it has to match the name the view is registered under.
         /// </summary>
         public static string ValvanexConfigView = "ValvanexConfigView";
+
+        public static string ValvanexDefaultName = "Valvanex";
     }
 }

@@ -156,13 +156,13 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             CheckChannelNumber();
 
             _antChannel = _antDevice.getChannel(ChannelNumber);
-            ANT_ChannelStatus channelStatus = _antChannel.requestStatus(MahrGlobals.ResponseWaitTime);
 
             if (_antChannel == null)
             {
                 throw new ANT_Exception(string.Format("Channel {0} is null and can not be initialized", ChannelNumber));
                 
             }
+            ANT_ChannelStatus channelStatus = _antChannel.requestStatus(MahrGlobals.ResponseWaitTime);
 
             // The channel is assigned as master only when the stick does not already report it as
             // master. The return value of assignChannel is not checked, so only the steps that

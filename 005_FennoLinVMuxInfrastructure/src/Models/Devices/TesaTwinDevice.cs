@@ -41,6 +41,14 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             Initialize();
         }
 
+        public TesaTwinDevice(string deviceName, string productName, string manufacturerName, Common.VirtualPortConfig portConfig) : this()
+        {
+            DeviceName = deviceName;
+            Description = $"{manufacturerName} {productName}";
+            DeviceType = ParserTypes.TesaTwin;
+            PortConfig = portConfig;
+        }
+
         public override string ToString()
         {
             return "TESA TWIN STATION";

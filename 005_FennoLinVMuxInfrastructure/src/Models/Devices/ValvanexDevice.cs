@@ -68,6 +68,15 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             _portFactory.ComportPortNamesChanged += OnPortNamesChanged;
         }
 
+        public ValvanexDevice(string deviceName, string productName, string manufacturerName, VirtualPortConfig portConfig)
+        {
+            DeviceName = deviceName;
+            Description = $"{manufacturerName} {productName}";
+            MainDeviceType = MainDeviceTypes.Valvanex;
+            DeviceType = ParserTypes.Valvanex;
+            PortConfig = portConfig;
+        }
+
         private void OnPortNamesChanged(ComportCollectionChangedArgs obj)
         {
             // Without a port name there is nothing to match against the inserted or removed port

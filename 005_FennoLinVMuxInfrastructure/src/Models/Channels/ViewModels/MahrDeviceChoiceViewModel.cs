@@ -7,7 +7,6 @@ using FennoLin.VMux.Infrastructure.Common.Ports;
 using FennoLin.VMux.Infrastructure.Interfaces;
 using FennoLin.VMux.Infrastructure.Models.Devices;
 using FennoLin.VMux.Infrastructure.Properties;
-using FennoLin.VMux.Infrastructure.Services.CommunicationPorts;
 using FennoLin.VMux.Infrastructure.Services.UserDialogServices;
 using FennoLin.VMux.Protocols.Globals;
 using Microsoft.Practices.Prism.PubSubEvents;

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using FennoLin.Common.HelperClasses;
 using FennoLin.Common.Logger;
 using FennoLin.VMux.Core.Enums;
-using FennoLin.VMux.Core.Events;
 using FennoLin.VMux.Core.Helper;
 using FennoLin.VMux.Core.Interfaces;
 using FennoLin.VMux.Infrastructure.Common;

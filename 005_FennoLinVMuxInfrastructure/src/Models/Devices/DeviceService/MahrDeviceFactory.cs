@@ -112,7 +112,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                             catch (Exception ex)
                             {
                                 MessageLogger<MahrDeviceFactory>.LogError(ex, "Channel Frequency Error. Set Frequency = CH01 ");
-                                parsedChannel.ChannelFreq = ChannelFreq.CH01;
+                                parsedChannel.ChannelFreq = ChannelFreq.Ch01;
                             }
                       
                         try
@@ -128,7 +128,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                         {
                             MessageLogger<MahrDeviceFactory>.LogError(ex, "Eco Mode Error. Set Eco Mode = No");
                             // The fallback is EcoOffChannel3, whatever the log text says.
-                            parsedChannel.EcoMode = EcoMode.EcoOffChannel3;
+                            parsedChannel.EcoMode = EcoMode.No;
                         }
 
                         if (ch.TryGetProperty("DelayInMilliseconds", out var delayInMilliseconds))

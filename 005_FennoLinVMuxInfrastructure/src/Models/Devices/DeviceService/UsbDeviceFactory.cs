@@ -77,7 +77,7 @@ public class UsbDeviceFactory : IUsbDeviceFactory
                 device.DeviceName = deviceName.GetString();
 
             //guid
-            if (root.TryGetProperty(nameof(IConnect.Guid), out var guid))
+            if (root.TryGetProperty(nameof(IDevice.Guid), out var guid))
                 device.Guid = guid.GetGuid();
 
             //device channel
@@ -93,23 +93,23 @@ public class UsbDeviceFactory : IUsbDeviceFactory
                     };
 
                     //VirtualChannelNumber
-                    if (channelElement.TryGetProperty(nameof(Core.Channels.IChannel.VirtualChannelNumber), out var chNumber))
+                    if (channelElement.TryGetProperty(nameof(IChannel.VirtualChannelNumber), out var chNumber))
                         channel.VirtualChannelNumber = chNumber.GetInt16();
 
                     //the channel name
-                    if (channelElement.TryGetProperty(nameof(Core.Channels.IChannel.DeviceName), out var chName))
+                    if (channelElement.TryGetProperty(nameof(IChannel.DeviceName), out var chName))
                         channel.DeviceName = chName.GetString();
 
                     //serial number
-                    if (channelElement.TryGetProperty(nameof(Core.Channels.IChannel.SerialNumber), out var chSerialNumber))
+                    if (channelElement.TryGetProperty(nameof(IChannel.SerialNumber), out var chSerialNumber))
                         channel.SerialNumber = chSerialNumber.GetString();
 
                     //IChannel.MeasureUnit -parse rcvd telegram
-                    if (channelElement.TryGetProperty(nameof(Core.Channels.IChannel.MeasureUnit), out var chMeasureUnit))
+                    if (channelElement.TryGetProperty(nameof(IChannel.MeasureUnit), out var chMeasureUnit))
                         channel.MeasureUnit = (FennoLin.VMux.Core.Enums.Unit) chMeasureUnit.GetInt16();
 
                     //port config
-                    channel.PortConfig = channelElement.GetPortConfig(nameof(Core.Channels.IChannel.PortConfig));
+                    channel.PortConfig = JsonObjectRecoverHelper.GetPortConfig(channelElement, nameof(IChannel.PortConfig));
                     //when port config is empty initialize the port config parameters
                     //otherwise no com port can be opened
                     channel.PortConfig ??= new VirtualPortConfig
@@ -185,7 +185,7 @@ public class UsbDeviceFactory : IUsbDeviceFactory
                     }
 
                     //parse received telegram string
-                    channel.TelegramString = channelElement.TryGetProperty(nameof(Core.Channels.IChannel.TelegramString), out var telegramString)
+                    channel.TelegramString = channelElement.TryGetProperty(nameof(ChannelBase.TelegramString), out var telegramString)
                         ? telegramString.GetString() : "?";
 
                     //add channel to device

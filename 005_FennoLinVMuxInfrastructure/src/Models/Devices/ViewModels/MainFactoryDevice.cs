@@ -1,10 +1,8 @@
 using FennoLin.Common.Logger;
 using FennoLin.VMux.Core.Interfaces;
-using FennoLin.VMux.Core.Logging;
 using FennoLin.VMux.Infrastructure.Common;
 using FennoLin.VMux.Infrastructure.Exceptions;
 using FennoLin.VMux.Infrastructure.Interfaces;
-using FennoLin.VMux.Infrastructure.Logging;
 using FennoLin.VMux.Protocols.Globals;
 using System;
 using System.Collections.Generic;

@@ -1,10 +1,7 @@
 using FennoLin.Common.HelperClasses;
-using FennoLin.Tesa.Models.Models;
 using FennoLin.VMux.Core.Interfaces;
 using FennoLin.VMux.Infrastructure.Common;
-using FennoLin.VMux.Infrastructure.Infrastructure.ValueConverter;
 using FennoLin.VMux.Infrastructure.Interfaces;
-using FennoLin.VMux.Infrastructure.Models.Events;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Unity;
 using System;
@@ -15,12 +12,10 @@ using ZalroLio.CM;
 
 namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
 {
-    public class TesaTwinDeviceFactoryViewModel : CommonNotification
+    public partial class TesaTwinDeviceFactoryViewModel : CommonNotification
     {
         private readonly IVirtualMuxExecutor _virtualMuxExecutor;
         private readonly IDeviceStringParseFactory _parseFactory;
-        private readonly IPortFactory _portFactory;
-        private readonly IAppSettings _appSettings;
         private readonly IEventAggregator _eventAggregator;
         private readonly IUnityContainer _container;
 

@@ -11,9 +11,6 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Input;
 
-using TesaBPXLibraryWrapper.Common;
-
-using static TesaBPXLibraryWrapper.TesaFunctionsStatic;
 using static TesaBPXLibraryWrapper.TesaNativeFunctionsStatic;
 
 namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
@@ -184,10 +181,6 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
 
         #region Dispose
 
-        /// <summary>
-        /// There is nothing to release; this only keeps the finalizer from running.
-        /// </summary>
-        public void Dispose() => GC.SuppressFinalize(this);
 
         #endregion
     }

@@ -240,19 +240,19 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
             {
                 retValue = false;
                 this.ErrorMessage = ex.Message;
-                _ = MessageLogger<ValvanexFactoryDevice>.LogWarning(nameof(this.UpdatePort), ex.Message);
+                MessageLogger<ValvanexFactoryDevice>.LogWarning(nameof(this.UpdatePort), ex.Message);
             }
             catch (NullReferenceException ex)
             {
                 retValue = false;
                 this.ErrorMessage = ex.Message;
-                _ = MessageLogger<ValvanexFactoryDevice>.LogWarning(nameof(this.UpdatePort), ex.Message);
+                MessageLogger<ValvanexFactoryDevice>.LogWarning(nameof(this.UpdatePort), ex.Message);
             }
             catch (Exception ex)
             {
                 retValue = false;
                 this.ErrorMessage = ex.Message;
-                _ = MessageLogger<ValvanexFactoryDevice>.LogError(ex, nameof(this.UpdatePort), $"{nameof(this.UpdatePort)} main exception");
+                MessageLogger<ValvanexFactoryDevice>.LogError(ex, nameof(this.UpdatePort), $"{nameof(this.UpdatePort)} main exception");
             }
             return retValue;
         }
@@ -339,7 +339,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
                 } // main exception handling
                 catch (Exception ex)
                 {
-                    _ = MessageLogger<ValvanexDeviceConfigViewModel>.LogError(ex, nameof(this.OnConnectExecute), this.ValvanexDevice?.DeviceName, "Main exception handling at connecting");
+                    MessageLogger<ValvanexDeviceConfigViewModel>.LogError(ex, nameof(this.OnConnectExecute), this.ValvanexDevice?.DeviceName, "Main exception handling at connecting");
                 }
             }
             else
@@ -352,7 +352,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
                 } // main exception handling
                 catch (Exception ex)
                 {
-                    _ = MessageLogger<ValvanexDeviceConfigViewModel>.LogError(ex, nameof(this.OnConnectExecute), this.ValvanexDevice?.DeviceName, "Main exception handling at disconnecting");
+                    MessageLogger<ValvanexDeviceConfigViewModel>.LogError(ex, nameof(this.OnConnectExecute), this.ValvanexDevice?.DeviceName, "Main exception handling at disconnecting");
                 }
             }
         }
@@ -429,7 +429,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
             this.ValvanexDevice.CommunicationPort.ComportDataReceived -= this.OnComportDataReceived;
             // actual disconnection
             this.ValvanexDevice.CommunicationPort.Disconnect();
-            _ = MessageLogger<ValvanexDeviceConfigViewModel>.LogVerbose(nameof(this.Disconnect), (this.ValvanexDevice?.DeviceName ?? ""), $"Disconnect invoked. IsOutSideEvent: {this.IsOutSideEvent}");
+            MessageLogger<ValvanexDeviceConfigViewModel>.LogVerbose(nameof(this.Disconnect), (this.ValvanexDevice?.DeviceName ?? ""), $"Disconnect invoked. IsOutSideEvent: {this.IsOutSideEvent}");
         }
 
 
@@ -499,17 +499,17 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
                 {
                     // If the original port cannot be taken back, the device is left without a port
                     // rather than half configured.
-                    _ = MessageLogger<ValvanexDeviceConfigViewModel>.LogError(ex, nameof(this.OnCancelExecute), "PortIsAlreadyInUseException: ");
+                    MessageLogger<ValvanexDeviceConfigViewModel>.LogError(ex, nameof(this.OnCancelExecute), "PortIsAlreadyInUseException: ");
                     this.ValvanexDevice.CommunicationPort = null;
                 }
                 catch (NullReferenceException ex)
                 {
-                    _ = MessageLogger<ValvanexDeviceConfigViewModel>.LogError(ex, nameof(this.OnCancelExecute), "NullReferenceException: ");
+                    MessageLogger<ValvanexDeviceConfigViewModel>.LogError(ex, nameof(this.OnCancelExecute), "NullReferenceException: ");
                     this.ValvanexDevice.CommunicationPort = null;
                 }
                 catch (Exception ex)
                 {
-                    _ = MessageLogger<ValvanexDeviceConfigViewModel>.LogError(ex, nameof(this.OnCancelExecute), "Main Exception Handling: ");
+                    MessageLogger<ValvanexDeviceConfigViewModel>.LogError(ex, nameof(this.OnCancelExecute), "Main Exception Handling: ");
                     this.ValvanexDevice.CommunicationPort = null;
                 }
             }
@@ -553,7 +553,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
                 this._portFactory.ComportPortNamesChanged -= this.OnPortNamesChanged;
             }
             this._detailView = null;
-            _ = MessageLogger<ValvanexDeviceConfigViewModel>.LogVerbose(nameof(this.Dispose), (this.ValvanexDevice?.DeviceName ?? ""), "... object disposed");
+            MessageLogger<ValvanexDeviceConfigViewModel>.LogVerbose(nameof(this.Dispose), (this.ValvanexDevice?.DeviceName ?? ""), "... object disposed");
         }
 
         #endregion

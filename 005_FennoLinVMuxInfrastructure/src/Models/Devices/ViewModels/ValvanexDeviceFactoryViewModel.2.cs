@@ -1,10 +1,7 @@
 using FennoLin.Common.Logger;
-using FennoLin.Common.Logger.Interfaces;
 using FennoLin.VMux.Core.Helper;
 using FennoLin.VMux.Core.Interfaces;
-using FennoLin.VMux.Core.Logging;
 using FennoLin.VMux.Infrastructure.Interfaces;
-using FennoLin.VMux.Infrastructure.Logging;
 using FennoLin.VMux.Infrastructure.Models.Channels;
 using FennoLin.VMux.Protocols.Globals;
 using System;
@@ -26,12 +23,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
     /// View model for the device-picker dialog: lists catalogue devices (or one default device when
     /// no catalogue file exists) and hands the selected ones to the virtual multiplexer on Apply.
     /// </summary>
-    public class ValvanexDeviceFactoryViewModel : CommonConfigViewModel
+    public partial class ValvanexDeviceFactoryViewModel : CommonConfigViewModel
     {
         private readonly IVirtualMuxExecutor _virtualMuxExecutor;
         private readonly IDeviceStringParseFactory _parseFactory;
-        private readonly IPortFactory _portFactory;
-        private readonly IAppSettings _appSettings;
 
         /// <summary>
         /// Raised after Apply or Cancel so the hosting dialog can close; the devices have been

@@ -85,7 +85,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
         /// <param name="deviceManager">the parent device factory</param>
         /// <param name="portFactory">port factory to access port properties</param>
         /// <param name="viewService">view service to navigate views</param>
-        public ValvanexDeviceFactoryViewModel(IAppSettings appSettings, IDeviceManager deviceManager, IPortFactory portFactory, IViewService viewService)
+        public ValvanexDeviceFactoryViewModel(IAppSettings appSettings, IDeviceManager deviceManager, IPortFactory portFactory, IViewService viewService) : base(null)
         {
             this._appSettings = appSettings;
             this._deviceManager = deviceManager;
@@ -144,7 +144,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
             // unchanged.
             if (device is null)
             {
-                this._viewService.RemoveDetailOrConfigView<IDeviceFactoryView>($"{ValvanexGlobals.ValvanexConfigView}", EuroMuxGlobals.ValvanexDeviceFactoryView);
+                this._viewService.RemoveDetailOrConfigView<Views.IValvanexDeviceFactoryView>($"{ValvanexGlobals.ValvanexConfigView}", EuroMuxGlobals.ValvanexDeviceFactoryView, "DeviceDetailRegion");
             }
         }
         #endregion

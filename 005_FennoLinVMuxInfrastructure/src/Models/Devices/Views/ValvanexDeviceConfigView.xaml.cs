@@ -50,6 +50,15 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.Views
             add => this._closed += value;
             remove => this._closed -= value;
         }
+
+        public void Show()
+        {
+        }
+
+        public bool Activate()
+        {
+            return false;
+        }
         #endregion
 
         public ValvanexDeviceConfigView()
