@@ -74,4 +74,9 @@ namespace FennoLin.VMux.Infrastructure.Exceptions
     {
         public BleWinRequestMeasurementFailedException(string exc) : base(exc) { }
     }
+
+    class FennoLinException : Exception
+    {
+        public FennoLinException(string exc) : base(exc) { }
+    }
 }

@@ -10,6 +10,8 @@ namespace FennoLin.VMux.Protocols.Garant
     public static class GarantGlobals
     {
         public static readonly Guid GarantMainServiceUuid = new Guid("10150200-34bb-41c7-bc33-78855b62d28e");
+        public static readonly Guid GarantRxCharacteristicUuid = new Guid("10150201-34bb-41c7-bc33-78855b62d28e");
+        public static readonly Guid GarantTxCharacteristicUuid = new Guid("10150202-34bb-41c7-bc33-78855b62d28e");
         public static readonly Guid GarantLiveDataServiceUuid = new Guid("10150220-34bb-41c7-bc33-78855b62d28e");
         public static readonly Guid GarantLiveTorqueCharacteristicUuid = new Guid("10150221-34bb-41c7-bc33-78855b62d28e");
         public static readonly Guid GarantLivePeakTorqueCharacteristicUuid = new Guid("10150222-34bb-41c7-bc33-78855b62d28e");

@@ -121,6 +121,29 @@ namespace FennoLin.VMux.Infrastructure.Bluetooth.BluetoothLowEnergy
                 ScanningMode = BluetoothLEScanningMode.Active
             };
             bleHctChannelFactory = new BleHctChannelFactory(this.deviceStringParseFactory);
+            bleAdvertisementWatcher.Received += OnAdvertisementWatcherReceived;
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        public void StartDiscovering()
+        {
+            bleAdvertisementWatcher.Start();
+            StartedDiscovering();
+        }
+
+        public void StopDiscovering()
+        {
+            bleAdvertisementWatcher.Stop();
+            StoppedDiscovering();
+        }
+
+        public void Dispose()
+        {
+            bleAdvertisementWatcher.Received -= OnAdvertisementWatcherReceived;
+            bleAdvertisementWatcher.Stop();
         }
 
         #endregion

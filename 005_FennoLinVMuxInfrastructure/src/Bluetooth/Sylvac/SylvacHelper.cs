@@ -24,15 +24,15 @@ namespace FennoLin.VMux.Infrastructure.Bluetooth.Sylvac
 
             switch (measureUnit)
             {
-                case GattUnit.mm:
+                case GattUnit.LengthInMeter:
                     switch (clientMeasureUnit)
                     {
-                        case MeasurementUnit.mm:
+                        case MeasurementUnit.MM:
                             // Example: value 12345 with exponent -4 gives 1.2345 m, divided by
                             // 0.001 is 1234.5 mm.
                             result = Math.Round(value * Math.Pow(10, measureExponent) / 0.001, decimalPlaces);
                             break;
-                        case MeasurementUnit.inch:
+                        case MeasurementUnit.Inch:
                             // Converts the millimetre result to inches; 25.4 mm becomes 1.0 inch
                             // before rounding.
                             result = Math.Round(value * Math.Pow(10, measureExponent) / 0.001 * 0.0393700787401575, decimalPlaces);
@@ -40,9 +40,9 @@ namespace FennoLin.VMux.Infrastructure.Bluetooth.Sylvac
                     }
                     break;
                 // These units return the raw value unscaled and unrounded.
-                case GattUnit.unitless:
-                case GattUnit.mm_inch_unidentified:
-                case GattUnit.degree:
+                case GattUnit.Unitless:
+                case GattUnit.Unknown:
+                case GattUnit.PlaneAngle:
                     break;
                 default:
                     // Any other unit throws instead of returning an unconverted number.

@@ -68,7 +68,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     // that reads or changes it under the same lock.
                     lock (LockObject)
                     {
-                        ChannelState = BleDeviceState.Subscribed;
+                        ChannelState = BleDeviceState.Connected;
                     }
                 }
                 else
@@ -90,8 +90,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         {
             // The instrument exposes no RX characteristic, so Guid.Empty is passed for it and the
             // data characteristic serves as TX.
-            await InitializeChannelAsync(EliasBleGlobals.EliasWinChannelServiceUuid, Guid.Empty/*not available*/,
-                EliasBleGlobals.EliasWinChannelDataUuid);
+            await InitializeChannelAsync(EliasBleGlobals.EliasMainServiceUuid, Guid.Empty/*not available*/,
+                EliasBleGlobals.EliasTxCharacteristicUuid);
         }
 
         /// <inheritdoc />

@@ -238,6 +238,14 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         #endregion
         #region Live Data
 
+        public override async Task ConnectAsync()
+        {
+            await InitializeChannelAsync(GarantGlobals.GarantMainServiceUuid, GarantGlobals.GarantRxCharacteristicUuid, GarantGlobals.GarantTxCharacteristicUuid);
+            await GetDeviceState();
+            await InitializeLiveService();
+            await InitializeLiveCharacteristicsAsync();
+        }
+
         /// <summary>
         /// Asks the device for its measurement configuration and then its state. Each write has its
         /// own try block, so a failure of the first write does not stop the second.
@@ -394,14 +402,15 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
             switch (measureMode)
             {
-                case MeasureMode.TorqueOnly:
+                case MeasureMode.TorqueIndicating:
+                case MeasureMode.TorqueTriggeringNoSupervision:
                 {
                     AngleChannel.IsActive = false;
                     break;
                 }
-                case MeasureMode.TorqueAngle:
-                case MeasureMode.TorqueAngleMonitoring:
-                case MeasureMode.AngleOnly:
+                case MeasureMode.AngleWithTorqueSupervision:
+                case MeasureMode.TorqueTriggeringWithAngleSupervision:
+                case MeasureMode.AngleNoSupervision:
                 {
                     // If the channel is inactive, the angle channel is left in its current state
                     // rather than being switched off.
@@ -414,7 +423,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 }
                 // An unknown mode leaves the angle channel unchanged. Any enum value not listed
                 // here throws.
-                case MeasureMode.Unknown:
+                case MeasureMode.UnKnown:
                     break;
                 default:
                     // Reaching this line means the mode value is outside the MeasureMode enum.

@@ -113,21 +113,21 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             // channel.
             switch (microMeter)
             {
-                case HctPriralorMicroMeterType.MicroMeter025:
-                    bleMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MicroMeter025;
-                    bleMicroMeterChannel.ValueFormat = ValueFormat.Float;
+                case HctPriralorMicroMeterType.MM025:
+                    bleMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MM025;
+                    bleMicroMeterChannel.ValueFormat = ValueFormat.F3;
                     break;
-                case HctPriralorMicroMeterType.MicroMeter050:
-                    bleMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MicroMeter050;
-                    bleMicroMeterChannel.ValueFormat = ValueFormat.Float;
+                case HctPriralorMicroMeterType.MM050:
+                    bleMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MM050;
+                    bleMicroMeterChannel.ValueFormat = ValueFormat.F3;
                     break;
-                case HctPriralorMicroMeterType.MicroMeter075:
-                    bleMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MicroMeter075;
-                    bleMicroMeterChannel.ValueFormat = ValueFormat.Float;
+                case HctPriralorMicroMeterType.MM075:
+                    bleMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MM075;
+                    bleMicroMeterChannel.ValueFormat = ValueFormat.F3;
                     break;
-                case HctPriralorMicroMeterType.MicroMeter100:
-                    bleMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MicroMeter100;
-                    bleMicroMeterChannel.ValueFormat = ValueFormat.Float;
+                case HctPriralorMicroMeterType.MM100:
+                    bleMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MM100;
+                    bleMicroMeterChannel.ValueFormat = ValueFormat.F3;
                     break;
                 // A parsed Unknown name yields no channel, only a verbose log entry.
                 case HctPriralorMicroMeterType.Unknown:
@@ -159,13 +159,13 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             // Both dial gauge ranges are read as floats.
             switch (dialGauge)
             {
-                case HctPriralorDialGaugeType.DialGauge05:
-                    bleDialGaugeChannel.HctPriralorDialGaugeType = HctPriralorDialGaugeType.DialGauge05;
-                    bleDialGaugeChannel.ValueFormat = ValueFormat.Float;
+                case HctPriralorDialGaugeType.DI125:
+                    bleDialGaugeChannel.HctPriralorDialGaugeType = HctPriralorDialGaugeType.DI125;
+                    bleDialGaugeChannel.ValueFormat = ValueFormat.F3;
                     break;
-                case HctPriralorDialGaugeType.DialGauge10:
-                    bleDialGaugeChannel.HctPriralorDialGaugeType = HctPriralorDialGaugeType.DialGauge10;
-                    bleDialGaugeChannel.ValueFormat = ValueFormat.Float;
+                case HctPriralorDialGaugeType.DI250:
+                    bleDialGaugeChannel.HctPriralorDialGaugeType = HctPriralorDialGaugeType.DI250;
+                    bleDialGaugeChannel.ValueFormat = ValueFormat.F3;
                     break;
                 case HctPriralorDialGaugeType.Unknown:
                     bleDialGaugeChannel = null;
@@ -199,19 +199,19 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             // gauges.
             switch (dialGauge)
             {
-                case HctPriralorCaliperType.Caliper300:
-                    caliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.Caliper300;
-                    caliperChannel.ValueFormat = ValueFormat.SignedShort;
+                case HctPriralorCaliperType.DC300:
+                    caliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.DC300;
+                    caliperChannel.ValueFormat = ValueFormat.F2;
                     break;
-                case HctPriralorCaliperType.Caliper100:
-                    caliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.Caliper100;
-                    caliperChannel.ValueFormat = ValueFormat.SignedShort;
+                case HctPriralorCaliperType.DC150:
+                    caliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.DC150;
+                    caliperChannel.ValueFormat = ValueFormat.F2;
                     break;
-                case HctPriralorCaliperType.Caliper200:
-                    caliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.Caliper200;
-                    caliperChannel.ValueFormat = ValueFormat.SignedShort;
+                case HctPriralorCaliperType.DC200:
+                    caliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.DC200;
+                    caliperChannel.ValueFormat = ValueFormat.F2;
                     break;
-                case HctPriralorCaliperType.Unknown:
+                case HctPriralorCaliperType.UnKnown:
                     caliperChannel = null;
                     // The log entries here are tagged with the dial gauge method name.
                     MessageLogger<BleHctChannelFactory>.LogVerbose(nameof(GetPriralorDialGaugeChannel), 
@@ -246,32 +246,32 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             switch (hctTorqueWrenchType)
             {
                 // Undefined parses successfully but gives no channel.
-                case HctTorqueWrenchType.Undefined:
+                case HctTorqueWrenchType.Unknown:
                     blePriralorWrenchChannel = null;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw1:
-                    blePriralorWrenchChannel.ValueFormat = ValueFormat.SignedShort;
-                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw1;
+                case HctTorqueWrenchType.TW012:
+                    blePriralorWrenchChannel.ValueFormat = ValueFormat.F2;
+                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW012;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw2:
-                    blePriralorWrenchChannel.ValueFormat = ValueFormat.SignedShort;
-                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw2;
+                case HctTorqueWrenchType.TW030:
+                    blePriralorWrenchChannel.ValueFormat = ValueFormat.F2;
+                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW030;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw3:
-                    blePriralorWrenchChannel.ValueFormat = ValueFormat.SignedShort;
-                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw3;
+                case HctTorqueWrenchType.TW050:
+                    blePriralorWrenchChannel.ValueFormat = ValueFormat.F2;
+                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW050;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw4:
-                    blePriralorWrenchChannel.ValueFormat = ValueFormat.SignedLong;
-                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw4;
+                case HctTorqueWrenchType.TW100:
+                    blePriralorWrenchChannel.ValueFormat = ValueFormat.F1;
+                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW100;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw5:
-                    blePriralorWrenchChannel.ValueFormat = ValueFormat.SignedLong;
-                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw5;
+                case HctTorqueWrenchType.TW200:
+                    blePriralorWrenchChannel.ValueFormat = ValueFormat.F1;
+                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW200;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw6:
-                    blePriralorWrenchChannel.ValueFormat = ValueFormat.SignedLong;
-                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw6;
+                case HctTorqueWrenchType.TW340:
+                    blePriralorWrenchChannel.ValueFormat = ValueFormat.F1;
+                    blePriralorWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW340;
                     break;
                 default:
                     // Reached only by a defined enum value not listed above or an out of range
@@ -308,32 +308,32 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             // applies: Tw1 to Tw3 as signed short, Tw4 to Tw6 as signed long.
             switch (torqueWrenchType)
             {
-                case HctTorqueWrenchType.Undefined:
+                case HctTorqueWrenchType.Unknown:
                     bleGarantWrenchChannel = null;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw1:
-                    bleGarantWrenchChannel.ValueFormat = ValueFormat.SignedShort;
-                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw1;
+                case HctTorqueWrenchType.TW012:
+                    bleGarantWrenchChannel.ValueFormat = ValueFormat.F2;
+                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW012;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw2:
-                    bleGarantWrenchChannel.ValueFormat = ValueFormat.SignedShort;
-                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw2;
+                case HctTorqueWrenchType.TW030:
+                    bleGarantWrenchChannel.ValueFormat = ValueFormat.F2;
+                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW030;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw3:
-                    bleGarantWrenchChannel.ValueFormat = ValueFormat.SignedShort;
-                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw3;
+                case HctTorqueWrenchType.TW050:
+                    bleGarantWrenchChannel.ValueFormat = ValueFormat.F2;
+                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW050;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw4:
-                    bleGarantWrenchChannel.ValueFormat = ValueFormat.SignedLong;
-                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw4;
+                case HctTorqueWrenchType.TW100:
+                    bleGarantWrenchChannel.ValueFormat = ValueFormat.F1;
+                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW100;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw5:
-                    bleGarantWrenchChannel.ValueFormat = ValueFormat.SignedLong;
-                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw5;
+                case HctTorqueWrenchType.TW200:
+                    bleGarantWrenchChannel.ValueFormat = ValueFormat.F1;
+                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW200;
                     break;
-                case HctTorqueWrenchType.PriralorTorqueWrenchTw6:
-                    bleGarantWrenchChannel.ValueFormat = ValueFormat.SignedLong;
-                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.PriralorTorqueWrenchTw6;
+                case HctTorqueWrenchType.TW340:
+                    bleGarantWrenchChannel.ValueFormat = ValueFormat.F1;
+                    bleGarantWrenchChannel.HctTorqueWrenchType = HctTorqueWrenchType.TW340;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException($"GetGarantTorqueWrenchByName : wrench type {torqueWrenchType} unknown");

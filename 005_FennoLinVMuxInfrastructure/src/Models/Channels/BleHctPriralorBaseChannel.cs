@@ -5,7 +5,6 @@ using System.Windows;
 using FennoLin.Common.Logger;
 using FennoLin.VMux.Core.Extensions;
 using FennoLin.VMux.Core.Interfaces;
-using FennoLin.VMux.Infrastructure.BleWin;
 using FennoLin.VMux.Infrastructure.Extensions;
 using FennoLin.VMux.Protocols.Globals;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
@@ -13,11 +12,11 @@ using System.Text.Json.Serialization;
 using FennoLin.Common.HelperClasses;
 using FennoLin.VMux.Core.Enums;
 using FennoLin.VMux.Core.Helper;
-using FennoLin.VMux.Infrastructure.ToolType;
+using FennoLin.VMux.Infrastructure.Exceptions;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 using FennoLin.VMux.Protocols.HctDcDg;
 using FennoLin.VMux.Protocols.HctDcDg.Globals;
-using PropertyChanged;
 using Windows.Security.Cryptography;
 
 namespace FennoLin.VMux.Infrastructure.Models.Channels;
@@ -391,7 +390,7 @@ public abstract class BleHctPriralorBaseChannel : BleWinChannel
             // Failed while IsAlive is still true.
             lock (LockObject)
             {
-                ChannelState = BleDeviceState.Failed;
+                ChannelState = BleDeviceState.Disconnected;
                 IsAlive = false;
             }
         }
@@ -402,7 +401,7 @@ public abstract class BleHctPriralorBaseChannel : BleWinChannel
                 "Exception Handling. ");
             lock (LockObject)
             {
-                ChannelState = BleDeviceState.Failed;
+                ChannelState = BleDeviceState.Disconnected;
                 IsAlive = false;
             }
         }
@@ -436,7 +435,7 @@ public abstract class BleHctPriralorBaseChannel : BleWinChannel
             nameof(DisableAsync), DeviceName, " ... END");
     }
 
-    public ToolType.ToolType ToolType { get; protected set; }
+    public ToolType ToolType { get; protected set; }
 
     #endregion
 
@@ -645,6 +644,21 @@ public abstract class BleHctPriralorBaseChannel : BleWinChannel
         MessageLogger<BleHctPriralorBaseChannel>.LogVerbose(
             nameof(InitializeLiveService), DeviceName, " ... END");
     }
+    /// <summary>
+    /// Takes the device, the main service and its Rx and Tx characteristics from a service of the
+    /// device; other services are passed over.
+    /// </summary>
+    protected async Task AssignCharacteristicsAsync(GattDeviceService service)
+    {
+        if (service.Uuid != HctBleGlobals.HctMainServiceUuid)
+            return;
+
+        BleDevice = service.Device;
+        MainService = service;
+        RxCharacteristic = (await GetCharacteristicByService(service, HctBleGlobals.HctRxCharacteristicUuid)).Characteristics.FirstOrDefault();
+        TxCharacteristic = (await GetCharacteristicByService(service, HctBleGlobals.HctTxCharacteristicUuid)).Characteristics.FirstOrDefault();
+    }
+
     /// <summary>
     /// The three requests are sent one after another, each in its own try block, so a failure in
     /// one does not stop the others. Replies arrive through the notification handler.

@@ -2,13 +2,13 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using FennoLin.Common.Extensions;
 using FennoLin.Common.HelperClasses;
 using FennoLin.Common.Logger;
 using FennoLin.VMux.Core.Interfaces;
 using FennoLin.VMux.Infrastructure.Extensions;
 using FennoLin.VMux.Protocols.Hct;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 using FennoLin.VMux.Protocols.HctDcDg.Enums;
 using FennoLin.VMux.Protocols.HctDcDg.Events;
 using FennoLin.VMux.Protocols.Globals;
@@ -66,10 +66,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 	        // ValueFormat is set straight away, before the dispatcher hop, while MeasureUnit
 	        // changes only once the UI thread runs the lambda. A result handled in between sees
 	        // the new format with the old unit.
-	        ValueFormat = args.MeasurementUnit == MeasurementUnit.Mm ? ValueFormat.Mm : ValueFormat.Inch;
+	        ValueFormat = args.MeasurementUnit == MeasurementUnit.mm ? ValueFormat.F2 : ValueFormat.F4;
 	        await Application.Current.Dispatcher.InvokeAsync(() =>
 	        {
-		        MeasureUnit = args.MeasurementUnit == MeasurementUnit.Mm ? Unit.Millimeter : Unit.Inch;
+		        MeasureUnit = args.MeasurementUnit == MeasurementUnit.mm ? Unit.Millimeter : Unit.Inch;
 	        });
         }
 
@@ -77,10 +77,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         {
 			MessageLogger<BleHctPriralorCaliperChannel>.LogVerbose(nameof(OnMeasurementCaseConfigEventAsync), DeviceName, $"{args}");
 
-			ValueFormat = args.MeasurementUnit == MeasurementUnit.Mm ? ValueFormat.Mm : ValueFormat.Inch;
+			ValueFormat = args.MeasurementUnit == MeasurementUnit.mm ? ValueFormat.F2 : ValueFormat.F4;
 			await Application.Current.Dispatcher.InvokeAsync(() =>
 			{
-				MeasureUnit = args.MeasurementUnit == MeasurementUnit.Mm ? Unit.Millimeter : Unit.Inch;
+				MeasureUnit = args.MeasurementUnit == MeasurementUnit.mm ? Unit.Millimeter : Unit.Inch;
 			});
         }
 
@@ -146,7 +146,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 			        // code holds that lock. The state becomes Initialized only when the
 			        // subscription reports success.
 			        lock (LockObject)
-				        ChannelState = BleDeviceState.Initialized;
+				        ChannelState = BleDeviceState.Connected;
 			        MessageLogger<BleHctPriralorCaliperChannel>.LogVerbose(nameof(InitializeTxCharacteristicAsync), DeviceName, $" ... END");
 		        }
 		        else
@@ -169,10 +169,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         {
 	        MessageLogger<BleHctPriralorCaliperChannel>.LogVerbose(nameof(ConnectAsync), DeviceName, $"START ...");
 
-	        BluetoothDevice = await BluetoothLEDevice.FromIdAsync(DeviceId);
+	        BleDevice = await BluetoothLEDevice.FromBluetoothAddressAsync(Address);
 	        // When no device is found for DeviceId, the measurement field shows the message
 	        // instead of a reading, and no services are queried.
-	        if (BluetoothDevice == null)
+	        if (BleDevice == null)
 	        {
 		        await Application.Current.Dispatcher.InvokeAsync(() =>
 		        {
@@ -181,14 +181,15 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 	        }
 	        else
 	        {
+		        await InitializeChannelAsync(HctBleGlobals.HctMainServiceUuid, HctBleGlobals.HctRxCharacteristicUuid, HctBleGlobals.HctTxCharacteristicUuid);
 		        GattDeviceServicesResult result = null;
 		        try
 		        {
-			        result = await BluetoothDevice.GetGattServicesAsync();
+			        result = await BleDevice.GetGattServicesAsync();
 
 			        // The null-conditional chain leaves HasBatteryService unchanged when the
 			        // service lookup returns no result or no services.
-			        if (result?.Services?.ToList()?.Find(x => x.Uuid == GattUuids.BATTERY_SERVICE) != null)
+			        if (result?.Services?.ToList()?.Find(x => x.Uuid == GattServiceUuids.Battery) != null)
 						_ = await Application.Current.Dispatcher.InvokeAsync(() => HasBatteryService = true);
 		        }
 		        catch (Exception e)
@@ -200,10 +201,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 		        //registering for battery level notification
 		        if (HasBatteryService)
 		        {
-			        var batteryServices = result.Services.ToList().Find(x => x.Uuid == GattUuids.BATTERY_SERVICE);
+			        var batteryServices = result.Services.ToList().Find(x => x.Uuid == GattServiceUuids.Battery);
 
 			        var batteryCharacteristics =
-				        batteryServices.GetUuidCharactersticAsync(GattUuids.BATTERY_LEVEL_CHARACTERISTIC)
+				        batteryServices.GetCharacteristicsForUuidAsync(GattCharacteristicUuids.BatteryLevel)
 					        .GetAwaiter()
 					        .GetResult();
 			        await RegisterForGattCharacteristicNotifyForBattery(batteryCharacteristics);
@@ -217,11 +218,11 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
 		        // The password characteristic is set up first, then versions are read, then the
 		        // password state is checked. These run whether or not services could be read.
-		        await InitializePasswordCharacteristicAsync();
+		        await InitializeLiveService();
 
-		        await ReadDeviceVersionAsync();
+		        await GetDeviceInformation();
 
-		        await CheckIsPasswordSetAsync();
+		        await GetDeviceState();
 	        }
 
 	        MessageLogger<BleHctPriralorCaliperChannel>.LogVerbose(nameof(ConnectAsync), DeviceName, $"... END");

@@ -3,10 +3,10 @@ using FennoLin.Common.Logger;
 using FennoLin.VMux.Core.Enums;
 using FennoLin.VMux.Core.Interfaces;
 using FennoLin.VMux.Infrastructure.Extensions;
-using FennoLin.VMux.Infrastructure.Models.Base;
 using FennoLin.VMux.Protocols.Globals;
 using FennoLin.VMux.Protocols.Hct;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 using FennoLin.VMux.Protocols.HctDcDg;
 using FennoLin.VMux.Protocols.HctDcDg.Enums;
 using FennoLin.VMux.Protocols.HctDcDg.Events;
@@ -81,17 +81,17 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
             switch (args.MeasurementUnit)
             {
-                case MeasurementUnit.Millimeter:
+                case MeasurementUnit.mm:
                     // ValueFormat is set directly on the calling thread, while MeasureUnit goes
                     // through the dispatcher, so for a moment the two can disagree.
-                    ValueFormat = ValueFormat.Mmm;
+                    ValueFormat = ValueFormat.F3;
                     await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                     {
                         MeasureUnit = Unit.Millimeter;
                     });
                     break;
-                case MeasurementUnit.Inch:
-                    ValueFormat = ValueFormat.Inch;
+                case MeasurementUnit.inch:
+                    ValueFormat = ValueFormat.F4;
                     await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                     {
                         MeasureUnit = Unit.Inch;
@@ -111,15 +111,15 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
             switch (args.MeasurementUnit)
             {
-                case MeasurementUnit.Millimeter:
-                    ValueFormat = ValueFormat.Mmm;
+                case MeasurementUnit.mm:
+                    ValueFormat = ValueFormat.F3;
                     await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                     {
                         MeasureUnit = Unit.Millimeter;
                     });
                     break;
-                case MeasurementUnit.Inch:
-                    ValueFormat = ValueFormat.Inch;
+                case MeasurementUnit.inch:
+                    ValueFormat = ValueFormat.F4;
                     await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                     {
                         MeasureUnit = Unit.Inch;
@@ -248,7 +248,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 // device successfully connected
 
                 // Get services
-                var services = GetServices(DeviceService.Tcd);
+                var services = GetServices(HctBleGlobals.HctMainServiceUuid);
 
                 // Without the service list no characteristics can be found, so the connection is
                 // abandoned.
@@ -263,11 +263,11 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 foreach (var service in services)
                 {
                     // fetch all characteristics for service
-                    await GetCharacteristicsAsync(service);
+                    await AssignCharacteristicsAsync(service);
                 }
 
                 // initialize battery service
-                await InitializeBatteryServiceAsync();
+                await InitializeBatteryService();
 
                 // initialize tx service
                 await InitializeTxCharacteristicAsync();

@@ -79,12 +79,12 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
             switch (args.MeasurementUnit)
             {
-                case MeasurementUnit.Inch:
+                case MeasurementUnit.inch:
 
                     // ValueFormat is set at once on the calling thread, while MeasureUnit changes
                     // only when the dispatcher runs. A reading handled in between sees the new
                     // format with the old unit.
-                    ValueFormat = ValueFormat.Imperial;
+                    ValueFormat = ValueFormat.F4;
 
                     await Application.Current.Dispatcher.InvokeAsync(() =>
                     {
@@ -93,9 +93,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
                     break;
 
-                case MeasurementUnit.Millimeter:
+                case MeasurementUnit.mm:
 
-                    ValueFormat = ValueFormat.Metrical;
+                    ValueFormat = ValueFormat.F3;
                     await Application.Current.Dispatcher.InvokeAsync(() =>
                     {
                         MeasureUnit = Unit.Millimeter;
@@ -117,9 +117,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
             switch (args.MeasurementUnit)
             {
-                case MeasurementUnit.Inch:
+                case MeasurementUnit.inch:
 
-                    ValueFormat = ValueFormat.Imperial;
+                    ValueFormat = ValueFormat.F4;
 
                     await Application.Current.Dispatcher.InvokeAsync(() =>
                     {
@@ -128,9 +128,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
                     break;
 
-                case MeasurementUnit.Millimeter:
+                case MeasurementUnit.mm:
 
-                    ValueFormat = ValueFormat.Metrical;
+                    ValueFormat = ValueFormat.F3;
                     await Application.Current.Dispatcher.InvokeAsync(() =>
                     {
                         MeasureUnit = Unit.Millimeter;
@@ -206,7 +206,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
                 // The address comes from the advertisement, so the device must have been seen
                 // advertising before connecting.
-                var device = await BluetoothLEDevice.FromBluetoothAddressAsync(BluetoothAdvertisementService.BluetoothAddress);
+                var device = await BluetoothLEDevice.FromBluetoothAddressAsync(Address);
 
                 MessageLogger<BleHctPriralorMicroMeterChannel>.LogVerbose("Generating device from address", DeviceName, "END");
 
@@ -228,11 +228,13 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                         // all services or for none. The compare is case-insensitive.
                         var name = service.Device.Name.ToLower();
 
-                        if (name.Equals(BluetoothAdvertisementService.LocalName.ToLower()))
+                        if (name.Equals(device.Name.ToLower()))
                         {
                             await AssignCharacteristicsAsync(service);
                         }
                     }
+
+                    await InitializeTxCharacteristicAsync();
                 }
                 else
                 {

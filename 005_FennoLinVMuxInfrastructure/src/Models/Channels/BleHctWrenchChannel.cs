@@ -6,7 +6,6 @@ using FennoLin.VMux.Core.Enums;
 using FennoLin.VMux.Core.Extensions;
 using FennoLin.VMux.Core.Interfaces;
 using FennoLin.VMux.Infrastructure.Extensions;
-using FennoLin.VMux.Infrastructure.Models.Parser.Hct;
 using FennoLin.VMux.Protocols.Hct;
 using FennoLin.VMux.Protocols.Hct.Enums;
 using FennoLin.VMux.Protocols.Hct.Events;
@@ -196,7 +195,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
         public override async Task ConnectAsync()
         {
-            await base.ConnectAsync();
+            await InitializeChannelAsync(HctBleGlobals.HctMainServiceUuid, HctBleGlobals.HctRxCharacteristicUuid, HctBleGlobals.HctTxCharacteristicUuid);
 
             if (!this.IsConnected)
             {
@@ -207,6 +206,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             await this.GetDeviceState();
 
             await this.InitializeLiveService();
+            await this.InitializeLiveCharacteristicsAsync();
         }
 
         #endregion Public Methods
@@ -338,24 +338,24 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
             switch (measureMode)
             {
-                case MeasureMode.Unset:
-                case MeasureMode.Peak:
+                case MeasureMode.TorqueIndicating:
+                case MeasureMode.TorqueTriggeringNoSupervision:
                     this.AngleChannel.IsActive = false;
 
                     break;
 
-                case MeasureMode.Turn:
-                case MeasureMode.Peak180:
+                case MeasureMode.TorqueTriggeringWithAngleSupervision:
+                case MeasureMode.AngleNoSupervision:
                     this.AngleChannel.IsActive = true;
 
                     break;
 
-                case MeasureMode.Unknown:
+                case MeasureMode.UnKnown:
                     MessageLogger<BleHctWrenchChannel>.LogWarning(nameof(OnMeasureModeChanged), this.DeviceName, $"MeasureMode is unknown");
 
                     break;
 
-                case MeasureMode.Seq:
+                case MeasureMode.AngleWithTorqueSupervision:
                     break;
 
                 default:

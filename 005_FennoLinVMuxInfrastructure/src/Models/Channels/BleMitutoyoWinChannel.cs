@@ -142,7 +142,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
                     // (1) and (2)
                     bluetoothLeDevice =
-                        await Task.Run(() => BluetoothLEDevice.FromIdAsync(this.Id));
+                        await Task.Run(() => BluetoothLEDevice.FromBluetoothAddressAsync(this.Address).AsTask());
 
                     if (bluetoothLeDevice == null)
                     {
@@ -155,7 +155,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     {
                         // Only the service matching UuidService is searched; characteristics of
                         // other services are ignored.
-                        if (gattDeviceService.Uuid == this.UuidService) // is it Measuriment service?
+                        if (gattDeviceService.Uuid == MitutoyoBleGlobals.MitutoyoMainServiceUuid) // is it Measuriment service?
                         {
                             MessageLogger<BleMitutoyoWinChannel>.LogVerbose(function, this.DeviceName, "Service & Characteristic discovery");
 
@@ -163,17 +163,17 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                             var getCharacteristicsResult = await gattDeviceService.GetCharacteristicsAsync();
                             if (getCharacteristicsResult.Status == GattCommunicationStatus.Success)
                             {
-                                MessageLogger<BleMitutoyoWinChannel>.LogVerbose(function, this.DeviceName, "Found {0} characteristics", getCharacteristicsResult.Characteristics.Count);
+                                MessageLogger<BleMitutoyoWinChannel>.LogVerbose(function, this.DeviceName, $"Found {getCharacteristicsResult.Characteristics.Count} characteristics");
 
                                 foreach (var characteristic in getCharacteristicsResult.Characteristics)
                                 {
-                                    if (characteristic.Uuid == this.UuidRxCharacteristic) // is it Rx Char?
+                                    if (characteristic.Uuid == MitutoyoBleGlobals.MitutoyoRxCharacteristicUuid) // is it Rx Char?
                                     {
                                         MessageLogger<BleMitutoyoWinChannel>.LogVerbose(function, this.DeviceName, "RX (0xfff2) char found");
                                         lock (this.LockObject) this.RxCharacteristic = characteristic;
                                     }
 
-                                    if (characteristic.Uuid == this.UuidTxCharacteristic) // is it Tx Char?
+                                    if (characteristic.Uuid == MitutoyoBleGlobals.MitutoyoTxCharacteristicUuid) // is it Tx Char?
                                     {
                                         MessageLogger<BleMitutoyoWinChannel>.LogVerbose(function, this.DeviceName, "TX (0xfff1) char found");
                                         lock (this.LockObject) this.TxCharacteristic = characteristic;
@@ -196,7 +196,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
                     // The device is stored only after the subscription succeeded, so a failed
                     // attempt never leaves a half-connected device on the channel.
-                    lock (this.LockObject) this.BluetoothLeDevice = bluetoothLeDevice;
+                    lock (this.LockObject) this.BleDevice = bluetoothLeDevice;
 
                     // (7)
                     lock (this.LockObject)
@@ -236,7 +236,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 MessageLogger<BleMitutoyoWinChannel>.LogError(cex, function, this.DeviceName, "SubscribeNotification Exception Handling. ");
                 lock (this.LockObject)
                 {
-                    ChannelState = BleDeviceState.Disposed;
+                    ChannelState = BleDeviceState.Disconnected;
                     IsAlive = false;
                 }
             }
@@ -245,7 +245,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 MessageLogger<BleMitutoyoWinChannel>.LogError(e, function, this.DeviceName, "Exception Handling. ");
                 lock (this.LockObject)
                 {
-                    ChannelState = BleDeviceState.Disposed;
+                    ChannelState = BleDeviceState.Disconnected;
                     IsAlive = false;
                 }
             }

@@ -11,6 +11,7 @@ using FennoLin.VMux.Core.Enums;
 using FennoLin.VMux.Core.Helper;
 using FennoLin.VMux.Core.Interfaces;
 using FennoLin.VMux.Infrastructure.Bluetooth.Sylvac;
+using FennoLin.VMux.Infrastructure.Exceptions;
 using FennoLin.VMux.Infrastructure.Extensions;
 using FennoLin.VMux.Infrastructure.Properties;
 using FennoLin.VMux.Protocols.Globals;
@@ -51,19 +52,19 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
     private readonly Dictionary<DeviceInformationCommands, string> _deviceInformationTelegrams = new Dictionary
         <DeviceInformationCommands, string>
     {
-      {DeviceInformationCommands.ID, "ID?\r"},
+      {DeviceInformationCommands.Id, "ID?\r"},
       {DeviceInformationCommands.SerialNumber, "SN?\r"},
       {DeviceInformationCommands.Version, "VER?\r"},
-      {DeviceInformationCommands.ProductNumber, "NUM?\r"},
-      {DeviceInformationCommands.BatteryLevel, "BAT?\r"},
-      {DeviceInformationCommands.BatteryVoltage, "VBAT?\r"},
-      {DeviceInformationCommands.ActiveFunctions, "ART?\r"},
-      {DeviceInformationCommands.SelectedParameter, "PAR?\r"},
-      {DeviceInformationCommands.Pbat, "PBAT?\r"},
-      {DeviceInformationCommands.Bli, "BLI?\r"},
-      {DeviceInformationCommands.EchoCommand, "ECHO?\r"},
-      {DeviceInformationCommands.EchoState, "ECO?\r"},
-      {DeviceInformationCommands.MeasurementUnit, "UNI?"}
+      {DeviceInformationCommands.Num, "NUM?\r"},
+      {DeviceInformationCommands.Battery, "BAT?\r"},
+      {DeviceInformationCommands.VBattery, "VBAT?\r"},
+      {DeviceInformationCommands.Art, "ART?\r"},
+      {DeviceInformationCommands.APar, "PAR?\r"},
+      {DeviceInformationCommands.PBattery, "PBAT?\r"},
+      {DeviceInformationCommands.ABlink, "BLI?\r"},
+      {DeviceInformationCommands.AskEcho, "ECHO?\r"},
+      {DeviceInformationCommands.AskEco, "ECO?\r"},
+      {DeviceInformationCommands.AskUnit, "UNI?"}
     };
 
     #endregion
@@ -117,7 +118,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
           MeasureUnit = Unit.Unknown;
           MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(OnMeasurementUnitChanged), DeviceName, "undefined unit");
           break;
-        case MeasurementUnit.MilliMeter:
+        case MeasurementUnit.MM:
           MeasureUnit = Unit.Millimeter;
           MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(OnMeasurementUnitChanged), DeviceName, "unit mm");
           break;
@@ -125,11 +126,11 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
           MeasureUnit = Unit.Inch;
           MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(OnMeasurementUnitChanged), DeviceName, "unit inch");
           break;
-        case MeasurementUnit.MilliBar:
-        case MeasurementUnit.InchOfWater:
-        case MeasurementUnit.PoundsPerSquareInch:
-        case MeasurementUnit.KiloPascal:
-        case MeasurementUnit.UnitsOfMass:
+        case MeasurementUnit.Reserved:
+        case MeasurementUnit.Radians:
+        case MeasurementUnit.Degrees:
+        case MeasurementUnit.DegreesMinutes:
+        case MeasurementUnit.Reserved2:
           MeasureUnit = Unit.Unknown;
           MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(OnMeasurementUnitChanged), DeviceName, $"unit unknown {measurementUnit.ToString()}");
           break;
@@ -221,7 +222,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         await SubscribeCharacteristicForIndication(TxCharacteristic, TxCharacteristicOnValueChanged);
         lock (LockObject)
         {
-          ChannelState = BleDeviceState.Initialized;
+          ChannelState = BleDeviceState.Connected;
         }
       }
       catch (Exception e)
@@ -255,7 +256,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         {
           lock(LockObject)
           {
-            ChannelState = BleDeviceState.Initialized;
+            ChannelState = BleDeviceState.Connected;
           }
         }
         else
@@ -282,7 +283,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         // live data stays unavailable.
         await InitializeLiveServiceAsync();
 
-        var _initChannelSuccess = await InitializeChannelAsync(BleDevice.Name);
+        await InitializeChannelAsync(SylvacBleGlobals.MainMeasurementServiceUuid, SylvacBleGlobals.RxCharacteristicUuid, SylvacBleGlobals.TxCharacteristicUuid);
+        var _initChannelSuccess = RxCharacteristic != null;
 
         if(_initChannelSuccess)
         {
@@ -295,6 +297,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             await GetDeviceInformation(gattCommand.Key, gattCommand.Value);
             await Task.Delay(250);
           }
+          _lastSendedDeviceInformationCommand = DeviceInformationCommands.Measurement;
         }
 
         MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(ConnectAsync), DeviceName, " ... END");
@@ -541,20 +544,19 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
             break;
 
-          case DeviceInformationCommands.ID:
+          case DeviceInformationCommands.Id:
           case DeviceInformationCommands.SerialNumber:
           case DeviceInformationCommands.Version:
-          case DeviceInformationCommands.ProductNumber:
-          case DeviceInformationCommands.BatteryLevel:
-          case DeviceInformationCommands.BatteryVoltage:
-          case DeviceInformationCommands.ActiveFunctions:
-          case DeviceInformationCommands.SelectedParameter:
-          case DeviceInformationCommands.Pbat:
-          case DeviceInformationCommands.Bli:
-          case DeviceInformationCommands.EchoCommand:
-          case DeviceInformationCommands.EchoState:
-          case DeviceInformationCommands.AirPressureUnit:
-          case DeviceInformationCommands.MeasurementUnit:
+          case DeviceInformationCommands.Num:
+          case DeviceInformationCommands.Battery:
+          case DeviceInformationCommands.VBattery:
+          case DeviceInformationCommands.Art:
+          case DeviceInformationCommands.APar:
+          case DeviceInformationCommands.PBattery:
+          case DeviceInformationCommands.ABlink:
+          case DeviceInformationCommands.AskEcho:
+          case DeviceInformationCommands.AskEco:
+          case DeviceInformationCommands.AskUnit:
 
             MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(TxCharacteristicOnValueChanged), DeviceName, $"Command : {_lastSendedDeviceInformationCommand} = {result}");
             break;
@@ -586,7 +588,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         
         lock (LockObject)
         {
-          ChannelState = BleDeviceState.Unknown;
+          ChannelState = BleDeviceState.Disconnected;
           IsAlive = false;
         }
       }
@@ -596,7 +598,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
         lock (LockObject)
         {
-          ChannelState = BleDeviceState.Unknown;
+          ChannelState = BleDeviceState.Disconnected;
           IsAlive = false;
         }
       }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading;
@@ -9,6 +10,7 @@ using FennoLin.VMux.Core.Helper;
 using FennoLin.VMux.Infrastructure.Extensions;
 using FennoLin.VMux.Protocols.Globals;
 using Windows.Devices.Bluetooth;
+using Windows.Devices.Enumeration;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
 using Windows.Foundation;
 using System.Text.Json.Serialization;
@@ -36,7 +38,7 @@ public abstract class BleWinChannel : ChannelBase
     protected abstract Task GetMeasurementAsync();
 
     [JsonIgnore]
-    protected SemaphoreSlim Semaphore => new(1);
+    protected SemaphoreSlim Semaphore { get; } = new(1);
 
     private DateTimeOffset _lastAdvertisementTimestamp;
     [JsonIgnore]
@@ -47,7 +49,7 @@ public abstract class BleWinChannel : ChannelBase
     }
 
     [JsonIgnore]
-    protected object LockObject => new();
+    protected object LockObject { get; } = new();
 
     private BluetoothLEDevice _bleDevice;
 
@@ -57,10 +59,20 @@ public abstract class BleWinChannel : ChannelBase
         get => _bleDevice;
         protected set
         {
+            if (_bleDevice != null)
+                _bleDevice.ConnectionStatusChanged -= OnConnectionStatusChanged;
             _bleDevice = value;
+            if (_bleDevice != null)
+            {
+                _bleDevice.ConnectionStatusChanged += OnConnectionStatusChanged;
+                IsAlive = _bleDevice.ConnectionStatus == BluetoothConnectionStatus.Connected;
+            }
             OnPropertyChanged(nameof(BleDevice));
         }
     }
+
+    [JsonIgnore]
+    public bool IsConnected => BleDevice?.ConnectionStatus == BluetoothConnectionStatus.Connected;
 
     private bool _hasBatteryService;
 
@@ -185,6 +197,7 @@ public abstract class BleWinChannel : ChannelBase
         Guid txUuid)
     {
         MessageLogger<BleWinChannel>.LogVerbose(nameof(InitializeChannelAsync), DeviceName, $"START BASE ...");
+        await ConnectDeviceAsync();
         lock (LockObject)
         {
             ChannelState = BleDeviceState.Connecting;
@@ -368,6 +381,37 @@ public abstract class BleWinChannel : ChannelBase
     public override void GetMeasurement(string baseId = null)
     {
         AsyncRunHelper.Run(GetMeasurementAsync());
+    }
+
+    /// <summary>
+    /// Looks the device up by its address unless it is already known.
+    /// </summary>
+    protected async Task<bool> ConnectDeviceAsync()
+    {
+        BleDevice ??= await BluetoothLEDevice.FromBluetoothAddressAsync(Address).AsTask();
+        return BleDevice != null;
+    }
+
+    /// <summary>
+    /// Looks the device up and pairs it when it is not paired yet and can pair.
+    /// </summary>
+    protected async Task<bool> ConnectPairIdAsync()
+    {
+        if (!await ConnectDeviceAsync())
+            return false;
+
+        var pairing = BleDevice.DeviceInformation.Pairing;
+        if (pairing.IsPaired || !pairing.CanPair)
+            return true;
+
+        var result = await pairing.PairAsync().AsTask();
+        return result.Status == DevicePairingResultStatus.Paired;
+    }
+
+    protected IReadOnlyList<GattDeviceService> GetServices(Guid serviceUuid)
+    {
+        var result = BleDevice.GetGattServicesForUuidAsync(serviceUuid).AsTask().GetAwaiter().GetResult();
+        return result.Status == GattCommunicationStatus.Success ? result.Services : null;
     }
 
     protected async Task<GattDeviceServicesResult> GetChannelServiceAsync(Guid serviceUuid)
@@ -602,6 +646,23 @@ public abstract class BleWinChannel : ChannelBase
             MessageLogger<BleWinChannel>.LogError(e, nameof(InitializeBatteryService), DeviceName,
                 "Get BatteryCharacteristic Exception handling.");
         }
+    }
+
+    /// <summary>
+    /// Takes the battery level characteristic found, reads it and subscribes it like
+    /// InitializeBatteryService.
+    /// </summary>
+    protected async Task RegisterForGattCharacteristicNotifyForBattery(GattCharacteristicsResult characteristicsResult)
+    {
+        BatteryCharacteristic = characteristicsResult.Characteristics.FirstOrDefault();
+        if (BatteryCharacteristic == null)
+            return;
+
+        await GetBatteryStateAsync(BatteryCharacteristic, batteryValueChanged: (batteryValue) =>
+        {
+            Application.Current.Dispatcher.InvokeAsync(() => BatteryLevel = batteryValue);
+        });
+        await SubscribeCharacteristicForNotification(BatteryCharacteristic, BatteryCharacteristicOnValueChanged);
     }
 
     /// <summary>

@@ -211,6 +211,32 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
         /// channelWatchingList is not alive, and stops when all of them are alive or the list is
         /// empty.
         /// </summary>
+        private void OnCIsChangedEvent(object sender, bool isAlive)
+        {
+            lock (sync)
+            {
+                if (!(sender is BleWinChannel channel))
+                {
+                    return;
+                }
+
+                var allChannelsAreOutOfReach = false;
+                foreach (var element in channelWatchingList.Where(winChannel => !winChannel.IsAlive))
+                {
+                    allChannelsAreOutOfReach = true;
+                }
+
+                if (allChannelsAreOutOfReach)
+                {
+                    StartWatching();
+                }
+                else
+                {
+                    Stop();
+                }
+            }
+        }
+
         private void StartWatching()
         {
             lock (sync)
@@ -236,32 +262,6 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
         private void Stop()
         {
             m_watcher?.Stop();
-        }
-
-        private void OnCIsChangedEvent(object sender, bool isAlive)
-        {
-            lock (sync)
-            {
-                if (!(sender is BleWinChannel channel))
-                {
-                    return;
-                }
-
-                var allChannelsAreOutOfReach = false;
-                foreach (var element in channelWatchingList.Where(winChannel => !winChannel.IsAlive))
-                {
-                    allChannelsAreOutOfReach = true;
-                }
-
-                if (allChannelsAreOutOfReach)
-                {
-                    StartWatching();
-                }
-                else
-                {
-                    Stop();
-                }
-            }
         }
 
         private void m_Watcher_Stopped(BluetoothLEAdvertisementWatcher sender,

@@ -367,7 +367,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 							// The angle channel takes the next number, e.g. a wrench on channel 4
 							// puts its angle on channel 5.
 							hctWrenchChannel.AngleChannel.VirtualChannelNumber = hctWrenchChannel.VirtualChannelNumber + 1;
-							hctWrenchChannel.AngleChannel.DeviceName = hctWrenchChannel.DeviceName + " - " + Resources.AngleOfRotation;
+							hctWrenchChannel.AngleChannel.DeviceName = hctWrenchChannel.DeviceName + " " + Resources.AngleOfRotation;
 							hctWrenchChannel.AngleChannel.IsActive = true;
 							_device.AddNewChannel(hctWrenchChannel.AngleChannel);
 						}

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using FennoLin.VMux.Core.Models.Channels;
 using FennoLin.VMux.Infrastructure.Interfaces;
 using Microsoft.Practices.ServiceLocation;
 

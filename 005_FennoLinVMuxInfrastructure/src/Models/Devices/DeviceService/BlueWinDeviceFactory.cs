@@ -9,6 +9,7 @@ using FennoLin.VMux.Core.Interfaces;
 using FennoLin.VMux.Infrastructure.Exceptions;
 using FennoLin.VMux.Infrastructure.Interfaces;
 using FennoLin.VMux.Infrastructure.Models.Channels;
+using FennoLin.VMux.Infrastructure.Properties;
 using FennoLin.VMux.Protocols.Hct;
 using FennoLin.VMux.Protocols.Hct.Enums;
 using FennoLin.VMux.Protocols.HctDcDg;
@@ -112,7 +113,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                         // the constructor default.
                         var chanHctPriralor = ch as BleHctWrenchBaseChannel;
                         if (chanHctPriralor != null)
-                            chanHctPriralor.AngleChannel.DeviceName = chanHctPriralor.DeviceName + "-Angle";
+                            chanHctPriralor.AngleChannel.DeviceName = chanHctPriralor.DeviceName + " " + Resources.AngleOfRotation;
                         
                     }
                     catch (ArgumentOutOfRangeException e)
@@ -280,26 +281,26 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             {
                 switch (microMeterType)
                 {
-                    case HctPriralorMicroMeterType.Small:
-                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.Small;
-                        // Every micrometer sub-type uses ValueFormat.Type3. The switch exists to
+                    case HctPriralorMicroMeterType.MM025:
+                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MM025;
+                        // Every micrometer sub-type uses ValueFormat.F3. The switch exists to
                         // reject values that are not defined.
-                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.Type3;
+                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.F3;
                         break;
 
-                    case HctPriralorMicroMeterType.Middle:
-                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.Middle;
-                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.Type3;
+                    case HctPriralorMicroMeterType.MM050:
+                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MM050;
+                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.F3;
                         break;
 
-                    case HctPriralorMicroMeterType.Large:
-                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.Large;
-                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.Type3;
+                    case HctPriralorMicroMeterType.MM075:
+                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MM075;
+                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.F3;
                         break;
 
-                    case HctPriralorMicroMeterType.Inches:
-                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.Inches;
-                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.Type3;
+                    case HctPriralorMicroMeterType.MM100:
+                        bleHctPriralorMicroMeterChannel.HctPriralorMicroMeterType = HctPriralorMicroMeterType.MM100;
+                        bleHctPriralorMicroMeterChannel.ValueFormat = ValueFormat.F3;
                         break;
                     default:
                         throw new ArgumentOutOfRangeException(nameof(microMeterType), microMeterType, null);
@@ -336,16 +337,16 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             {
                 switch (gaugeType)
                 {
-                    case HctPriralorDialGaugeType.Mtn:
-                        bleHctPriralorDialGaugeChannel.HctPriralorDialGaugeType = HctPriralorDialGaugeType.Mtn;
-                        // Both dial gauge sub-types use ValueFormat.Type3.
-                        bleHctPriralorDialGaugeChannel.ValueFormat = ValueFormat.Type3;
+                    case HctPriralorDialGaugeType.DI125:
+                        bleHctPriralorDialGaugeChannel.HctPriralorDialGaugeType = HctPriralorDialGaugeType.DI125;
+                        // Both dial gauge sub-types use ValueFormat.F3.
+                        bleHctPriralorDialGaugeChannel.ValueFormat = ValueFormat.F3;
                         
                         break;
 
-                    case HctPriralorDialGaugeType.Dau:
-                        bleHctPriralorDialGaugeChannel.HctPriralorDialGaugeType = HctPriralorDialGaugeType.Dau;
-                        bleHctPriralorDialGaugeChannel.ValueFormat = ValueFormat.Type3;
+                    case HctPriralorDialGaugeType.DI250:
+                        bleHctPriralorDialGaugeChannel.HctPriralorDialGaugeType = HctPriralorDialGaugeType.DI250;
+                        bleHctPriralorDialGaugeChannel.ValueFormat = ValueFormat.F3;
                         break;
                     default:
                         throw new ArgumentOutOfRangeException(nameof(gaugeType), gaugeType, null);
@@ -382,21 +383,21 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             {
                 switch (caliper)
                 {
-                    case HctPriralorCaliperType.Type1:
-                        bleHctPriralorCaliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.Type1;
-                        // All caliper sub-types use ValueFormat.Type2.
-                        bleHctPriralorCaliperChannel.ValueFormat = ValueFormat.Type2;
+                    case HctPriralorCaliperType.DC150:
+                        bleHctPriralorCaliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.DC150;
+                        // All caliper sub-types use ValueFormat.F2.
+                        bleHctPriralorCaliperChannel.ValueFormat = ValueFormat.F2;
                         
                         break;
 
-                    case HctPriralorCaliperType.Type2:
-                        bleHctPriralorCaliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.Type2;
-                        bleHctPriralorCaliperChannel.ValueFormat = ValueFormat.Type2;
+                    case HctPriralorCaliperType.DC200:
+                        bleHctPriralorCaliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.DC200;
+                        bleHctPriralorCaliperChannel.ValueFormat = ValueFormat.F2;
                         break;
                     
-                    case HctPriralorCaliperType.Type3:
-                        bleHctPriralorCaliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.Type3;
-                        bleHctPriralorCaliperChannel.ValueFormat = ValueFormat.Type2;
+                    case HctPriralorCaliperType.DC300:
+                        bleHctPriralorCaliperChannel.HctPriralorCaliperType = HctPriralorCaliperType.DC300;
+                        bleHctPriralorCaliperChannel.ValueFormat = ValueFormat.F2;
                         break;
                     default:
                         throw new ArgumentOutOfRangeException(nameof(caliper), caliper, null);
@@ -456,39 +457,39 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
         {
             switch (hctTorqueWrenchType)
             {
-                case HctTorqueWrenchType.GarantModeProtokollManual1:
-                    wrench.ValueFormat = ValueFormat.Type0;
-                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.GarantModeProtokollManual1;
+                case HctTorqueWrenchType.Unknown:
+                    wrench.ValueFormat = ValueFormat.F0;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.Unknown;
                     break;
 
-                case HctTorqueWrenchType.GarantModeProtokollManual2:
-                    wrench.ValueFormat = ValueFormat.Type2;
-                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.GarantModeProtokollManual2;
+                case HctTorqueWrenchType.TW012:
+                    wrench.ValueFormat = ValueFormat.F2;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.TW012;
                     break;
                 
-                case HctTorqueWrenchType.GarantModeAutomatic:
-                    wrench.ValueFormat = ValueFormat.Type2;
-                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.GarantModeAutomatic;
+                case HctTorqueWrenchType.TW030:
+                    wrench.ValueFormat = ValueFormat.F2;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.TW030;
                     break;
                 
-                case HctTorqueWrenchType.GarantModeBatchControl:
-                    wrench.ValueFormat = ValueFormat.Type2;
-                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.GarantModeBatchControl;
+                case HctTorqueWrenchType.TW050:
+                    wrench.ValueFormat = ValueFormat.F2;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.TW050;
                     break;
                 
-                case HctTorqueWrenchType.PriralorModeProtokollManual1:
-                    wrench.ValueFormat = ValueFormat.Type1;
-                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.PriralorModeProtokollManual1;
+                case HctTorqueWrenchType.TW100:
+                    wrench.ValueFormat = ValueFormat.F1;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.TW100;
                     break;
 
-                case HctTorqueWrenchType.PriralorModeProtokollManual2:
-                    wrench.ValueFormat = ValueFormat.Type1;
-                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.PriralorModeProtokollManual2;
+                case HctTorqueWrenchType.TW200:
+                    wrench.ValueFormat = ValueFormat.F1;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.TW200;
                     break;
 
-                case HctTorqueWrenchType.PriralorModeAutomatic:
-                    wrench.ValueFormat = ValueFormat.Type1;
-                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.PriralorModeAutomatic;
+                case HctTorqueWrenchType.TW340:
+                    wrench.ValueFormat = ValueFormat.F1;
+                    wrench.HctTorqueWrenchType = HctTorqueWrenchType.TW340;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(
