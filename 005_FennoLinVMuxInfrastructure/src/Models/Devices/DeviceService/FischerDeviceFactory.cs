@@ -104,9 +104,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                     if (ch.TryGetProperty("MeasureUnit", out var measureUnit))
                         fischerChannel.MeasureUnit = (Unit)measureUnit.GetInt16();
 
-                    // Any stored telegram string is ignored, and the channel number padded to two
-                    // digits is always used, so 1 gives "01".
-                    fischerChannel.TelegramString = fischerChannel.ChannelNumber.ToString("D2");
+                    // The stored telegram string is used; without one the channel number padded to
+                    // two digits, so 1 gives "01".
+                    fischerChannel.TelegramString = ch.TryGetProperty("TelegramString", out var telegramString) ? telegramString.GetString() : fischerChannel.ChannelNumber.ToString("D2");
                     vmuxDevice.Channels.Add(fischerChannel);
                 }
             }

@@ -26,7 +26,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
         private readonly IAppSettings _appSettings;
         private bool _canExecuteCreateDevice;
         private ObservableCollection<TesaTwinDevice?> _tesaTwinDevicesCollectionView = default!;
-        private ListCollectionView _tesaTwinDeviceListCollection = default!;
+        private ListCollectionView _tesaTwinDeviceListCollection;
 
         #endregion
 

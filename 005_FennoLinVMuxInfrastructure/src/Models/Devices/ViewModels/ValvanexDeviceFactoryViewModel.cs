@@ -25,7 +25,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
         private readonly IViewService _viewService;
         private bool _canExecuteCreateDevice;
         private ObservableCollection<ValvanexDevice?> _valvanexDevicesCollectionView = default!;
-        private ListCollectionView _valvanexDeviceListCollection = default!;
+        private ListCollectionView _valvanexDeviceListCollection;
 
         #endregion
 
