@@ -25,6 +25,7 @@ namespace FennoLin.VMux.Tests
     using WindowsInput.Events;
     using Xunit;
 
+    [Collection(nameof(ExecutorTests))]
     public class ExecutorTests
     {
         // A serial line (the instrument's or the host's): what is written to it is kept, a line it receives is handed on.
@@ -78,7 +79,7 @@ namespace FennoLin.VMux.Tests
         private IUnityContainer _container;
 
         // Wired as VMuxBootstrapper.ConfigureContainer does; the host's serial line stands where VirtualOutputComPort is.
-        private IVirtualMuxExecutor NewExecutor()
+        internal IVirtualMuxExecutor NewExecutor()
         {
             var c = _container = new UnityContainer();
             global::Unity.UnityContainerExtensions.RegisterInstance<IAppSettings>(c, _settings);
@@ -93,6 +94,7 @@ namespace FennoLin.VMux.Tests
             c.RegisterType<IDeviceStringParseFactory, DeviceStringParseFactory>(new ContainerControlledLifetimeManager());
             c.RegisterType<IDeviceFactory, MainDeviceFactory>();
             c.RegisterType<IFischerDeviceFactory, FischerDeviceFactory>();
+            c.RegisterType<IBlueWinDeviceFactory, BlueWinDeviceFactory>();
             ServiceLocator.SetLocatorProvider(() => new UnityServiceLocatorAdapter(c));
             return c.Resolve<IVirtualMuxExecutor>();
         }
