@@ -255,7 +255,7 @@ namespace FennoLin.VMux.Desktop
 				}
 				catch (Exception)
 				{
-					logLevel = LogLevel.Error;
+					logLevel = LogLevel.ErrorInfo;
 				}
 
 				MessageManager.Instance.EnableMessageLogs(AppDirectorySystemInfo.AppDataPath(AppSpecialFolder.Log), AppDirectorySystemInfo.AppNamePrefix, logLevel);

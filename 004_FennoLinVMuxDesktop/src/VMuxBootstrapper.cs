@@ -18,6 +18,7 @@ using FennoLin.VMux.Infrastructure.Common.Handler;
 using FennoLin.VMux.Infrastructure.Common.Ports;
 using FennoLin.VMux.Infrastructure.Common.Ports.Output;
 using FennoLin.VMux.Infrastructure.Interfaces;
+using FennoLin.VMux.Infrastructure.Interfaces.ViewModelInterfaces;
 using FennoLin.VMux.Infrastructure.Logic;
 using FennoLin.VMux.Infrastructure.Logic.Parser;
 using FennoLin.VMux.Infrastructure.Models.Channels;
@@ -70,7 +71,7 @@ namespace FennoLin.VMux.Desktop
 
         private static bool IsRunning()
         {
-            return AppInfo.IsRunning();
+            return AppInfo.AlreadyRunning();
         }
 
         #endregion

@@ -11,6 +11,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
     using FennoLin.VMux.Desktop.Helper;
     using FennoLin.VMux.Infrastructure.Common;
     using FennoLin.VMux.Infrastructure.Interfaces;
+    using FennoLin.VMux.Infrastructure.Interfaces.ViewModelInterfaces;
     using GongSolutions.Wpf.DragDrop;
     using Microsoft.Practices.Prism.PubSubEvents;
     using Microsoft.Practices.Prism.Regions;

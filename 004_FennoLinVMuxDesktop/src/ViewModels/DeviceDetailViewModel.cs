@@ -15,6 +15,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
     using FennoLin.VMux.Desktop.Helper;
     using FennoLin.VMux.Infrastructure.Common;
     using FennoLin.VMux.Infrastructure.Interfaces;
+    using FennoLin.VMux.Infrastructure.Interfaces.ViewModelInterfaces;
     using FennoLin.VMux.Infrastructure.Models.Devices.DeviceService;
     using FennoLin.VMux.Infrastructure.Services.UserDialogServices;
     using GongSolutions.Wpf.DragDrop;
@@ -283,7 +284,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
                     {
                         // A failed registration shows the error and leaves CommunicationPort
                         // unchanged.
-                        _dialogService.ShowMessage(e.Message, Resources.Error, DialogButton.OK, DialogImage.Error);
+                        _dialogService.ShowMessage(e.Message, Resources.Error, DialogButton.Ok, DialogImage.Error);
                     }
                 }
                 else
@@ -308,7 +309,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
                         }
                         catch (Exception e)
                         {
-                            _dialogService.ShowMessage(e.Message, Resources.Error, DialogButton.OK, DialogImage.Error);
+                            _dialogService.ShowMessage(e.Message, Resources.Error, DialogButton.Ok, DialogImage.Error);
                             // Returns without notifying, but PortConfig.PortName already holds the
                             // new name while the old port stays in use.
                             return;

@@ -5,6 +5,7 @@ using FennoLin.VMux.Infrastructure.Common;
 using FennoLin.VMux.Infrastructure.Common.Ports;
 using FennoLin.VMux.Infrastructure.Exceptions;
 using FennoLin.VMux.Infrastructure.Interfaces;
+using FennoLin.VMux.Infrastructure.Interfaces.ViewModelInterfaces;
 using FennoLin.VMux.Infrastructure.Services.UserDialogServices;
 using Microsoft.Practices.ServiceLocation;
 using System;

@@ -8,6 +8,7 @@ using FennoLin.VMux.Core;
 using FennoLin.VMux.Core.Event;
 using FennoLin.VMux.Core.EventManagement;
 using FennoLin.VMux.Infrastructure.Interfaces;
+using FennoLin.VMux.Infrastructure.Interfaces.ViewModelInterfaces;
 using FennoLin.VMux.Infrastructure.Models;
 using FennoLin.VMux.Infrastructure.Services.UserDialogServices;
 using Microsoft.Practices.Prism.PubSubEvents;

@@ -404,7 +404,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
 
                 switch (e.ComportMonitorEventType)
                 {
-                    case ComportMonitorEventType.Added:
+                    case ComportMonitorEventType.Insertion:
                         // On an addition the whole list is rebuilt and sorted, so the order shown
                         // always matches the repository's sorted names.
                         Application.Current.Dispatcher.Invoke(() =>
@@ -415,7 +415,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
                             OnPropertyChanged(nameof(OutputPortName));
                         });
                         break;
-                    case ComportMonitorEventType.Removed:
+                    case ComportMonitorEventType.Removal:
                         // On removal only the listed names are taken out, so the existing sort
                         // order is preserved without a rebuild.
                         Application.Current.Dispatcher.Invoke(

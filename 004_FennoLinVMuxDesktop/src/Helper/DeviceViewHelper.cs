@@ -1,0 +1,59 @@
+using System;
+using FennoLin.VMux.Core.Enums;
+using FennoLin.VMux.Infrastructure.Interfaces;
+using FennoLin.VMux.Protocols.Globals;
+using Microsoft.Practices.Prism.Regions;
+using Microsoft.Practices.ServiceLocation;
+
+namespace FennoLin.VMux.Desktop.Helper
+{
+    /// <summary>
+    /// Gives the detail view of a device type: the one the detail region holds under the view's name,
+    /// else the registered view, added to the region under that name (the names the config view
+    /// models look their device views up by).
+    /// </summary>
+    public class DeviceViewHelper : IDeviceViewHelper
+    {
+        private readonly IRegionManager _regionManager;
+
+        public DeviceViewHelper(IRegionManager regionManager)
+        {
+            _regionManager = regionManager;
+        }
+
+        public object GetView(ParserTypes deviceType)
+        {
+            switch (deviceType)
+            {
+                case ParserTypes.Valvanex:
+                    return GetView<IValvanexDeviceView>(EuroMuxGlobals.ValvanexMuxView);
+                case ParserTypes.Ble:
+                    return GetView<IBleWinView>("BleWinView");
+                case ParserTypes.Mahr:
+                    return GetView<IMahrDeviceView>("MahrView");
+                case ParserTypes.Fischer:
+                    return GetView<IFischerDeviceView>("FischerView");
+                case ParserTypes.TesaTwin:
+                    return GetView<ITesaTwinDeviceView>("TwinTesaView");
+                case ParserTypes.UsbDevice:
+                    return GetView<IUsbProbeDeviceView>(PeterHirtGlobals.PeterHirtDeviceView);
+                default:
+                    throw new NotSupportedException(deviceType.ToString());
+            }
+        }
+
+        private object GetView<TView>(string viewName)
+        {
+            var region = _regionManager.Regions["DeviceDetailRegion"];
+            var view = region.GetView(viewName);
+
+            if (view == null)
+            {
+                view = ServiceLocator.Current.GetInstance<TView>();
+                region.Add(view, viewName);
+            }
+
+            return view;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using FennoLin.VMux.Core.Enums;
+
+namespace FennoLin.VMux.Desktop.Helper
+{
+    public interface IDeviceViewHelper
+    {
+        object GetView(ParserTypes deviceType);
+    }
+}

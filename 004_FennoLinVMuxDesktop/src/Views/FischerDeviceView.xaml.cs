@@ -1,0 +1,13 @@
+using System.Windows.Controls;
+using FennoLin.VMux.Infrastructure.Interfaces;
+
+namespace FennoLin.VMux.Desktop.Views
+{
+    public partial class FischerDeviceView : UserControl, IFischerDeviceView
+    {
+        public FischerDeviceView()
+        {
+            InitializeComponent();
+        }
+    }
+}

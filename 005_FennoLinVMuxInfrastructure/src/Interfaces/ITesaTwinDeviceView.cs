@@ -1,0 +1,6 @@
+namespace FennoLin.VMux.Infrastructure.Interfaces
+{
+    public interface ITesaTwinDeviceView
+    {
+    }
+}

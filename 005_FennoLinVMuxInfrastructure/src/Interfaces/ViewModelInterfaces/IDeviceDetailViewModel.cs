@@ -1,0 +1,6 @@
+namespace FennoLin.VMux.Infrastructure.Interfaces.ViewModelInterfaces
+{
+    public interface IDeviceDetailViewModel
+    {
+    }
+}
