@@ -27,7 +27,7 @@ namespace FennoLin.VMux.Desktop.Helper
             {
                 case ParserTypes.Valvanex:
                     return GetView<IValvanexDeviceView>(EuroMuxGlobals.ValvanexMuxView);
-                case ParserTypes.Ble:
+                case ParserTypes.BleWin:
                     return GetView<IBleWinView>("BleWinView");
                 case ParserTypes.Mahr:
                     return GetView<IMahrDeviceView>("MahrView");
