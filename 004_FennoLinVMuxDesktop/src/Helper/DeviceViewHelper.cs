@@ -7,11 +7,7 @@ using Microsoft.Practices.ServiceLocation;
 
 namespace FennoLin.VMux.Desktop.Helper
 {
-    /// <summary>
-    /// Gives the detail view of a device type: the one the detail region holds under the view's name,
-    /// else the registered view, added to the region under that name (the names the config view
-    /// models look their device views up by).
-    /// </summary>
+    // A device type's detail view: the one the region holds under the name the config view models use, else a new one added under it.
     public class DeviceViewHelper : IDeviceViewHelper
     {
         private readonly IRegionManager _regionManager;
