@@ -1,6 +1,0 @@
-namespace FennoLin.VMux.Infrastructure.Interfaces
-{
-    public interface IFischerDeviceView
-    {
-    }
-}
