@@ -12,6 +12,7 @@ namespace FennoLin.VMux.Desktop.Helper
         {
             if (dropInfo.Data is IChannel && dropInfo.TargetCollection is IList)
             {
+                dropInfo.DropTargetAdorner = DropTargetAdorners.Insert;
                 dropInfo.Effects = DragDropEffects.Move;
             }
         }
