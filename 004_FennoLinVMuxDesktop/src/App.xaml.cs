@@ -2,7 +2,6 @@ using FennoLin.Common.Logger;
 using FennoLin.VMux.Core;
 using FennoLin.VMux.Desktop.Properties;
 using FennoLin.VMux.Infrastructure.Interfaces;
-using FennoLin.VMux.Protocols.EventMessages;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Win32;
 using System;

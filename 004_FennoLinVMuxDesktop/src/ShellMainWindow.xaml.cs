@@ -7,7 +7,6 @@ using FennoLin.VMux.Desktop.ViewModels;
 using FennoLin.VMux.Core;
 using Microsoft.Practices.Unity;
 using System.Windows.Controls;
-using FennoLin.VMux.Infrastructure.Attributes;
 using System.Windows.Forms;
 using System.Drawing;
 

@@ -14,7 +14,6 @@ using FennoLin.VMux.Desktop.Properties;
 using FennoLin.VMux.Desktop.ViewModels;
 using FennoLin.VMux.Desktop.Views;
 using FennoLin.VMux.Infrastructure.Common;
-using FennoLin.VMux.Infrastructure.Common.Handler;
 using FennoLin.VMux.Infrastructure.Common.Ports;
 using FennoLin.VMux.Infrastructure.Common.Ports.Output;
 using FennoLin.VMux.Infrastructure.Interfaces;

@@ -28,9 +28,7 @@ using Microsoft.Practices.Prism.PubSubEvents;
 using FennoLin.Common.HelperClasses;
 using FennoLin.VMux.Core.Helper;
 using FennoLin.VMux.Infrastructure.Common.Ports.Output;
-using FennoLin.VMux.Infrastructure.Common.ViewModelCommon;
 using System.IO;
-using FennoLin.VMux.Desktop.ViewModels.ViewModelValidation;
 
 namespace FennoLin.VMux.Desktop.ViewModels
 {
