@@ -21,7 +21,6 @@ namespace FennoLin.VMux.Tests
     using FennoLin.VMux.Infrastructure.Logic;
     using FennoLin.VMux.Infrastructure.Models.Channels;
     using FennoLin.VMux.Infrastructure.Models.Devices.DeviceService;
-    using FennoLin.VMux.Infrastructure.Services.UserDialogServices;
     using FennoLin.VMux.Protocols.Globals;
     using FennoLin.VMux.Protocols.OutputProtocols;
     using Microsoft.Practices.Prism.PubSubEvents;
@@ -70,7 +69,7 @@ namespace FennoLin.VMux.Tests
         }
     }
 
-    public class DesktopTests
+    public partial class DesktopTests
     {
         private static Fake<IAppSettings> FakeSettings() =>
             Fake<IAppSettings>.Create(("get_DataBitList", new List<int> { 8 }), ("get_DataBaudList", new List<int> { 9600 }));
