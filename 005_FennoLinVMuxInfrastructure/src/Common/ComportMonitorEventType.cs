@@ -7,5 +7,6 @@ namespace FennoLin.VMux.Infrastructure.Common
 	{
 		Insertion,
 		Removal,
+		None,
 	}
 }
