@@ -1,6 +1,10 @@
 // Stands in for Prism 5's Microsoft.Practices.Prism.Regions (region manager; single-active regions holding views).
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Practices.ServiceLocation;
 
 namespace Microsoft.Practices.Prism.Regions
 {
@@ -33,7 +37,23 @@ namespace Microsoft.Practices.Prism.Regions
 
     public class RegionManager : IRegionManager
     {
+        public static readonly DependencyProperty RegionNameProperty = DependencyProperty.RegisterAttached(
+            "RegionName", typeof(string), typeof(RegionManager), new PropertyMetadata(null, OnRegionNameChanged));
+
         public IRegionCollection Regions { get; } = new RegionCollection();
+
+        public static void SetRegionName(DependencyObject target, string regionName) => target.SetValue(RegionNameProperty, regionName);
+
+        public static string GetRegionName(DependencyObject target) => (string)target.GetValue(RegionNameProperty);
+
+        // A ContentControl that names a region shows that region's active view.
+        private static void OnRegionNameChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
+        {
+            if (target is ContentControl control && ServiceLocator.Current.GetInstance<IRegionManager>().Regions[(string)e.NewValue] is Region region)
+            {
+                region.ActiveViewChanged += () => control.Content = region.ActiveViews.FirstOrDefault();
+            }
+        }
 
         // No shell declares the regions here, so a region comes into being when first asked for.
         private class RegionCollection : IRegionCollection
@@ -63,6 +83,8 @@ namespace Microsoft.Practices.Prism.Regions
         private readonly List<object> _views = new List<object>();
         private readonly Dictionary<string, object> _names = new Dictionary<string, object>();
         private object _activeView;
+
+        internal event Action ActiveViewChanged;
 
         public IEnumerable<object> ActiveViews => _activeView == null ? new object[0] : new[] { _activeView };
 
@@ -101,6 +123,7 @@ namespace Microsoft.Practices.Prism.Regions
         {
             CheckContains(view);
             _activeView = view;
+            ActiveViewChanged?.Invoke();
         }
 
         public void Deactivate(object view)
@@ -109,6 +132,7 @@ namespace Microsoft.Practices.Prism.Regions
             if (_activeView == view)
             {
                 _activeView = null;
+                ActiveViewChanged?.Invoke();
             }
         }
 
