@@ -8,6 +8,7 @@ namespace FennoLin.VMux.Tests
     using FennoLin.VMux.Core.Enums;
     using FennoLin.VMux.Core.Helper;
     using FennoLin.VMux.Core.Interfaces;
+    using FennoLin.VMux.Desktop.ViewModels;
     using FennoLin.VMux.Infrastructure.Common;
     using FennoLin.VMux.Infrastructure.Common.Ports;
     using FennoLin.VMux.Infrastructure.Common.Ports.Output;
@@ -99,10 +100,10 @@ namespace FennoLin.VMux.Tests
             return c.Resolve<IVirtualMuxExecutor>();
         }
 
-        // A Fischer gauge as the device factory builds it, on a serial line of its own.
+        // A Fischer gauge added as the shell's add-device command builds it, on a serial line of its own.
         private LinePort AddFischer(IVirtualMuxExecutor executor)
         {
-            _container.Resolve<IDeviceFactory>().BuildDeviceByMainDeviceType(MainDeviceTypes.Fischer);
+            new DeviceAddViewModel(_container.Resolve<IDeviceFactory>()).AddDeviceCommand.Execute(MainDeviceTypes.Fischer);
             var line = new LinePort();
             executor.Devices.Last().CommunicationPort = line;
             return line;
