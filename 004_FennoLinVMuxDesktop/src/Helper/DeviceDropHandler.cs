@@ -1,30 +1,9 @@
-using System.Collections;
-using System.Windows;
 using FennoLin.VMux.Core.Interfaces;
-using GongSolutions.Wpf.DragDrop;
 
 namespace FennoLin.VMux.Desktop.Helper
 {
     // Moves a dragged device to the drop position within its list.
-    public class DeviceDropHandler : IDropTarget
+    public class DeviceDropHandler : ListDropHandler<IDevice>
     {
-        public void DragOver(IDropInfo dropInfo)
-        {
-            if (dropInfo.Data is IDevice && dropInfo.TargetCollection is IList)
-            {
-                dropInfo.DropTargetAdorner = DropTargetAdorners.Insert;
-                dropInfo.Effects = DragDropEffects.Move;
-            }
-        }
-
-        public void Drop(IDropInfo dropInfo)
-        {
-            var list = (IList)dropInfo.TargetCollection;
-            var index = list.IndexOf(dropInfo.Data);
-            var insertIndex = index < dropInfo.InsertIndex ? dropInfo.InsertIndex - 1 : dropInfo.InsertIndex;
-
-            list.RemoveAt(index);
-            list.Insert(insertIndex, dropInfo.Data);
-        }
     }
 }
