@@ -2,7 +2,6 @@ using FennoLin.Common.Logger;
 using FennoLin.VMux.Core;
 using FennoLin.VMux.Desktop.Properties;
 using FennoLin.VMux.Infrastructure.Interfaces;
-using FennoLin.VMux.Protocols.EventMessages;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Win32;
 using System;
@@ -255,7 +254,7 @@ namespace FennoLin.VMux.Desktop
 				}
 				catch (Exception)
 				{
-					logLevel = LogLevel.Error;
+					logLevel = LogLevel.ErrorInfo;
 				}
 
 				MessageManager.Instance.EnableMessageLogs(AppDirectorySystemInfo.AppDataPath(AppSpecialFolder.Log), AppDirectorySystemInfo.AppNamePrefix, logLevel);

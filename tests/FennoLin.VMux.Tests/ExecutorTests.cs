@@ -8,6 +8,7 @@ namespace FennoLin.VMux.Tests
     using FennoLin.VMux.Core.Enums;
     using FennoLin.VMux.Core.Helper;
     using FennoLin.VMux.Core.Interfaces;
+    using FennoLin.VMux.Desktop.ViewModels;
     using FennoLin.VMux.Infrastructure.Common;
     using FennoLin.VMux.Infrastructure.Common.Ports;
     using FennoLin.VMux.Infrastructure.Common.Ports.Output;
@@ -25,6 +26,7 @@ namespace FennoLin.VMux.Tests
     using WindowsInput.Events;
     using Xunit;
 
+    [Collection(nameof(ExecutorTests))]
     public class ExecutorTests
     {
         // A serial line (the instrument's or the host's): what is written to it is kept, a line it receives is handed on.
@@ -78,7 +80,7 @@ namespace FennoLin.VMux.Tests
         private IUnityContainer _container;
 
         // Wired as VMuxBootstrapper.ConfigureContainer does; the host's serial line stands where VirtualOutputComPort is.
-        private IVirtualMuxExecutor NewExecutor()
+        internal IVirtualMuxExecutor NewExecutor()
         {
             var c = _container = new UnityContainer();
             global::Unity.UnityContainerExtensions.RegisterInstance<IAppSettings>(c, _settings);
@@ -93,14 +95,15 @@ namespace FennoLin.VMux.Tests
             c.RegisterType<IDeviceStringParseFactory, DeviceStringParseFactory>(new ContainerControlledLifetimeManager());
             c.RegisterType<IDeviceFactory, MainDeviceFactory>();
             c.RegisterType<IFischerDeviceFactory, FischerDeviceFactory>();
+            c.RegisterType<IBlueWinDeviceFactory, BlueWinDeviceFactory>();
             ServiceLocator.SetLocatorProvider(() => new UnityServiceLocatorAdapter(c));
             return c.Resolve<IVirtualMuxExecutor>();
         }
 
-        // A Fischer gauge as the device factory builds it, on a serial line of its own.
+        // A Fischer gauge added as the shell's add-device command builds it, on a serial line of its own.
         private LinePort AddFischer(IVirtualMuxExecutor executor)
         {
-            _container.Resolve<IDeviceFactory>().BuildDeviceByMainDeviceType(MainDeviceTypes.Fischer);
+            new DeviceAddViewModel(_container.Resolve<IDeviceFactory>()).AddDeviceCommand.Execute(MainDeviceTypes.Fischer);
             var line = new LinePort();
             executor.Devices.Last().CommunicationPort = line;
             return line;
