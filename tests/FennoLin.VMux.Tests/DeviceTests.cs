@@ -10,6 +10,7 @@ namespace FennoLin.VMux.Tests
     using FennoLin.VMux.Core.Enums;
     using FennoLin.VMux.Core.Helper;
     using FennoLin.VMux.Core.Interfaces;
+    using FennoLin.VMux.Desktop.ViewModels;
     using FennoLin.VMux.Infrastructure.Common;
     using FennoLin.VMux.Infrastructure.Common.Ports;
     using FennoLin.VMux.Infrastructure.Common.Ports.Output;
@@ -35,8 +36,7 @@ namespace FennoLin.VMux.Tests
     using ZalroLio.CM;
     using LinePort = ExecutorTests.LinePort;
 
-    // In ExecutorTests' collection (xunit names a class's own collection so), as both set the process-wide service locator.
-    [Collection("Test collection for FennoLin.VMux.Tests.ExecutorTests")]
+    [Collection(nameof(ExecutorTests))]
     public class DeviceTests
     {
         // The serial lines the machine offers.
@@ -126,9 +126,10 @@ namespace FennoLin.VMux.Tests
 
         private T Resolve<T>() => _container.Resolve<T>();
 
+        // A device added as the shell's add-device command builds it.
         private IDevice Build(MainDeviceTypes type)
         {
-            Resolve<IDeviceFactory>().BuildDeviceByMainDeviceType(type);
+            new DeviceAddViewModel(Resolve<IDeviceFactory>()).AddDeviceCommand.Execute(type);
             return _executor.Devices.Last();
         }
 
