@@ -14,11 +14,11 @@ namespace FennoLin.Common.HelperClasses
             _canExecute = canExecute;
         }
 
-        // Nothing raises it; WPF reads CanExecute when the command is bound.
+        // WPF asks again whenever its command manager suggests a requery (focus, input, ...).
         public event EventHandler CanExecuteChanged
         {
-            add { }
-            remove { }
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
         }
 
         public bool CanExecute(object parameter)
