@@ -410,7 +410,7 @@ public abstract class BleWinChannel : ChannelBase
 
     protected IReadOnlyList<GattDeviceService> GetServices(Guid serviceUuid)
     {
-        var result = BleDevice.GetGattServicesForUuidAsync(serviceUuid).AsTask().GetAwaiter().GetResult();
+        var result = GetChannelServiceAsync(serviceUuid).GetAwaiter().GetResult();
         return result.Status == GattCommunicationStatus.Success ? result.Services : null;
     }
 
