@@ -24,11 +24,11 @@ namespace FennoLin.VMux.Desktop.Helper
                 case ParserTypes.Valvanex:
                     return GetView<IValvanexDeviceView>(EuroMuxGlobals.ValvanexMuxView);
                 case ParserTypes.BleWin:
-                    return GetView<IBleWinView>("BleWinView");
+                    return GetView<IBleWinView>(BleGlobals.BleWinView);
                 case ParserTypes.Mahr:
-                    return GetView<IMahrDeviceView>("MahrView");
+                    return GetView<IMahrDeviceView>(MahrGlobals.MahrDeviceView);
                 case ParserTypes.Fischer:
-                    return GetView<IFischerDeviceView>("FischerView");
+                    return GetView<IFischerDeviceView>(FischerGlobals.FischerView);
                 case ParserTypes.TesaTwin:
                     return GetView<ITesaTwinDeviceView>("TwinTesaView");
                 case ParserTypes.UsbDevice:
