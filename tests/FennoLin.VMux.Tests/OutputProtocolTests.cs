@@ -4,7 +4,6 @@ namespace FennoLin.VMux.Tests
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
-    using System.Reflection;
     using FennoLin.VMux.Core.Enums;
     using FennoLin.VMux.Core.Interfaces;
     using FennoLin.VMux.Protocols.Globals;
@@ -15,27 +14,9 @@ namespace FennoLin.VMux.Tests
 
     public class OutputProtocolTests
     {
-        // Answers interface getters from a table, for the channel and device the protocols read.
-        public class Fake : DispatchProxy
-        {
-            public Dictionary<string, object> Values = new Dictionary<string, object>();
-
-            protected override object Invoke(MethodInfo targetMethod, object[] args)
-            {
-                return Values.TryGetValue(targetMethod.Name.Replace("get_", ""), out var value) ? value : null;
-            }
-        }
-
-        private static T Create<T>(Dictionary<string, object> values)
-        {
-            T proxy = DispatchProxy.Create<T, Fake>();
-            ((Fake)(object)proxy).Values = values;
-            return proxy;
-        }
-
         private static IChannel Channel(int virtualNumber)
         {
-            return Create<IChannel>(new Dictionary<string, object> { ["ChannelNumber"] = 1, ["VirtualChannelNumber"] = virtualNumber, ["MeasureUnit"] = Unit.Millimeter });
+            return Fake<IChannel>.Create(("get_ChannelNumber", 1), ("get_VirtualChannelNumber", virtualNumber), ("get_MeasureUnit", Unit.Millimeter)).Object;
         }
 
         private static IOutputProtocolStrategy Protocol(OutputProtocolType type)
@@ -88,7 +69,7 @@ namespace FennoLin.VMux.Tests
         [InlineData(OutputProtocolType.Dmx16, "TO", " 0 TO 999999.99 mm    ")]
         public void ReplyThroughTheDeviceFindsItsChannelOrAnswersTimeout(OutputProtocolType type, string reply, string expected)
         {
-            var device = Create<IDevice>(new Dictionary<string, object> { ["Channels"] = new ObservableCollection<object> { Channel(5) } });
+            var device = Fake<IDevice>.Create(("get_Channels", new ObservableCollection<object> { Channel(5) })).Object;
 
             Assert.Equal(expected, Protocol(type).Parse(device, reply));
         }
@@ -99,7 +80,59 @@ namespace FennoLin.VMux.Tests
             Assert.Throws<ArgumentOutOfRangeException>(() => Protocol((OutputProtocolType)99));
         }
 
-        private static void AssertCommand(OutputProtocolType type, string command, MessageType? expected, int channel)
+        [Theory]
+        [InlineData(OutputProtocolType.Mux10, "I", MessageType.MinorInformation, 0)]
+        [InlineData(OutputProtocolType.Mux10, "!", MessageType.MajorInformation, 0)]
+        [InlineData(OutputProtocolType.Mux10, "B", MessageType.GetMeasurementsOfFirstTwoChannels, 0)]
+        [InlineData(OutputProtocolType.Mux10, "D3", MessageType.DisableChannel, 3)]
+        [InlineData(OutputProtocolType.Mux10, "D0", MessageType.DisableAllChannels, 0)]
+        [InlineData(OutputProtocolType.Mux10, "E3", MessageType.EnableChannel, 3)]
+        [InlineData(OutputProtocolType.Mux10, "E0", MessageType.EnableAllChannels, 0)]
+        [InlineData(OutputProtocolType.Mux10, "4", MessageType.GetMeasurement, 4)]
+        [InlineData(OutputProtocolType.Mux10, "0", MessageType.GetAllMeasurements, 0)]
+        [InlineData(OutputProtocolType.Mux10, "DX", MessageType.UnknownMessage, 0)]
+        [InlineData(OutputProtocolType.Mux10, "X", MessageType.UnknownMessage, 0)]
+        [InlineData(OutputProtocolType.Mux10, "D12", MessageType.UnknownMessage, 0)]
+        [InlineData(OutputProtocolType.Mux50, "I", MessageType.MinorInformation, 0)]
+        [InlineData(OutputProtocolType.Mux50, "O", MessageType.DisableLoadButton, 0)]
+        [InlineData(OutputProtocolType.Mux50, "L", MessageType.EnableLoadButton, 0)]
+        [InlineData(OutputProtocolType.Mux50, "\u0003", MessageType.Reset, 0)]
+        [InlineData(OutputProtocolType.Mux50, "D12", MessageType.DisableChannel, 12)]
+        [InlineData(OutputProtocolType.Mux50, "d0", MessageType.DisableAllChannels, 0)]
+        [InlineData(OutputProtocolType.Mux50, "E05", MessageType.EnableChannel, 5)]
+        [InlineData(OutputProtocolType.Mux50, "E0", MessageType.EnableAllChannels, 0)]
+        [InlineData(OutputProtocolType.Mux50, "12", MessageType.GetMeasurement, 12)]
+        [InlineData(OutputProtocolType.Mux50, "0", MessageType.GetAllMeasurements, 0)]
+        [InlineData(OutputProtocolType.Mux50, "DX", MessageType.UnknownMessage, 0)]
+        [InlineData(OutputProtocolType.Mux50, "ABC", MessageType.UnknownMessage, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "I", MessageType.MajorInformation, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "i", MessageType.MinorInformation, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "D00", MessageType.DisableAllChannels, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "E00", MessageType.EnableAllChannels, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "00", MessageType.GetAllMeasurements, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "D12", MessageType.DisableChannel, 12)]
+        [InlineData(OutputProtocolType.EuroMux, "E07", MessageType.EnableChannel, 7)]
+        [InlineData(OutputProtocolType.EuroMux, "15", MessageType.GetMeasurement, 15)]
+        [InlineData(OutputProtocolType.EuroMux, "O", MessageType.DisableLoadButton, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "L", MessageType.EnableLoadButton, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "\u0003", MessageType.Reset, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "F", MessageType.FootSwitchCheck, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "EXY", MessageType.UnknownMessage, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "xyz", MessageType.UnknownMessage, 0)]
+        [InlineData(OutputProtocolType.Dmx16, "I", MessageType.MinorInformation, 0)]
+        [InlineData(OutputProtocolType.Dmx16, "O", MessageType.DisableLoadButton, 0)]
+        [InlineData(OutputProtocolType.Dmx16, "L", MessageType.EnableLoadButton, 0)]
+        [InlineData(OutputProtocolType.Dmx16, "\u0003", MessageType.Reset, 0)]
+        [InlineData(OutputProtocolType.Dmx16, "D12", MessageType.DisableChannel, 12)]
+        [InlineData(OutputProtocolType.Dmx16, "D0", MessageType.DisableAllChannels, 0)]
+        [InlineData(OutputProtocolType.Dmx16, "e3", MessageType.EnableChannel, 3)]
+        [InlineData(OutputProtocolType.Dmx16, "E00", MessageType.EnableAllChannels, 0)]
+        [InlineData(OutputProtocolType.Dmx16, "16", MessageType.GetMeasurement, 16)]
+        [InlineData(OutputProtocolType.Dmx16, "0", MessageType.GetAllMeasurements, 0)]
+        [InlineData(OutputProtocolType.Dmx16, "X", MessageType.UnknownMessage, 0)]
+        [InlineData(OutputProtocolType.Dmx16, "ABC", MessageType.UnknownMessage, 0)]
+        [InlineData(OutputProtocolType.Dmx16, "-5", null, 0)]
+        public void HostCommandsRaiseTheirMessage(OutputProtocolType type, string command, MessageType? expected, int channel)
         {
             var protocol = Protocol(type);
             var events = new List<EventArgs>();
@@ -122,81 +155,6 @@ namespace FennoLin.VMux.Tests
                 _ => 0
             };
             Assert.Equal((expected.Value, channel), (e.MessageType, number));
-        }
-
-        [Theory]
-        [InlineData("I", MessageType.MinorInformation, 0)]
-        [InlineData("!", MessageType.MajorInformation, 0)]
-        [InlineData("B", MessageType.GetMeasurementsOfFirstTwoChannels, 0)]
-        [InlineData("D3", MessageType.DisableChannel, 3)]
-        [InlineData("D0", MessageType.DisableAllChannels, 0)]
-        [InlineData("E3", MessageType.EnableChannel, 3)]
-        [InlineData("E0", MessageType.EnableAllChannels, 0)]
-        [InlineData("4", MessageType.GetMeasurement, 4)]
-        [InlineData("0", MessageType.GetAllMeasurements, 0)]
-        [InlineData("DX", MessageType.UnknownMessage, 0)]
-        [InlineData("X", MessageType.UnknownMessage, 0)]
-        [InlineData("D12", MessageType.UnknownMessage, 0)]
-        public void Mux10HostCommands(string command, MessageType? expected, int channel)
-        {
-            AssertCommand(OutputProtocolType.Mux10, command, expected, channel);
-        }
-
-        [Theory]
-        [InlineData("I", MessageType.MinorInformation, 0)]
-        [InlineData("O", MessageType.DisableLoadButton, 0)]
-        [InlineData("L", MessageType.EnableLoadButton, 0)]
-        [InlineData("\u0003", MessageType.Reset, 0)]
-        [InlineData("D12", MessageType.DisableChannel, 12)]
-        [InlineData("d0", MessageType.DisableAllChannels, 0)]
-        [InlineData("E05", MessageType.EnableChannel, 5)]
-        [InlineData("E0", MessageType.EnableAllChannels, 0)]
-        [InlineData("12", MessageType.GetMeasurement, 12)]
-        [InlineData("0", MessageType.GetAllMeasurements, 0)]
-        [InlineData("DX", MessageType.UnknownMessage, 0)]
-        [InlineData("ABC", MessageType.UnknownMessage, 0)]
-        public void Mux50HostCommands(string command, MessageType? expected, int channel)
-        {
-            AssertCommand(OutputProtocolType.Mux50, command, expected, channel);
-        }
-
-        [Theory]
-        [InlineData("I", MessageType.MajorInformation, 0)]
-        [InlineData("i", MessageType.MinorInformation, 0)]
-        [InlineData("D00", MessageType.DisableAllChannels, 0)]
-        [InlineData("E00", MessageType.EnableAllChannels, 0)]
-        [InlineData("00", MessageType.GetAllMeasurements, 0)]
-        [InlineData("D12", MessageType.DisableChannel, 12)]
-        [InlineData("E07", MessageType.EnableChannel, 7)]
-        [InlineData("15", MessageType.GetMeasurement, 15)]
-        [InlineData("O", MessageType.DisableLoadButton, 0)]
-        [InlineData("L", MessageType.EnableLoadButton, 0)]
-        [InlineData("\u0003", MessageType.Reset, 0)]
-        [InlineData("F", MessageType.FootSwitchCheck, 0)]
-        [InlineData("EXY", MessageType.UnknownMessage, 0)]
-        [InlineData("xyz", MessageType.UnknownMessage, 0)]
-        public void EuroMuxHostCommands(string command, MessageType? expected, int channel)
-        {
-            AssertCommand(OutputProtocolType.EuroMux, command, expected, channel);
-        }
-
-        [Theory]
-        [InlineData("I", MessageType.MinorInformation, 0)]
-        [InlineData("O", MessageType.DisableLoadButton, 0)]
-        [InlineData("L", MessageType.EnableLoadButton, 0)]
-        [InlineData("\u0003", MessageType.Reset, 0)]
-        [InlineData("D12", MessageType.DisableChannel, 12)]
-        [InlineData("D0", MessageType.DisableAllChannels, 0)]
-        [InlineData("e3", MessageType.EnableChannel, 3)]
-        [InlineData("E00", MessageType.EnableAllChannels, 0)]
-        [InlineData("16", MessageType.GetMeasurement, 16)]
-        [InlineData("0", MessageType.GetAllMeasurements, 0)]
-        [InlineData("X", MessageType.UnknownMessage, 0)]
-        [InlineData("ABC", MessageType.UnknownMessage, 0)]
-        [InlineData("-5", null, 0)]
-        public void Dmx16HostCommands(string command, MessageType? expected, int channel)
-        {
-            AssertCommand(OutputProtocolType.Dmx16, command, expected, channel);
         }
     }
 }
