@@ -21,6 +21,7 @@ namespace FennoLin.VMux.Tests
     using FennoLin.VMux.Infrastructure.Logic;
     using FennoLin.VMux.Infrastructure.Models.Channels;
     using FennoLin.VMux.Infrastructure.Models.Devices.DeviceService;
+    using FennoLin.VMux.Infrastructure.Services.UserDialogServices;
     using FennoLin.VMux.Protocols.Globals;
     using FennoLin.VMux.Protocols.OutputProtocols;
     using Microsoft.Practices.Prism.PubSubEvents;
@@ -69,7 +70,7 @@ namespace FennoLin.VMux.Tests
         }
     }
 
-    public partial class DesktopTests
+    public class DesktopTests
     {
         private static Fake<IAppSettings> FakeSettings() =>
             Fake<IAppSettings>.Create(("get_DataBitList", new List<int> { 8 }), ("get_DataBaudList", new List<int> { 9600 }));
@@ -188,6 +189,22 @@ namespace FennoLin.VMux.Tests
             Assert.Equal(new object[] { "COM7", 9600, 8 }, new[] { portConfig.Last("set_PortName")[0], portConfig.Last("set_DataBaud")[0], portConfig.Last("set_DataBits")[0] });
             Assert.Same(port.Object, device.Last("set_CommunicationPort")[0]);
             Assert.Same(device.Object, channelCreator.Last("AddNewChannelByDeviceType")[0]);
+        }
+
+        [Fact]
+        public void ShellUpdatesTheChannelsThroughTheExecutorAndShowsTheTrialDays()
+        {
+            var executor = Fake<IVirtualMuxExecutor>.Create(("get_Devices", new ObservableCollection<IDevice> { Fake<IDevice>.Create().Object }));
+            var validation = Fake<IValidationHelper>.Create(("get_TrialDaysVisible", true), ("get_TrialDays", 12));
+            var shell = new ShellViewModel(executor.Object, FakeSettings().Object, Fake<IDialogService>.Create().Object, null, null, null, null,
+                Fake<IComportRepository>.Create().Object, validation.Object);
+
+            ((EventHandler<bool>)validation.Last("add_TrialDaysVisibleChangedEvent")[0])(validation.Object, true);
+            Assert.True(shell.UpdateChannelsCommand.CanExecute(null));
+            shell.UpdateChannelsCommand.Execute(null);
+
+            Assert.Equal(("12", true), (shell.TrialDays, shell.IsBuyButtonVisible));
+            Assert.NotNull(executor.Last("UpdateChannels"));
         }
     }
 }
