@@ -37,7 +37,6 @@ namespace ANT_Managed_Library
 
         public enum ChannelTypeExtended : byte
         {
-            BASE_ChannelType_0x00 = 0x00
         }
 
         public enum MessagingReturnCode : byte
@@ -78,12 +77,10 @@ namespace ANT_Managed_Library
 
         public enum serialErrorCode
         {
-            DeviceConnectionLost
         }
 
         public enum DeviceNotificationCode : byte
         {
-            Reset = 0x01
         }
 
         public struct ANTMessage

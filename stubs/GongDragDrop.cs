@@ -16,8 +16,6 @@ namespace GongSolutions.Wpf.DragDrop
     {
         object Data { get; }
 
-        object TargetItem { get; }
-
         IEnumerable TargetCollection { get; }
 
         int InsertIndex { get; }
@@ -29,13 +27,7 @@ namespace GongSolutions.Wpf.DragDrop
 
     public static class DropTargetAdorners
     {
-        public static Type Highlight => typeof(DropTargetHighlightAdorner);
-
         public static Type Insert => typeof(DropTargetInsertionAdorner);
-    }
-
-    public class DropTargetHighlightAdorner
-    {
     }
 
     public class DropTargetInsertionAdorner

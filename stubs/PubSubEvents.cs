@@ -1,21 +1,9 @@
-// Stands in for Prism 5's Microsoft.Practices.Prism.PubSubEvents (event aggregator, PubSubEvent, ThreadOption, SubscriptionToken).
+// Stands in for Prism 5's Microsoft.Practices.Prism.PubSubEvents (event aggregator, PubSubEvent).
 using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 
 namespace Microsoft.Practices.Prism.PubSubEvents
 {
-    public enum ThreadOption
-    {
-        PublisherThread,
-        UIThread,
-        BackgroundThread
-    }
-
-    public class SubscriptionToken
-    {
-    }
-
     public abstract class EventBase
     {
     }
@@ -45,22 +33,19 @@ namespace Microsoft.Practices.Prism.PubSubEvents
 
     public class PubSubEvent<TPayload> : EventBase
     {
-        private readonly List<Subscription> _subscriptions = new List<Subscription>();
+        private readonly List<Action<TPayload>> _subscriptions = new List<Action<TPayload>>();
 
-        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption = ThreadOption.PublisherThread,
-            bool keepSubscriberReferenceAlive = false, Predicate<TPayload> filter = null)
+        public void Subscribe(Action<TPayload> action)
         {
-            var subscription = new Subscription { Action = action, Option = threadOption, Filter = filter };
             lock (_subscriptions)
             {
-                _subscriptions.Add(subscription);
+                _subscriptions.Add(action);
             }
-            return subscription.Token;
         }
 
         public void Publish(TPayload payload)
         {
-            Subscription[] subscriptions;
+            Action<TPayload>[] subscriptions;
             lock (_subscriptions)
             {
                 subscriptions = _subscriptions.ToArray();
@@ -74,26 +59,7 @@ namespace Microsoft.Practices.Prism.PubSubEvents
                         continue;
                     }
                 }
-                if (s.Filter != null && !s.Filter(payload))
-                {
-                    continue;
-                }
-                if (s.Option == ThreadOption.BackgroundThread)
-                {
-                    Task.Run(() => s.Action(payload));
-                }
-                else
-                {
-                    s.Action(payload);
-                }
-            }
-        }
-
-        public void Unsubscribe(SubscriptionToken token)
-        {
-            lock (_subscriptions)
-            {
-                _subscriptions.RemoveAll(s => s.Token == token);
+                s(payload);
             }
         }
 
@@ -101,20 +67,8 @@ namespace Microsoft.Practices.Prism.PubSubEvents
         {
             lock (_subscriptions)
             {
-                int index = _subscriptions.FindIndex(s => s.Action == subscriber);
-                if (index >= 0)
-                {
-                    _subscriptions.RemoveAt(index);
-                }
+                _subscriptions.Remove(subscriber);
             }
-        }
-
-        private class Subscription
-        {
-            public readonly SubscriptionToken Token = new SubscriptionToken();
-            public Action<TPayload> Action;
-            public ThreadOption Option;
-            public Predicate<TPayload> Filter;
         }
     }
 }
