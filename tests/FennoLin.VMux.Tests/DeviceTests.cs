@@ -8,28 +8,19 @@ namespace FennoLin.VMux.Tests
     using System.Runtime.InteropServices;
     using System.Threading;
     using FennoLin.VMux.Core.Enums;
-    using FennoLin.VMux.Core.Helper;
     using FennoLin.VMux.Core.Interfaces;
     using FennoLin.VMux.Desktop.ViewModels;
     using FennoLin.VMux.Infrastructure.Common;
     using FennoLin.VMux.Infrastructure.Common.Ports;
-    using FennoLin.VMux.Infrastructure.Common.Ports.Output;
     using FennoLin.VMux.Infrastructure.Interfaces;
-    using FennoLin.VMux.Infrastructure.Logic;
-    using FennoLin.VMux.Infrastructure.Logic.Parser;
     using FennoLin.VMux.Infrastructure.Models.Channels;
     using FennoLin.VMux.Infrastructure.Models.Channels.ViewModels;
     using FennoLin.VMux.Infrastructure.Models.Devices.DeviceService;
     using FennoLin.VMux.Infrastructure.Models.Devices.ViewModels;
     using FennoLin.VMux.Infrastructure.Properties;
-    using FennoLin.VMux.Infrastructure.Services.UserDialogServices;
-    using FennoLin.VMux.Infrastructure.Services.ViewService;
     using FennoLin.VMux.Protocols.Globals;
-    using FennoLin.VMux.Protocols.OutputProtocols;
     using Microsoft.Practices.Prism.PubSubEvents;
     using Microsoft.Practices.Prism.Regions;
-    using Microsoft.Practices.Prism.UnityExtensions;
-    using Microsoft.Practices.ServiceLocation;
     using Microsoft.Practices.Unity;
     using Xunit;
     using ZalroLio;
@@ -86,36 +77,17 @@ namespace FennoLin.VMux.Tests
             _host.VirtualMuxExecutorReceivedEventHandler += (s, m) => _output.Add(m);
         }
 
-        // Wired as VMuxBootstrapper.ConfigureContainer does; the host's serial line stands where VirtualOutputComPort is.
+        // Wired as the executor tests wire it, with this machine's serial lines and the views.
         private IVirtualMuxExecutor NewExecutor()
         {
-            var c = _container = new UnityContainer();
-            global::Unity.UnityContainerExtensions.RegisterInstance<IAppSettings>(c, _settings);
+            var c = _container = ExecutorTests.Wire(_settings, _host);
             global::Unity.UnityContainerExtensions.RegisterInstance<IComportRepository>(c, _ports);
-            c.RegisterType<IEventAggregator, EventAggregator>(new ContainerControlledLifetimeManager());
-            c.RegisterType<IRegionManager, RegionManager>(new ContainerControlledLifetimeManager());
-            c.RegisterType<ManageCommunication>(new ContainerControlledLifetimeManager());
-            c.RegisterType<ICommunicationOutputFactory, CommunicationOutputFactory>(new ContainerControlledLifetimeManager(), new InjectionConstructor(
-                new Dictionary<OutputPortType, ICommunication> { { OutputPortType.Unknown, new UnknownOutputPort() }, { OutputPortType.ComPort, _host } }));
-            c.RegisterType<IVirtualMuxExecutor, VirtualMuxExecutor>(new ContainerControlledLifetimeManager());
-            c.RegisterType<IChannelCreator, ChannelCreator>(new ContainerControlledLifetimeManager());
-            c.RegisterType<IDialogService, DialogService>();
-            c.RegisterType<IPortFactory, PortFactory>(new ContainerControlledLifetimeManager());
-            c.RegisterType<IOutputProtocolStrategyFactory, OutputProtocolStrategyFactory>(new ContainerControlledLifetimeManager());
-            c.RegisterType<IDirectoryHelper, DirectoryHelper>();
-            c.RegisterType<IDeviceStringParseFactory, DeviceStringParseFactory>(new ContainerControlledLifetimeManager());
-            c.RegisterType<IViewService, ViewService>();
-            c.RegisterType<IDeviceFactory, MainDeviceFactory>();
-            c.RegisterType<IFischerDeviceFactory, FischerDeviceFactory>();
-            c.RegisterType<IMahrDeviceFactory, MahrDeviceFactory>();
-            c.RegisterType<IUsbDeviceFactory, UsbDeviceFactory>();
             c.RegisterType<IMahrDeviceView, View>();
             c.RegisterType<IMahrDeviceConfigView, View>();
             c.RegisterType<IUsbProbeDeviceView, View>();
             c.RegisterType<IUsbProbeConfigView, View>();
             c.RegisterType<ITesaTwinDeviceView, View>();
             c.RegisterType<ITesaTwinConfigView, View>();
-            ServiceLocator.SetLocatorProvider(() => new UnityServiceLocatorAdapter(c));
             _executor = c.Resolve<IVirtualMuxExecutor>();
             if (_executor.Port == null)
             {

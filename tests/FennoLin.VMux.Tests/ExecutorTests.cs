@@ -18,13 +18,17 @@ namespace FennoLin.VMux.Tests
     using FennoLin.VMux.Infrastructure.Models.Channels;
     using FennoLin.VMux.Infrastructure.Models.Devices.DeviceService;
     using FennoLin.VMux.Protocols.OutputProtocols;
+    using FennoLin.VMux.Infrastructure.Services.UserDialogServices;
+    using FennoLin.VMux.Infrastructure.Services.ViewService;
     using Microsoft.Practices.Prism.PubSubEvents;
+    using Microsoft.Practices.Prism.Regions;
     using Microsoft.Practices.Prism.UnityExtensions;
     using Microsoft.Practices.ServiceLocation;
     using Microsoft.Practices.Unity;
     using WindowsInput;
     using WindowsInput.Events;
     using Xunit;
+    using ZalroLio.CM;
 
     [Collection(nameof(ExecutorTests))]
     public class ExecutorTests
@@ -80,25 +84,34 @@ namespace FennoLin.VMux.Tests
         private IUnityContainer _container;
 
         // Wired as VMuxBootstrapper.ConfigureContainer does; the host's serial line stands where VirtualOutputComPort is.
-        internal IVirtualMuxExecutor NewExecutor()
+        internal static IUnityContainer Wire(IAppSettings settings, ICommunication host)
         {
-            var c = _container = new UnityContainer();
-            global::Unity.UnityContainerExtensions.RegisterInstance<IAppSettings>(c, _settings);
+            var c = new UnityContainer();
+            global::Unity.UnityContainerExtensions.RegisterInstance<IAppSettings>(c, settings);
             c.RegisterType<IEventAggregator, EventAggregator>(new ContainerControlledLifetimeManager());
+            c.RegisterType<IRegionManager, RegionManager>(new ContainerControlledLifetimeManager());
+            c.RegisterType<ManageCommunication>(new ContainerControlledLifetimeManager());
             c.RegisterType<IComportRepository, ComportCollection>(new ContainerControlledLifetimeManager());
             c.RegisterType<ICommunicationOutputFactory, CommunicationOutputFactory>(new ContainerControlledLifetimeManager(), new InjectionConstructor(
-                new Dictionary<OutputPortType, ICommunication> { { OutputPortType.Unknown, new UnknownOutputPort() }, { OutputPortType.Keyboard, new VirtualOutputKeyBoardPort() }, { OutputPortType.ComPort, _host } }));
+                new Dictionary<OutputPortType, ICommunication> { { OutputPortType.Unknown, new UnknownOutputPort() }, { OutputPortType.Keyboard, new VirtualOutputKeyBoardPort() }, { OutputPortType.ComPort, host } }));
             c.RegisterType<IVirtualMuxExecutor, VirtualMuxExecutor>(new ContainerControlledLifetimeManager());
+            c.RegisterType<IChannelCreator, ChannelCreator>(new ContainerControlledLifetimeManager());
+            c.RegisterType<IDialogService, DialogService>();
             c.RegisterType<IPortFactory, PortFactory>(new ContainerControlledLifetimeManager());
             c.RegisterType<IOutputProtocolStrategyFactory, OutputProtocolStrategyFactory>(new ContainerControlledLifetimeManager());
             c.RegisterType<IDirectoryHelper, DirectoryHelper>();
             c.RegisterType<IDeviceStringParseFactory, DeviceStringParseFactory>(new ContainerControlledLifetimeManager());
+            c.RegisterType<IViewService, ViewService>();
             c.RegisterType<IDeviceFactory, MainDeviceFactory>();
             c.RegisterType<IFischerDeviceFactory, FischerDeviceFactory>();
             c.RegisterType<IBlueWinDeviceFactory, BlueWinDeviceFactory>();
+            c.RegisterType<IMahrDeviceFactory, MahrDeviceFactory>();
+            c.RegisterType<IUsbDeviceFactory, UsbDeviceFactory>();
             ServiceLocator.SetLocatorProvider(() => new UnityServiceLocatorAdapter(c));
-            return c.Resolve<IVirtualMuxExecutor>();
+            return c;
         }
+
+        internal IVirtualMuxExecutor NewExecutor() => (_container = Wire(_settings, _host)).Resolve<IVirtualMuxExecutor>();
 
         // A Fischer gauge added as the shell's add-device command builds it, on a serial line of its own.
         private LinePort AddFischer(IVirtualMuxExecutor executor)
