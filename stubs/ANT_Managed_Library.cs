@@ -3,12 +3,24 @@ using System;
 
 namespace ANT_Managed_Library
 {
+    /// <summary>
+    /// Receives a channel response.
+    /// </summary>
     public delegate void dChannelResponseHandler(ANT_Response response);
 
+    /// <summary>
+    /// Receives a raw channel message.
+    /// </summary>
     public delegate void dRawChannelResponseHandler(ANT_Device.ANTMessage message, ushort messageSize);
 
+    /// <summary>
+    /// Receives a notification of the stick.
+    /// </summary>
     public delegate void dDeviceNotificationHandler(ANT_Device.DeviceNotificationCode notification, object notificationInfo);
 
+    /// <summary>
+    /// Finds no ANT USB stick.
+    /// </summary>
     public static class ANT_Common
     {
         public static void checkUnmanagedLibrary()
@@ -21,6 +33,9 @@ namespace ANT_Managed_Library
         }
     }
 
+    /// <summary>
+    /// An ANT library error.
+    /// </summary>
     public class ANT_Exception : Exception
     {
         public ANT_Exception(string exceptionDetail) : base(exceptionDetail)
@@ -28,17 +43,29 @@ namespace ANT_Managed_Library
         }
     }
 
+    /// <summary>
+    /// The ANT channel types and return codes called.
+    /// </summary>
     public static class ANT_ReferenceLibrary
     {
+        /// <summary>
+        /// ANT channel types.
+        /// </summary>
         public enum ChannelType : byte
         {
             BASE_Master_Transmit_0x10 = 0x10
         }
 
+        /// <summary>
+        /// Extended ANT channel types.
+        /// </summary>
         public enum ChannelTypeExtended : byte
         {
         }
 
+        /// <summary>
+        /// Results of an acknowledged send.
+        /// </summary>
         public enum MessagingReturnCode : byte
         {
             Fail = 0,
@@ -47,17 +74,26 @@ namespace ANT_Managed_Library
         }
     }
 
+    /// <summary>
+    /// A channel's status.
+    /// </summary>
     public struct ANT_ChannelStatus
     {
         public ANT_ReferenceLibrary.ChannelType ChannelType;
     }
 
+    /// <summary>
+    /// A channel response.
+    /// </summary>
     public class ANT_Response
     {
         public byte responseID;
         public byte[] messageContents;
     }
 
+    /// <summary>
+    /// An ANT stick's USB information.
+    /// </summary>
     public class ANT_DeviceInfo
     {
         public string printProductDescription()
@@ -71,18 +107,33 @@ namespace ANT_Managed_Library
         }
     }
 
+    /// <summary>
+    /// An ANT USB stick; none can be opened.
+    /// </summary>
     public class ANT_Device : IDisposable
     {
+        /// <summary>
+        /// Receives a serial error of the stick.
+        /// </summary>
         public delegate void dSerialErrorHandler(ANT_Device sender, serialErrorCode error, bool isCritical);
 
+        /// <summary>
+        /// Serial errors of an ANT stick.
+        /// </summary>
         public enum serialErrorCode
         {
         }
 
+        /// <summary>
+        /// Notifications of an ANT stick.
+        /// </summary>
         public enum DeviceNotificationCode : byte
         {
         }
 
+        /// <summary>
+        /// A raw ANT message.
+        /// </summary>
         public struct ANTMessage
         {
         }
@@ -119,7 +170,9 @@ namespace ANT_Managed_Library
         }
     }
 
-    // Only handed out by an opened ANT_Device, so none exists here; every request fails.
+    /// <summary>
+    /// Only handed out by an opened ANT_Device, so none exists here; every request fails.
+    /// </summary>
     public class ANT_Channel : IDisposable
     {
         public event dChannelResponseHandler channelResponse

@@ -4,15 +4,24 @@ using System.Collections.Generic;
 
 namespace Microsoft.Practices.Prism.PubSubEvents
 {
+    /// <summary>
+    /// The base of the aggregated events.
+    /// </summary>
     public abstract class EventBase
     {
     }
 
+    /// <summary>
+    /// Gives one event object per event type.
+    /// </summary>
     public interface IEventAggregator
     {
         TEventType GetEvent<TEventType>() where TEventType : EventBase, new();
     }
 
+    /// <summary>
+    /// Keeps one event object per event type.
+    /// </summary>
     public class EventAggregator : IEventAggregator
     {
         private readonly Dictionary<Type, EventBase> _events = new Dictionary<Type, EventBase>();
@@ -31,6 +40,9 @@ namespace Microsoft.Practices.Prism.PubSubEvents
         }
     }
 
+    /// <summary>
+    /// An event with a payload, published to its subscribers.
+    /// </summary>
     public class PubSubEvent<TPayload> : EventBase
     {
         private readonly List<Action<TPayload>> _subscriptions = new List<Action<TPayload>>();

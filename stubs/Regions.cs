@@ -8,16 +8,25 @@ using Microsoft.Practices.ServiceLocation;
 
 namespace Microsoft.Practices.Prism.Regions
 {
+    /// <summary>
+    /// Holds the named regions.
+    /// </summary>
     public interface IRegionManager
     {
         IRegionCollection Regions { get; }
     }
 
+    /// <summary>
+    /// The regions by name.
+    /// </summary>
     public interface IRegionCollection
     {
         IRegion this[string regionName] { get; }
     }
 
+    /// <summary>
+    /// A region holding views, one of them active.
+    /// </summary>
     public interface IRegion
     {
         IEnumerable<object> ActiveViews { get; }
@@ -35,6 +44,9 @@ namespace Microsoft.Practices.Prism.Regions
         object GetView(string viewName);
     }
 
+    /// <summary>
+    /// Holds the regions; its RegionName attached property shows a region in a ContentControl.
+    /// </summary>
     public class RegionManager : IRegionManager
     {
         public static readonly DependencyProperty RegionNameProperty = DependencyProperty.RegisterAttached(
@@ -55,7 +67,9 @@ namespace Microsoft.Practices.Prism.Regions
             }
         }
 
-        // No shell declares the regions here, so a region comes into being when first asked for.
+        /// <summary>
+        /// A region comes into being when first asked for, by the shell's RegionName or by a view model.
+        /// </summary>
         private class RegionCollection : IRegionCollection
         {
             private readonly Dictionary<string, IRegion> _regions = new Dictionary<string, IRegion>();
@@ -78,6 +92,9 @@ namespace Microsoft.Practices.Prism.Regions
         }
     }
 
+    /// <summary>
+    /// A region with one active view.
+    /// </summary>
     public class Region : IRegion
     {
         private readonly List<object> _views = new List<object>();

@@ -3,6 +3,9 @@ using CommonServiceLocator;
 
 namespace Microsoft.Practices.ServiceLocation
 {
+    /// <summary>
+    /// The current service locator.
+    /// </summary>
     public static class ServiceLocator
     {
         public static IServiceLocator Current => CommonServiceLocator.ServiceLocator.Current;

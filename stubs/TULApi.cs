@@ -4,12 +4,27 @@ using System.Text;
 
 namespace ZalroLio
 {
+    /// <summary>
+    /// The TUL library calls ZalroLio makes; no base station answers.
+    /// </summary>
     public static class TULApi
     {
+        /// <summary>
+        /// Receives an event of the library with its values.
+        /// </summary>
         public delegate void CommunicationEventDelegate(int nEvent, int nCount, IntPtr nzValues);
 
+        /// <summary>
+        /// How a base accepts probes.
+        /// </summary>
         public enum AttachOption { TUL_ATTACH_REJECT_DISASSOCIATED_WS, TUL_ATTACH_ACCEPT_DISASSOCIATED_WS }
+        /// <summary>
+        /// Base station types.
+        /// </summary>
         public enum BaseType { TUL_BASE_UNKNOWN, BP1000, Twin }
+        /// <summary>
+        /// The events the library sends to its callback.
+        /// </summary>
         public enum EventId
         {
             TUL_EVENT_BOX_ADDED, TUL_EVENT_BOX_REMOVED, TUL_EVENT_SYNC_START, TUL_EVENT_SYNC_END, TUL_EVENT_SYNC_FAILED,
@@ -18,9 +33,21 @@ namespace ZalroLio
         }
         public enum INT_EXT__MODE { TUL_INT, TUL_EXT }
         public enum MEASURE_MODE { TUL_STATIC, TUL_DYN_AVG, TUL_DYN_MAX, TUL_DYN_MIN, TUL_DYN_RNG, TUL_DC_OUTPUT }
+        /// <summary>
+        /// Special measure counts.
+        /// </summary>
         public enum MeasureSpecialValue { TUL_STOP_MEASURING, TUL_DO_MEASURE_ONCE, TUL_DO_MEASURES_FOREVER }
+        /// <summary>
+        /// A base's measure state.
+        /// </summary>
         public enum MeasureState { TUL_IDLE_MEASURE, TUL_STOP_MEASURE, TUL_MEASURING }
+        /// <summary>
+        /// A wireless probe's mode.
+        /// </summary>
         public enum ProbeMode { MODE_OFF, MODE_DS_STANDBY, MODE_DS_SLOW_ACQUISITION, MODE_DS_FAST_ACQUISITION }
+        /// <summary>
+        /// A wireless probe's status.
+        /// </summary>
         public enum ProbeStatus { TUL_ATTACHED, TUL_DETACHED, TUL_ASSOCIATED, TUL_DISASSOCIATED }
         public enum RANGE_VALUES { TUL_2MM_RANGE, TUL_02MM_RANGE, TUL_PROBE_SUPPLY_OSC, TUL_PROBE_SUPPLY_LESS_OSC, TUL_NO_CHANGE }
         public enum STANDALONE_MODE { TUL_DISABLED, TUL_ENABLED }

@@ -9,10 +9,16 @@ using Unity.Strategies;
 
 namespace Microsoft.Practices.Unity
 {
+    /// <summary>
+    /// The Unity container under its Prism 5 name.
+    /// </summary>
     public interface IUnityContainer : global::Unity.IUnityContainer
     {
     }
 
+    /// <summary>
+    /// A Unity container that can resolve itself and fills [Dependency] properties.
+    /// </summary>
     public class UnityContainer : global::Unity.UnityContainer, IUnityContainer
     {
         public UnityContainer()
@@ -22,10 +28,16 @@ namespace Microsoft.Practices.Unity
         }
     }
 
+    /// <summary>
+    /// One instance per container.
+    /// </summary>
     public class ContainerControlledLifetimeManager : global::Unity.Lifetime.ContainerControlledLifetimeManager
     {
     }
 
+    /// <summary>
+    /// Picks the constructor to call.
+    /// </summary>
     public class InjectionConstructor : global::Unity.Injection.InjectionConstructor
     {
         public InjectionConstructor(params object[] parameterValues) : base(parameterValues)
@@ -33,11 +45,17 @@ namespace Microsoft.Practices.Unity
         }
     }
 
+    /// <summary>
+    /// Marks a property the container fills.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Property)]
     public sealed class DependencyAttribute : Attribute
     {
     }
 
+    /// <summary>
+    /// The registration and resolve forms the code calls.
+    /// </summary>
     public static class UnityContainerExtensions
     {
         public static IUnityContainer RegisterType<TFrom, TTo>(this IUnityContainer container, params InjectionMember[] injectionMembers) where TTo : TFrom
@@ -69,7 +87,9 @@ namespace Microsoft.Practices.Unity
         }
     }
 
-    // Fills the properties marked [Dependency] of each object the container builds.
+    /// <summary>
+    /// Fills the properties marked [Dependency] of each object the container builds.
+    /// </summary>
     internal class DependencyPropertyExtension : UnityContainerExtension
     {
         protected override void Initialize()
@@ -77,6 +97,9 @@ namespace Microsoft.Practices.Unity
             Context.Strategies.Add(new DependencyPropertyStrategy(), UnityBuildStage.Initialization);
         }
 
+        /// <summary>
+        /// Sets the [Dependency] properties of a built object.
+        /// </summary>
         private class DependencyPropertyStrategy : BuilderStrategy
         {
             public override void PostBuildUp(ref BuilderContext context)

@@ -9,6 +9,9 @@ using Microsoft.Practices.Unity;
 
 namespace Microsoft.Practices.Prism.UnityExtensions
 {
+    /// <summary>
+    /// Sets up the container and the service locator, then creates and shows the shell.
+    /// </summary>
     public abstract class UnityBootstrapper
     {
         public IUnityContainer Container { get; protected set; }
@@ -42,6 +45,9 @@ namespace Microsoft.Practices.Prism.UnityExtensions
         }
     }
 
+    /// <summary>
+    /// A service locator over the Unity container.
+    /// </summary>
     public class UnityServiceLocatorAdapter : ServiceLocatorImplBase
     {
         private readonly IUnityContainer _container;

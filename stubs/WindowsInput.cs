@@ -5,6 +5,9 @@ using WindowsInput.Events;
 
 namespace WindowsInput
 {
+    /// <summary>
+    /// Keeps what would be typed.
+    /// </summary>
     public static class Simulate
     {
         // What Invoke would have typed, in order: a string for text, a KeyCode for a key.
@@ -16,6 +19,9 @@ namespace WindowsInput
         }
     }
 
+    /// <summary>
+    /// Collects the keys and text to type.
+    /// </summary>
     public class EventBuilder
     {
         private readonly List<object> _events = new List<object>();
@@ -48,6 +54,9 @@ namespace WindowsInput
 
 namespace WindowsInput.Events
 {
+    /// <summary>
+    /// The keys the code types.
+    /// </summary>
     public enum KeyCode
     {
         Tab = 0x09,

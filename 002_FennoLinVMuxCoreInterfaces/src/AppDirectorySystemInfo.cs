@@ -3,6 +3,9 @@ using System.IO;
 
 namespace FennoLin.VMux.Core
 {
+    /// <summary>
+    /// The program's name prefix, its folder and its data folders.
+    /// </summary>
     public static class AppDirectorySystemInfo
     {
         public static string AppNamePrefix => "VMux";

@@ -1,5 +1,8 @@
 namespace FennoLin.VMux.Core
 {
+    /// <summary>
+    /// The program's folders under the user's application data.
+    /// </summary>
     public enum AppSpecialFolder
     {
         UsersApplicationData,

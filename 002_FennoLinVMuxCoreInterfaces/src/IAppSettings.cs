@@ -4,6 +4,9 @@ using WindowsInput.Events;
 
 namespace FennoLin.VMux.Core.Interfaces
 {
+    /// <summary>
+    /// The program's settings as the other parts read and write them.
+    /// </summary>
     public interface IAppSettings
     {
         bool IsSystray { get; set; }

@@ -125,7 +125,7 @@ namespace FennoLin.VMux.Tests
                     // async void that fails here, and that the test's sync context would wait for.
                     var context = SynchronizationContext.Current;
                     SynchronizationContext.SetSynchronizationContext(null);
-                    Record.Exception(() => mahr.ApplyCommand.Execute(null));
+                    Assert.IsType<FileNotFoundException>(Record.Exception(() => mahr.ApplyCommand.Execute(null)));
                     SynchronizationContext.SetSynchronizationContext(context);
                     break;
                 case UsbConfigViewModel usb:
@@ -239,9 +239,9 @@ namespace FennoLin.VMux.Tests
             TULApi.CapId = "T7";
 
             Send(callback, TULApi.EventId.TUL_EVENT_BOX_ADDED, "BPWX1");
-            // On a cap event the device then marks its channel alive on the WPF dispatcher, which fails here.
-            Record.Exception(() => Send(callback, TULApi.EventId.TUL_EVENT_CAP_ADDED, "BPWX1", "CAP_3"));
-            Record.Exception(() => Send(callback, TULApi.EventId.TUL_EVENT_CAP_DATA, "BPWX1", "CAP_3", "-1.25"));
+            Send(callback, TULApi.EventId.TUL_EVENT_CAP_ADDED, "BPWX1", "CAP_3");
+            // After sending the value the device marks its channel alive on the WPF dispatcher, which fails here.
+            Assert.IsType<FileNotFoundException>(Record.Exception(() => Send(callback, TULApi.EventId.TUL_EVENT_CAP_DATA, "BPWX1", "CAP_3", "-1.25")));
 
             Assert.Equal(new[] { "04MW -001.2500" }, _output);
         }

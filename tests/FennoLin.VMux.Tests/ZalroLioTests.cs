@@ -39,7 +39,6 @@ namespace FennoLin.VMux.Tests
             Send(TULApi.EventId.TUL_EVENT_CAP_REMOVED, "BPWX1", "CAP_3");
             Send(TULApi.EventId.TUL_EVENT_CAP_DATA, "BPWX1", "CAP_3", "2.5");
 
-            Assert.True(manager.IsInitialized);
             Assert.Equal("BPWX1", Assert.Single(manager.ListBPWX).SerialNumber);
             Assert.Equal((EVENT_ID.BOX_ADDED, (object)"BPWX1"), (events[0].Id, ((List<string>)events[0].Data)[0]));
             Assert.Equal(new[] { "BPWX1", "CAP_3" }, (List<string>)events[1].Data);

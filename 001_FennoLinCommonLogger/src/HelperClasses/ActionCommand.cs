@@ -3,6 +3,9 @@ namespace FennoLin.Common.HelperClasses
     using System;
     using System.Windows.Input;
 
+    /// <summary>
+    /// A command that runs an action when its condition allows it.
+    /// </summary>
     public class ActionCommand : ICommand
     {
         private readonly Action<object> _execute;

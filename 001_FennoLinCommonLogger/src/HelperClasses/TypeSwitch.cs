@@ -2,9 +2,14 @@ namespace FennoLin.Common.HelperClasses
 {
     using System;
 
-    // Runs the first case whose type the source is an instance of, else the default case.
+    /// <summary>
+    /// Runs the first case whose type the source is an instance of, else the default case.
+    /// </summary>
     public static class TypeSwitch
     {
+        /// <summary>
+        /// One case: the type to match, or the default, and its action.
+        /// </summary>
         public class CaseInfo
         {
             public bool IsDefault { get; set; }

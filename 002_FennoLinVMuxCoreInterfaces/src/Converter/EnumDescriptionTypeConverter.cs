@@ -4,7 +4,9 @@ using System.Globalization;
 
 namespace FennoLin.VMux.Core.Converter
 {
-    // Shows an enum value by its Description attribute, else by its name.
+    /// <summary>
+    /// Shows an enum value by its Description attribute, else by its name.
+    /// </summary>
     public class EnumDescriptionTypeConverter : EnumConverter
     {
         public EnumDescriptionTypeConverter(Type type) : base(type)

@@ -4,7 +4,9 @@ using System.Resources;
 
 namespace FennoLin.VMux.Core.Converter
 {
-    // A description read from the resources of resourceType under the given key.
+    /// <summary>
+    /// A description read from the resources of resourceType under the given key.
+    /// </summary>
     public class LocalizedDescriptionAttribute : DescriptionAttribute
     {
         private readonly ResourceManager _resourceManager;

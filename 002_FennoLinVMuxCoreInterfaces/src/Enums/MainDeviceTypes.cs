@@ -1,5 +1,8 @@
 namespace FennoLin.VMux.Core.Enums
 {
+    /// <summary>
+    /// The device families a user can add.
+    /// </summary>
     public enum MainDeviceTypes
     {
         None,

@@ -1,5 +1,8 @@
 namespace FennoLin.VMux.Core.Enums
 {
+    /// <summary>
+    /// The multiplexer protocols spoken on the output port.
+    /// </summary>
     public enum OutputProtocolType
     {
         EuroMux,

@@ -1,6 +1,8 @@
 namespace FennoLin.VMux.Core.Enums
 {
-    // What a device or channel is, and which parser reads it.
+    /// <summary>
+    /// What a device or channel is, and which parser reads it.
+    /// </summary>
     public enum ParserTypes
     {
         Unset,

@@ -3,6 +3,9 @@ using Microsoft.Practices.Prism.PubSubEvents;
 
 namespace FennoLin.VMux.Core
 {
+    /// <summary>
+    /// Published when the user selects a device.
+    /// </summary>
     public class DeviceSelectionMessage : PubSubEvent<IDevice>
     {
     }

@@ -4,6 +4,9 @@ using FennoLin.Common.Logger;
 
 namespace FennoLin.VMux.Core.Helper
 {
+    /// <summary>
+    /// Runs a task without waiting for it.
+    /// </summary>
     public static class AsyncRunHelper
     {
         // Runs a task without waiting for it; an exception goes to onError, or to the log when there is none.

@@ -4,6 +4,9 @@ using FennoLin.VMux.Core.Interfaces;
 
 namespace FennoLin.VMux.Core.Helper
 {
+    /// <summary>
+    /// Checks that a folder exists and can be written to.
+    /// </summary>
     public class DirectoryHelper : IDirectoryHelper
     {
         // Valid when the folder exists and a file can be written there; the path is returned ending with a separator.

@@ -3,7 +3,9 @@ using System.Text.Json;
 
 namespace FennoLin.VMux.Core.Serializations
 {
-    // Saves and loads objects as <path>.json with System.Text.Json.
+    /// <summary>
+    /// Saves and loads objects as <path>.json with System.Text.Json.
+    /// </summary>
     public static class JsonSerializerCoreHelper
     {
         public static void SerializeObject<T>(T obj, string path)

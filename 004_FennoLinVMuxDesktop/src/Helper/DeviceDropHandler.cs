@@ -2,7 +2,9 @@ using FennoLin.VMux.Core.Interfaces;
 
 namespace FennoLin.VMux.Desktop.Helper
 {
-    // Moves a dragged device to the drop position within its list.
+    /// <summary>
+    /// Moves a dragged device to the drop position within its list.
+    /// </summary>
     public class DeviceDropHandler : ListDropHandler<IDevice>
     {
     }

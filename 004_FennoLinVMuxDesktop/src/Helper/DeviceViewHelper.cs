@@ -7,7 +7,9 @@ using Microsoft.Practices.ServiceLocation;
 
 namespace FennoLin.VMux.Desktop.Helper
 {
-    // A device type's detail view: the one the region holds under the name the config view models use, else a new one added under it.
+    /// <summary>
+    /// A device type's detail view: the one the region holds under the name the config view models use, else a new one added under it.
+    /// </summary>
     public class DeviceViewHelper : IDeviceViewHelper
     {
         private readonly IRegionManager _regionManager;

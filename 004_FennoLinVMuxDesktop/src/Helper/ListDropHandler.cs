@@ -4,7 +4,9 @@ using GongSolutions.Wpf.DragDrop;
 
 namespace FennoLin.VMux.Desktop.Helper
 {
-    // Moves a dragged item of type T to the drop position within its list.
+    /// <summary>
+    /// Moves a dragged item of type T to the drop position within its list.
+    /// </summary>
     public class ListDropHandler<T> : IDropTarget
     {
         public void DragOver(IDropInfo dropInfo)

@@ -6,6 +6,9 @@ using WindowsInput.Events;
 
 namespace FennoLin.VMux.Desktop.Properties
 {
+    /// <summary>
+    /// The program's user settings, saved in user.config.
+    /// </summary>
     public sealed class Settings : ApplicationSettingsBase
     {
         private static readonly Settings defaultInstance = (Settings)Synchronized(new Settings());

@@ -7,6 +7,9 @@ using FennoLin.VMux.Infrastructure.Interfaces.ViewModelInterfaces;
 
 namespace FennoLin.VMux.Desktop.ViewModels
 {
+    /// <summary>
+    /// Adds a device of the chosen main device type.
+    /// </summary>
     public class DeviceAddViewModel : CommonNotification, IDeviceAddViewModel
     {
         public DeviceAddViewModel(IDeviceFactory deviceFactory)

@@ -3,6 +3,9 @@ using FennoLin.VMux.Infrastructure.Interfaces;
 
 namespace FennoLin.VMux.Desktop.Views
 {
+    /// <summary>
+    /// Interaction logic for FischerDeviceView.xaml
+    /// </summary>
     public partial class FischerDeviceView : UserControl, IFischerDeviceView
     {
         public FischerDeviceView()

@@ -3,6 +3,9 @@ using FennoLin.VMux.Infrastructure.Interfaces;
 
 namespace FennoLin.VMux.Desktop.Views
 {
+    /// <summary>
+    /// Interaction logic for MahrDeviceView.xaml
+    /// </summary>
     public partial class MahrDeviceView : UserControl, IMahrDeviceView
     {
         public MahrDeviceView()

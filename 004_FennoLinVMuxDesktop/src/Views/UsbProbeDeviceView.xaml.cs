@@ -3,6 +3,9 @@ using FennoLin.VMux.Infrastructure.Interfaces;
 
 namespace FennoLin.VMux.Desktop.Views
 {
+    /// <summary>
+    /// Interaction logic for UsbProbeDeviceView.xaml
+    /// </summary>
     public partial class UsbProbeDeviceView : UserControl, IUsbProbeDeviceView
     {
         public UsbProbeDeviceView()

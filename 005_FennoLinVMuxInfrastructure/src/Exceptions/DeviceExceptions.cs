@@ -12,6 +12,9 @@ namespace FennoLin.VMux.Infrastructure.Exceptions
 		}
 	}
 
+	/// <summary>
+	/// Raised when a second Bluetooth device is added.
+	/// </summary>
 	public class BluetoothDeviceAlreadyInUseException : Exception
 	{
 	}

@@ -65,16 +65,25 @@ namespace FennoLin.VMux.Infrastructure.Exceptions
         public BleReadByGroupTypeException(string s) : base(s) { }
     }
 
+    /// <summary>
+    /// Raised when a characteristic offers no notifications.
+    /// </summary>
     class BleWinCharacteristicNotSupportingNotificationException : Exception
     {
         public BleWinCharacteristicNotSupportingNotificationException(string exc) : base(exc) { }
     }
 
+    /// <summary>
+    /// Raised when a measurement request could not be written.
+    /// </summary>
     class BleWinRequestMeasurementFailedException : Exception
     {
         public BleWinRequestMeasurementFailedException(string exc) : base(exc) { }
     }
 
+    /// <summary>
+    /// Carries only a message.
+    /// </summary>
     class FennoLinException : Exception
     {
         public FennoLinException(string exc) : base(exc) { }

@@ -19,6 +19,9 @@ namespace FennoLin.VMux.Infrastructure.Interfaces
         void SavePluginSettings();
     }
 
+    /// <summary>
+    /// A receiver of an input plugin.
+    /// </summary>
     public interface IInputPluginBase
     {
     }

@@ -2,6 +2,9 @@ using FennoLin.VMux.Core.Enums;
 
 namespace FennoLin.VMux.Protocols.Globals
 {
+    /// <summary>
+    /// Default port and channel values.
+    /// </summary>
     public static class GlobalValues
     {
         public static int DataBits = 8;

@@ -88,12 +88,12 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
                     break;
 
                 default:
-                    // Any event type other than NoChange and Removal throws here, before
+                    // Any event type other than Insertion and Removal throws here, before
                     // subscribers are notified.
                     throw new ArgumentOutOfRangeException();
             }
 
-            // Subscribers are notified for NoChange too, and only after the registry has been
+            // Subscribers are notified for Insertion too, and only after the registry has been
             // pruned, so handlers see the registry without the removed ports.
             OnComportPortNamesChanged(e);
         }

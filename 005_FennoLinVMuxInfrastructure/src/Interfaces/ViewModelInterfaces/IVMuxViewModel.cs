@@ -2,6 +2,9 @@ using System;
 
 namespace FennoLin.VMux.Infrastructure.Interfaces.ViewModelInterfaces
 {
+    /// <summary>
+    /// The main window's view model.
+    /// </summary>
     public interface IVMuxViewModel
     {
         event Action HideWindowAction;

@@ -109,7 +109,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 IsActive = true
             };
 
-            // Every known micrometer size is read as a float; only the size is stored on the
+            // Every known micrometer size uses ValueFormat.F3; only the size is stored on the
             // channel.
             switch (microMeter)
             {
@@ -156,7 +156,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 IsActive = true
             };
 
-            // Both dial gauge ranges are read as floats.
+            // Both dial gauge ranges use ValueFormat.F3.
             switch (dialGauge)
             {
                 case HctPriralorDialGaugeType.DI125:
@@ -195,7 +195,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 IsActive = true
             };
 
-            // All caliper lengths are read as signed shorts, unlike the float micrometers and dial
+            // All caliper lengths use ValueFormat.F2, unlike the F3 micrometers and dial
             // gauges.
             switch (dialGauge)
             {
@@ -241,11 +241,11 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 IsManualSendData = true
             };
 
-            // The value width depends on the wrench model: Tw1 to Tw3 send signed shorts, Tw4 to
-            // Tw6 signed longs.
+            // The value format depends on the wrench model: TW012 to TW050 use F2, TW100 to
+            // TW340 F1.
             switch (hctTorqueWrenchType)
             {
-                // Undefined parses successfully but gives no channel.
+                // Unknown parses successfully but gives no channel.
                 case HctTorqueWrenchType.Unknown:
                     blePriralorWrenchChannel = null;
                     break;
@@ -286,7 +286,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         private BleGarantWrenchChannel GetGarantTorqueWrenchByName(string[] deviceNameAttributes, BluetoothLEDevice device)
         {
             // Garant names carry the model in part 0 after a one character prefix, for example
-            // "XTw3-123" would give "Tw3" to parse against the Priralor wrench enum. An empty part 0
+            // "XTW050-123" would give "TW050" to parse against the Priralor wrench enum. An empty part 0
             // makes Substring throw, which the caller logs.
             if (!Enum.TryParse(deviceNameAttributes[0].Substring(1,deviceNameAttributes[0].Length-1), out HctTorqueWrenchType torqueWrenchType))
             {
@@ -305,7 +305,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             };
 
             // Garant wrenches reuse the Priralor wrench enum, so the same model-to-format mapping
-            // applies: Tw1 to Tw3 as signed short, Tw4 to Tw6 as signed long.
+            // applies: TW012 to TW050 as F2, TW100 to TW340 as F1.
             switch (torqueWrenchType)
             {
                 case HctTorqueWrenchType.Unknown:

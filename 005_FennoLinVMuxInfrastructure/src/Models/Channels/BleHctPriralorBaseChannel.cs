@@ -366,7 +366,7 @@ public abstract class BleHctPriralorBaseChannel : BleWinChannel
 
     /// <summary>
     /// Because this is async void, exceptions cannot reach the caller. Each failure is therefore
-    /// caught here and turned into the Failed state with IsAlive set to false.
+    /// caught here and turned into the Disconnected state with IsAlive set to false.
     /// </summary>
     protected override async void EnableAsync()
     {
@@ -387,7 +387,7 @@ public abstract class BleHctPriralorBaseChannel : BleWinChannel
                 exc, nameof(EnableAsync), DeviceName,
                 "BleWinSubscribeNotificationException Exception Handling. ");
             // State and IsAlive change together under LockObject so that other threads never see
-            // Failed while IsAlive is still true.
+            // Disconnected while IsAlive is still true.
             lock (LockObject)
             {
                 ChannelState = BleDeviceState.Disconnected;

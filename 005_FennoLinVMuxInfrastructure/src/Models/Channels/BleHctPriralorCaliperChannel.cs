@@ -143,7 +143,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 		        if (result)
 		        {
 			        // ChannelState is written under LockObject so it never changes while other
-			        // code holds that lock. The state becomes Initialized only when the
+			        // code holds that lock. The state becomes Connected only when the
 			        // subscription reports success.
 			        lock (LockObject)
 				        ChannelState = BleDeviceState.Connected;

@@ -50,9 +50,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             BleDevice = await Windows.Devices.Bluetooth.BluetoothLEDevice.FromBluetoothAddressAsync(Address)
                 .AsTask();
 
-            // Null is replaced by an empty BleWinDevice so later code never holds a null Device;
-            // characteristics are left uninitialised, which makes later polls report the timeout
-            // reading.
+            // A device that can't be reached is only logged; its characteristics are left
+            // uninitialised, which makes later polls report the timeout reading.
             if (BleDevice == null)
             {
                 MessageLogger<BleTesaWinChannel>.LogWarning("ConnectAsync", DeviceName, "Could not connect to the device");
@@ -87,7 +86,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 catch (BleWinSubscribeNotificationException ex)
                 {
                     MessageLogger<BleTesaWinChannel>.LogError(ex, "EnableAsync", DeviceName, "BleWinSubscribeNotification Exception Handling. ");
-                    // Any subscription failure marks the channel Down and not alive under the
+                    // Any subscription failure marks the channel Disconnected and not alive under the
                     // lock, so later polls report the timeout reading instead of writing to the
                     // gauge.
                     lock (LockObject)
@@ -155,14 +154,14 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             {
                 await SubscribeCharacteristicForNotification(TxCharacteristic, TxCharacteristicOnValueChanged);
 
-                // The state becomes Up only after the subscription succeeded.
+                // The state becomes Connected only after the subscription succeeded.
                 lock (LockObject)
                     ChannelState = Protocols.Globals.BleDeviceState.Connected;
             }
             catch (Exception ex)
             {
                 MessageLogger<BleTesaWinChannel>.LogError(ex, "InitializeTxCharacteristicAsync", DeviceName, "Exception Handling. ");
-                // Rethrown so EnableAsync can mark the channel Down.
+                // Rethrown so EnableAsync can mark the channel Disconnected.
                 throw;
             }
 

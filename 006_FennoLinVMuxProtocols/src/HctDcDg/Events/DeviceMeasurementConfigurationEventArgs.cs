@@ -2,6 +2,9 @@ using FennoLin.VMux.Protocols.Hct.Enums;
 
 namespace FennoLin.VMux.Protocols.HctDcDg.Events
 {
+    /// <summary>
+    /// A DcDg measurement configuration; reads the standard measurement unit.
+    /// </summary>
     public class DeviceMeasurementConfigurationEventArgs : HctMainDcDgEventArgs
     {
         // StandardMeasureUnit (0x2000) is the first byte of the block.

@@ -3,6 +3,9 @@ using FennoLin.VMux.Protocols.Hct.Enums;
 
 namespace FennoLin.VMux.Protocols.HctDcDg.Events
 {
+    /// <summary>
+    /// A DcDg measurement result; reads the raw distance.
+    /// </summary>
     public class DeviceMeasurementResultEventArgs : HctMainDcDgEventArgs
     {
         // MeasurementResultDistance (0x2408) is a 4-byte raw reading at byte 8 of the block.

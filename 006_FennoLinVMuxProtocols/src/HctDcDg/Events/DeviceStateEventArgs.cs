@@ -2,6 +2,9 @@ using FennoLin.VMux.Protocols.Hct.Enums;
 
 namespace FennoLin.VMux.Protocols.HctDcDg.Events
 {
+    /// <summary>
+    /// A DcDg device state; reads the battery level.
+    /// </summary>
     public class DeviceStateEventArgs : HctMainDcDgEventArgs
     {
         public int BatteryLevel => IsWholeMessage ? DataArray[0] : -1;

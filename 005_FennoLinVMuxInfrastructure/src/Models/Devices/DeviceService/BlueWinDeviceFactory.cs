@@ -108,7 +108,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                         dev.Channels.Add(ch);
                         
                         // Torque wrench channels carry a second angle channel. It is named after
-                        // the wrench, for example "Wrench 1" gives "Wrench 1-Angle". This must run
+                        // the wrench, for example "Wrench 1" gives "Wrench 1 Angle of rotation". This must run
                         // after GetBleWinChannels has set DeviceName, or the suffix would go onto
                         // the constructor default.
                         var chanHctPriralor = ch as BleHctWrenchBaseChannel;
@@ -448,8 +448,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
         }
 
         /// <summary>
-        /// Sets the value format according to the wrench mode. Garant manual 1 uses Type0, the
-        /// other Garant modes use Type2, and all Priralor modes use Type1. The mode type does not need
+        /// Sets the value format according to the wrench mode. Unknown uses F0, TW012, TW030 and
+        /// TW050 use F2, and TW100, TW200 and TW340 use F1. The mode type does not need
         /// to match the channel class, so a Garant channel accepts a Priralor mode.
         /// </summary>
         private static void SetTorqueWrench(HctTorqueWrenchType hctTorqueWrenchType, BleHctWrenchBaseChannel wrench, 
@@ -496,8 +496,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                         "GetGarantTorqueWrenchByName : wrench type " + hctTorqueWrenchType + " unknown");
             }
             
-            // IsManualSendData is read only after a valid mode. An unknown mode throws before this
-            // line.
+            // IsManualSendData is read only after a valid mode. A mode outside the enum throws before
+            // this line.
             if (channelObject.TryGetProperty("IsManualSendData", out JsonElement mdf))
                 wrench.IsManualSendData = mdf.GetBoolean();
         }

@@ -127,7 +127,6 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                         catch (Exception ex)
                         {
                             MessageLogger<MahrDeviceFactory>.LogError(ex, "Eco Mode Error. Set Eco Mode = No");
-                            // The fallback is EcoOffChannel3, whatever the log text says.
                             parsedChannel.EcoMode = EcoMode.No;
                         }
 

@@ -112,10 +112,6 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
         {
             return true;
         }
-        public override void Dispose()
-        {
-            throw new NotImplementedException();
-        }
 
         /// <summary>
         /// Virtual so a derived screen can supply the cancel behaviour.

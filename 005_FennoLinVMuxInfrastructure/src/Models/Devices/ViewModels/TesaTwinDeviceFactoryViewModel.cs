@@ -181,6 +181,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
 
         #region Dispose
 
+        /// <summary>
+        /// There is nothing to release; this only keeps the finalizer from running.
+        /// </summary>
+        public override void Dispose() => GC.SuppressFinalize(this);
 
         #endregion
     }
