@@ -166,6 +166,19 @@ namespace FennoLin.VMux.Tests
             Assert.Equal("", device.Parser.ParseChannel(channels[0], "02MW +0012.345\r"));
         }
 
+        [Fact]
+        public void ANewFischerDeviceTakesThePortPickedInTheDetailPane()
+        {
+            NewExecutor();
+            var detail = Resolve<DeviceDetailViewModel>();
+            var device = Build(MainDeviceTypes.Fischer);
+            Resolve<IEventAggregator>().GetEvent<FennoLin.VMux.Core.DeviceSelectionMessage>().Publish(device);
+
+            detail.ComportName = "COM3";
+
+            Assert.Same(_com3, device.CommunicationPort);
+        }
+
         [Theory]
         [InlineData("03", "03")]
         [InlineData("00", "00")]

@@ -107,6 +107,7 @@ namespace FennoLin.VMux.Tests
             c.RegisterType<IBlueWinDeviceFactory, BlueWinDeviceFactory>();
             c.RegisterType<IMahrDeviceFactory, MahrDeviceFactory>();
             c.RegisterType<IUsbDeviceFactory, UsbDeviceFactory>();
+            c.RegisterType<INewLineItemRepository, NewLineItemRepository>();
             ServiceLocator.SetLocatorProvider(() => new UnityServiceLocatorAdapter(c));
             return c;
         }

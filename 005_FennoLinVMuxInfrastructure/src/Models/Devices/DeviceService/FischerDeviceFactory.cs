@@ -45,6 +45,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             var device = new FischerDevice(deviceStringParseFactory, appSettings, eventAggregator)
             {
                 DeviceName = "DeltaScope",
+                PortConfig = DefaultPortConfig(),
                 Channels = {
                     new FischerChannel() {
                         ChannelNumber = 1,
@@ -113,16 +114,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
 
             // This uses the local GetPortConfig, which reads DataBaud as Int16 and does not read
             // Parity, unlike JsonObjectRecoverHelper.
-            vmuxDevice.PortConfig = GetPortConfig(root, "PortConfig") ?? new VirtualPortConfig()
-            {
-                PortName = string.Empty,
-                DataBits = 8,
-                DataBaud = 9600,
-                NewLineCharString = Protocols.Globals.GlobalStrings.Cr,
-                NewLineCharStringOut = Protocols.Globals.GlobalStrings.CrLf,
-                ReadTimeOut = -1,
-                WriteTimeOut = 500,
-            };
+            vmuxDevice.PortConfig = GetPortConfig(root, "PortConfig") ?? DefaultPortConfig();
 
             // The port is registered only when a "CommunicationPort" object exists. Otherwise the
             // device is added without a port, even if "PortConfig" names one.
@@ -175,6 +167,20 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             }
             virtualMuxExecutor.AddDevices(vmuxDevice);
         }
+        /// <summary>
+        /// The port settings of a new device and of a saved one without "PortConfig": no port name yet.
+        /// </summary>
+        static IPortConfig DefaultPortConfig() => new VirtualPortConfig()
+        {
+            PortName = string.Empty,
+            DataBits = 8,
+            DataBaud = 9600,
+            NewLineCharString = Protocols.Globals.GlobalStrings.Cr,
+            NewLineCharStringOut = Protocols.Globals.GlobalStrings.CrLf,
+            ReadTimeOut = -1,
+            WriteTimeOut = 500,
+        };
+
         /// <summary>
         /// Returns null when the property is absent. Otherwise it returns a new config in which
         /// keys that are not present keep the VirtualPortConfig defaults.
