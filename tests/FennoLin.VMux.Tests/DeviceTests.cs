@@ -18,6 +18,7 @@ namespace FennoLin.VMux.Tests
     using FennoLin.VMux.Infrastructure.Models.Devices.DeviceService;
     using FennoLin.VMux.Infrastructure.Models.Devices.ViewModels;
     using FennoLin.VMux.Infrastructure.Properties;
+    using FennoLin.VMux.Infrastructure.Services.UserDialogServices;
     using FennoLin.VMux.Protocols.Globals;
     using Microsoft.Practices.Prism.PubSubEvents;
     using Microsoft.Practices.Prism.Regions;
@@ -101,7 +102,7 @@ namespace FennoLin.VMux.Tests
         // A device added as the shell's add-device command builds it.
         private IDevice Build(MainDeviceTypes type)
         {
-            new DeviceAddViewModel(Resolve<IDeviceFactory>()).AddDeviceCommand.Execute(type);
+            Resolve<DeviceAddViewModel>().AddDeviceCommand.Execute(type);
             return _executor.Devices.Last();
         }
 
@@ -177,6 +178,20 @@ namespace FennoLin.VMux.Tests
             detail.ComportName = "COM3";
 
             Assert.Same(_com3, device.CommunicationPort);
+        }
+
+        [Fact]
+        public void ASecondUsbDeviceIsReportedAndNotAdded()
+        {
+            NewExecutor();
+            var dialog = Fake<IDialogService>.Create();
+            global::Unity.UnityContainerExtensions.RegisterInstance(_container, dialog.Object);
+            Build(MainDeviceTypes.Usb);
+
+            Build(MainDeviceTypes.Usb);
+
+            Assert.Equal(Resources.OneDeviceInstanceOnly, dialog.Last("ShowMessage")[0]);
+            Assert.Single(_executor.Devices);
         }
 
         [Theory]

@@ -117,7 +117,7 @@ namespace FennoLin.VMux.Tests
         // A Fischer gauge added as the shell's add-device command builds it, on a serial line of its own.
         private LinePort AddFischer(IVirtualMuxExecutor executor)
         {
-            new DeviceAddViewModel(_container.Resolve<IDeviceFactory>()).AddDeviceCommand.Execute(MainDeviceTypes.Fischer);
+            _container.Resolve<DeviceAddViewModel>().AddDeviceCommand.Execute(MainDeviceTypes.Fischer);
             var line = new LinePort();
             executor.Devices.Last().CommunicationPort = line;
             return line;
