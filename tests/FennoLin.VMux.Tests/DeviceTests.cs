@@ -5,6 +5,7 @@ namespace FennoLin.VMux.Tests
     using System.Collections.ObjectModel;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
     using System.Runtime.InteropServices;
     using System.Threading;
     using FennoLin.VMux.Core.Enums;
@@ -225,6 +226,21 @@ namespace FennoLin.VMux.Tests
             channel.ConnectCommand.Execute(null);
 
             Assert.Equal((false, "MarCator 1087 Ri", Resources.AntDeviceNotAvailable, false), (device.CommunicationPort.IsPortOpen, channel.Description, channel.ErrorMessage, channel.IsInitialized));
+        }
+
+        [Fact]
+        public void AMahrPageThatIsNoReadingSendsNothingToTheOutputPort()
+        {
+            NewExecutor();
+            var channel = WithChannel(MainDeviceTypes.Mahr).Channels.Cast<MahrChannel>().Single();
+            _executor.Connect();
+            // The channel hands each 9-byte ANT page on as its response handler does, which needs the ANT stick.
+            var handOn = typeof(ChannelBase).GetMethod("OnDataReceived", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            handOn.Invoke(channel, new object[] { channel, "00-00-00-10-01-00-00-00-00" });
+            handOn.Invoke(channel, new object[] { channel, "00-00-00-DB-30-34-12-00-00" });
+
+            Assert.Equal(new[] { "01MW +0001.234" }, _output);
         }
 
         [Fact]

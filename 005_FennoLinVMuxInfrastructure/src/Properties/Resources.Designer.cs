@@ -708,7 +708,7 @@ namespace FennoLin.VMux.Infrastructure.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No valid data..
+        ///   Looks up a localized string similar to no valid data.
         /// </summary>
         public static string NoValidData {
             get {
