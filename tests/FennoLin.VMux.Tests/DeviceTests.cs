@@ -8,6 +8,7 @@ namespace FennoLin.VMux.Tests
     using System.Reflection;
     using System.Runtime.InteropServices;
     using System.Threading;
+    using ANT_Managed_Library;
     using FennoLin.VMux.Core.Enums;
     using FennoLin.VMux.Core.Interfaces;
     using FennoLin.VMux.Desktop.ViewModels;
@@ -241,6 +242,21 @@ namespace FennoLin.VMux.Tests
             handOn.Invoke(channel, new object[] { channel, "00-00-00-DB-30-34-12-00-00" });
 
             Assert.Equal(new[] { "01MW +0001.234" }, _output);
+        }
+
+        [Fact]
+        public void AMahrChannelThatDoesNotAnswerSendsTheTimeoutToTheOutputPort()
+        {
+            NewExecutor();
+            var channel = WithChannel(MainDeviceTypes.Mahr).Channels.Cast<MahrChannel>().Single();
+            _executor.Connect();
+            // Stands where the channel an opened ANT stick hands out is: every request sent on it fails.
+            typeof(MahrChannel).GetField("_antChannel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(channel, new ANT_Channel());
+
+            _host.Receive("01");
+
+            Assert.True(SpinWait.SpinUntil(() => _output.Count > 0, 5000));
+            Assert.Equal(new[] { EuroMuxGlobals.EuroMuxTimeOutString }, _output);
         }
 
         [Fact]

@@ -360,7 +360,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 // virtual channel 7 gives "07" plus that string.
                 if (result != ANT_ReferenceLibrary.MessagingReturnCode.Pass)
                 {
-                    var value = Parser.ParseChannel(this, string.Format("{0:D2}", VirtualChannelNumber) + GlobalStrings.ChannelTimeOutString);
+                    var timeout = string.Format("{0:D2}", VirtualChannelNumber) + GlobalStrings.ChannelTimeOutString;
+                    var value = Parser.ParseChannel(this, timeout);
                     // An empty parser result means the protocol cannot express this channel's
                     // timeout, so nothing is forwarded.
                     if (string.IsNullOrEmpty(value))
@@ -369,7 +370,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                             $"Virtual channel no. {VirtualChannelNumber}. Instrument is down and the global timeout channel string will not be send because the protocol does not support channel numbers > 9");
                         return;
                     }
-                    OnDataReceived(this, value);
+                    // MahrDevice parses what its channels hand on, so the timeout goes on unparsed.
+                    OnDataReceived(this, timeout);
 
                 }
                 else if (_responseId > 5)

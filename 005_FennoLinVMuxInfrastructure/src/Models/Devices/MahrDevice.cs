@@ -145,6 +145,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
 
         public override void AddNewChannel(IChannel channel)
         {
+            // A channel reports a request it could not send through the device's parser.
+            ((IConnect)channel).Parser = Parser;
             Channels.Add(channel);
             OnDeviceChannelsChanged();
         }
