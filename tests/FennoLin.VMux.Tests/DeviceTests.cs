@@ -5,8 +5,10 @@ namespace FennoLin.VMux.Tests
     using System.Collections.ObjectModel;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
     using System.Runtime.InteropServices;
     using System.Threading;
+    using ANT_Managed_Library;
     using FennoLin.VMux.Core.Enums;
     using FennoLin.VMux.Core.Interfaces;
     using FennoLin.VMux.Desktop.ViewModels;
@@ -18,6 +20,7 @@ namespace FennoLin.VMux.Tests
     using FennoLin.VMux.Infrastructure.Models.Devices.DeviceService;
     using FennoLin.VMux.Infrastructure.Models.Devices.ViewModels;
     using FennoLin.VMux.Infrastructure.Properties;
+    using FennoLin.VMux.Infrastructure.Services.UserDialogServices;
     using FennoLin.VMux.Protocols.Globals;
     using Microsoft.Practices.Prism.PubSubEvents;
     using Microsoft.Practices.Prism.Regions;
@@ -101,7 +104,7 @@ namespace FennoLin.VMux.Tests
         // A device added as the shell's add-device command builds it.
         private IDevice Build(MainDeviceTypes type)
         {
-            new DeviceAddViewModel(Resolve<IDeviceFactory>()).AddDeviceCommand.Execute(type);
+            Resolve<DeviceAddViewModel>().AddDeviceCommand.Execute(type);
             return _executor.Devices.Last();
         }
 
@@ -166,6 +169,33 @@ namespace FennoLin.VMux.Tests
             Assert.Equal("", device.Parser.ParseChannel(channels[0], "02MW +0012.345\r"));
         }
 
+        [Fact]
+        public void ANewFischerDeviceTakesThePortPickedInTheDetailPane()
+        {
+            NewExecutor();
+            var detail = Resolve<DeviceDetailViewModel>();
+            var device = Build(MainDeviceTypes.Fischer);
+            Resolve<IEventAggregator>().GetEvent<FennoLin.VMux.Core.DeviceSelectionMessage>().Publish(device);
+
+            detail.ComportName = "COM3";
+
+            Assert.Same(_com3, device.CommunicationPort);
+        }
+
+        [Fact]
+        public void ASecondUsbDeviceIsReportedAndNotAdded()
+        {
+            NewExecutor();
+            var dialog = Fake<IDialogService>.Create();
+            global::Unity.UnityContainerExtensions.RegisterInstance(_container, dialog.Object);
+            Build(MainDeviceTypes.Usb);
+
+            Build(MainDeviceTypes.Usb);
+
+            Assert.Equal(Resources.OneDeviceInstanceOnly, dialog.Last("ShowMessage")[0]);
+            Assert.Single(_executor.Devices);
+        }
+
         [Theory]
         [InlineData("03", "03")]
         [InlineData("00", "00")]
@@ -197,6 +227,36 @@ namespace FennoLin.VMux.Tests
             channel.ConnectCommand.Execute(null);
 
             Assert.Equal((false, "MarCator 1087 Ri", Resources.AntDeviceNotAvailable, false), (device.CommunicationPort.IsPortOpen, channel.Description, channel.ErrorMessage, channel.IsInitialized));
+        }
+
+        [Fact]
+        public void AMahrPageThatIsNoReadingSendsNothingToTheOutputPort()
+        {
+            NewExecutor();
+            var channel = WithChannel(MainDeviceTypes.Mahr).Channels.Cast<MahrChannel>().Single();
+            _executor.Connect();
+            // The channel hands each 9-byte ANT page on as its response handler does, which needs the ANT stick.
+            var handOn = typeof(ChannelBase).GetMethod("OnDataReceived", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            handOn.Invoke(channel, new object[] { channel, "00-00-00-10-01-00-00-00-00" });
+            handOn.Invoke(channel, new object[] { channel, "00-00-00-DB-30-34-12-00-00" });
+
+            Assert.Equal(new[] { "01MW +0001.234" }, _output);
+        }
+
+        [Fact]
+        public void AMahrChannelThatDoesNotAnswerSendsTheTimeoutToTheOutputPort()
+        {
+            NewExecutor();
+            var channel = WithChannel(MainDeviceTypes.Mahr).Channels.Cast<MahrChannel>().Single();
+            _executor.Connect();
+            // Stands where the channel an opened ANT stick hands out is: every request sent on it fails.
+            typeof(MahrChannel).GetField("_antChannel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(channel, new ANT_Channel());
+
+            _host.Receive("01");
+
+            Assert.True(SpinWait.SpinUntil(() => _output.Count > 0, 5000));
+            Assert.Equal(new[] { EuroMuxGlobals.EuroMuxTimeOutString }, _output);
         }
 
         [Fact]
