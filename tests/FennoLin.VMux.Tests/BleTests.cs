@@ -15,10 +15,15 @@ namespace FennoLin.VMux.Tests
     using Microsoft.Practices.ServiceLocation;
     using Xunit;
 
+    /// <summary>
+    /// Bluetooth devices: saved and recovered, wrench values, timeout answers.
+    /// </summary>
     [Collection(nameof(ExecutorTests))]
     public class BleTests
     {
-        // Runs what is posted on pool threads and drops what async void Bluetooth calls throw here, where WinRT is missing.
+        /// <summary>
+        /// Runs what is posted on pool threads and drops what async void Bluetooth calls throw here, where WinRT is missing.
+        /// </summary>
         private sealed class NoWinRt : SynchronizationContext
         {
             public override void Post(SendOrPostCallback d, object state) => ThreadPool.QueueUserWorkItem(_ =>
@@ -28,7 +33,9 @@ namespace FennoLin.VMux.Tests
             });
         }
 
-        // A Priralor wrench whose sending of the gathered values the test starts.
+        /// <summary>
+        /// A Priralor wrench whose sending of the gathered values the test starts.
+        /// </summary>
         private sealed class Wrench : BleHctWrenchChannel
         {
             public Wrench() : base(Parsers) { }

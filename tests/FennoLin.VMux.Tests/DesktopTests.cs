@@ -30,7 +30,9 @@ namespace FennoLin.VMux.Tests
     using WindowsInput.Events;
     using Xunit;
 
-    // Records the calls made through an interface and answers them from Returns, else with default values.
+    /// <summary>
+    /// Records the calls made through an interface and answers them from Returns, else with default values.
+    /// </summary>
     public class Fake<T> : DispatchProxy
     {
         private readonly List<(string Name, object[] Args)> _calls = new List<(string, object[])>();
@@ -70,6 +72,9 @@ namespace FennoLin.VMux.Tests
         }
     }
 
+    /// <summary>
+    /// The program's container, settings and shell view models.
+    /// </summary>
     public class DesktopTests
     {
         private static Fake<IAppSettings> FakeSettings() =>

@@ -30,10 +30,15 @@ namespace FennoLin.VMux.Tests
     using ZalroLio.CM;
     using LinePort = ExecutorTests.LinePort;
 
+    /// <summary>
+    /// The device families as the shell adds, configures, saves and recovers them.
+    /// </summary>
     [Collection(nameof(ExecutorTests))]
     public class DeviceTests
     {
-        // The serial lines the machine offers.
+        /// <summary>
+        /// The serial lines the machine offers.
+        /// </summary>
         private class Ports : IComportRepository
         {
             public ObservableCollection<ICommunication> ComPorts { get; } = new ObservableCollection<ICommunication>();
@@ -43,13 +48,17 @@ namespace FennoLin.VMux.Tests
             public void Dispose() => Update = null;
         }
 
-        // Stands where the WPF views are, holding its view model.
+        /// <summary>
+        /// Stands where the WPF views are, holding its view model.
+        /// </summary>
         private class View : IMahrDeviceConfigView, IMahrDeviceView, IUsbProbeConfigView, IUsbProbeDeviceView, ITesaTwinConfigView, ITesaTwinDeviceView
         {
             public object DataContext { get; set; }
         }
 
-        // The settings, with the serial choices the port lists offer.
+        /// <summary>
+        /// The settings, with the serial choices the port lists offer.
+        /// </summary>
         private class Settings : ExecutorTests.Settings, IAppSettings
         {
             IList<int> IAppSettings.DataBaudList { get; } = new List<int> { 9600 };

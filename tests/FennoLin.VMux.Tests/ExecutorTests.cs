@@ -30,10 +30,15 @@ namespace FennoLin.VMux.Tests
     using Xunit;
     using ZalroLio.CM;
 
+    /// <summary>
+    /// The executor: channels, output protocols, host commands, save and restore.
+    /// </summary>
     [Collection(nameof(ExecutorTests))]
     public class ExecutorTests
     {
-        // A serial line (the instrument's or the host's): what is written to it is kept, a line it receives is handed on.
+        /// <summary>
+        /// A serial line (the instrument's or the host's): what is written to it is kept, a line it receives is handed on.
+        /// </summary>
         public class LinePort : PortBase
         {
             public readonly List<string> Sent = new List<string>();
@@ -52,7 +57,9 @@ namespace FennoLin.VMux.Tests
             public void Receive(string line) => OnComportDataReceivedHandler(line);
         }
 
-        // The settings the desktop's AppSettings holds.
+        /// <summary>
+        /// The settings the desktop's AppSettings holds.
+        /// </summary>
         public class Settings : IAppSettings
         {
             public bool IsSystray { get; set; }

@@ -6,6 +6,9 @@ namespace FennoLin.VMux.Tests
     using FennoLin.Common.Logger;
     using Xunit;
 
+    /// <summary>
+    /// The file logger.
+    /// </summary>
     public class LoggerTests
     {
         [Fact]

@@ -12,6 +12,9 @@ namespace FennoLin.VMux.Tests
     using FennoLin.VMux.Protocols.VMux.Events;
     using Xunit;
 
+    /// <summary>
+    /// The output protocols and their host commands.
+    /// </summary>
     public class OutputProtocolTests
     {
         private static IChannel Channel(int virtualNumber)

@@ -16,6 +16,9 @@ namespace FennoLin.VMux.Tests
     using FennoLin.VMux.Protocols.Testo.Events;
     using Xunit;
 
+    /// <summary>
+    /// The device protocol parsers.
+    /// </summary>
     public class ProtocolTests
     {
         private const byte Request = 0, Response = 3, Publish = 4, BadFlag = 9;

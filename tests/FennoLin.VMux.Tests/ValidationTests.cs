@@ -5,6 +5,9 @@ namespace FennoLin.VMux.Tests
     using FennoLin.VMux.Infrastructure.Validation;
     using Xunit;
 
+    /// <summary>
+    /// The licence and the trial.
+    /// </summary>
     public class ValidationTests
     {
         [Theory]

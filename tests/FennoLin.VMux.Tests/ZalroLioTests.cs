@@ -7,6 +7,9 @@ namespace FennoLin.VMux.Tests
     using ZalroLio;
     using ZalroLio.CM;
 
+    /// <summary>
+    /// The TESA base-station library on the TUL stand-in.
+    /// </summary>
     public class ZalroLioTests
     {
         private static void Send(TULApi.EventId eventId, params string[] values)

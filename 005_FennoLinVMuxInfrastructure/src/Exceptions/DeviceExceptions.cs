@@ -17,6 +17,9 @@ namespace FennoLin.VMux.Infrastructure.Exceptions
 	/// </summary>
 	public class BluetoothDeviceAlreadyInUseException : Exception
 	{
+		public BluetoothDeviceAlreadyInUseException() : base(Properties.Resources.BtDeviceAlreadyInUse)
+		{
+		}
 	}
 
 	public class VirtualChannelException : Exception
