@@ -167,6 +167,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             }
             virtualMuxExecutor.AddDevices(vmuxDevice);
         }
+
         /// <summary>
         /// The port settings of a new device and of a saved one without "PortConfig": no port name yet.
         /// </summary>
