@@ -155,9 +155,9 @@ namespace FennoLin.VMux.Desktop.ViewModels
                 _device = value;
                 if (_device == null)
                 {
-                    // With no device, the current list is cleared in place; while it is still the
-                    // last device's list, that device's channels are cleared too.
-                    Channels.Clear();
+                    // With no device, Channels is replaced by a new empty list, so the last
+                    // device's own collection is left untouched.
+                    Channels = new ObservableCollection<object>();
                 }
                 else
                 {
