@@ -243,9 +243,9 @@ namespace FennoLin.VMux.Desktop.ViewModels
                 {
                     var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
 
-                    // The stored path is built from the current working directory, so it points at
-                    // the executable only when the program is started from its own folder.
-                    key?.SetValue("ValvanexVMUX_AutoStart", Convert.ToString(Environment.CurrentDirectory + @"\Valvanex VMUX.exe"),
+                    // The stored path is built from the program's own base directory, so it points
+                    // at the executable whatever the working directory is.
+                    key?.SetValue("ValvanexVMUX_AutoStart", Convert.ToString(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Valvanex VMUX.exe")),
                                                          RegistryValueKind.String);
                     
                 }
