@@ -251,9 +251,10 @@ namespace FennoLin.VMux.Infrastructure.Bluetooth.BluetoothLowEnergy
                 // here.
                 case 2211: // HCT
                     MessageLogger<BleWinAdvertisementWatcher>.LogVerbose($"HCT Device found MANUFACTURERDATA length: {length} data: {manufacturerData}");
-                    discoveredChannel = await bleHctChannelFactory.GetChannelByAdvertisement(args);
-                    if (discoveredChannel == null)
+                    var hctChannel = await bleHctChannelFactory.GetChannelByAdvertisement(args);
+                    if (hctChannel == null)
                         break;
+                    discoveredChannel = hctChannel;
                     discoveredChannel.AdvertisementTime = args.Timestamp;
                     discoveredChannel.SignalStrengthInDb = args.RawSignalStrengthInDBm;
                     return discoveredChannel;
