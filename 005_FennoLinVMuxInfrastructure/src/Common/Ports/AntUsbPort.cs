@@ -235,8 +235,14 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
 
            this.OnAntUsbPortStateChanged(isCritical);
             this.portFactory.RemoveAntUsbPortFromList(this);
+            var oldDevice = AntDevice;
+            if (oldDevice != null)
+            {
+                oldDevice.serialError -= OnAntDeviceSerialErrorChanged;
+            }
             AntDevice = null;
             this.OnAntDeviceStateChanged(null);
+            oldDevice?.Dispose();
             IsPortOpen = false;
         }
 
