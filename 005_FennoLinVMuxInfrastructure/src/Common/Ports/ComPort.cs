@@ -24,6 +24,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
         private bool _comportReceiveThreadShouldRun;
         private readonly StringBuilder _portMessageBuilder;
         private readonly object _comportThreadLock;
+        private Task _messageHandlerTask = Task.FromResult(0);
 
 		private int _dataBaud;
 		private int _dataBits;
@@ -325,7 +326,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
 			{
 				lock (_comportThreadLock)
 				{
-					if (_comportReceiveThreadShouldRun)
+					if (_comportReceiveThreadShouldRun || _comportReceiveThread != Thread.CurrentThread)
 					{
 						break;
 					}
@@ -343,7 +344,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
                         Port.Read(messageBytes, 0, size);
 
                         // in richtigem Task bearbeiten
-                        Task.Factory.StartNew(() => PortBytesReceivedMessageHandler(messageBytes));
+                        _messageHandlerTask = _messageHandlerTask.ContinueWith(_ => PortBytesReceivedMessageHandler(messageBytes));
 					}
 					else
 					{
