@@ -43,35 +43,35 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports.Output
             switch (allesNachKomma)
             {
                 case 2:
-                    sb.Append(value.ToString("000000.0"));
+                    sb.Append(value.ToString("000000.0", culture));
                     break;
 
                 case 3:
-                    sb.Append(value.ToString("00000.00"));
+                    sb.Append(value.ToString("00000.00", culture));
                     break;
 
                 case 4:
-                    sb.Append(value.ToString("0000.000"));
+                    sb.Append(value.ToString("0000.000", culture));
                     break;
 
                 case 5:
-                    sb.Append(value.ToString("000.0000"));
+                    sb.Append(value.ToString("000.0000", culture));
                     break;
 
                 case 6:
-                    sb.Append(value.ToString("00.00000"));
+                    sb.Append(value.ToString("00.00000", culture));
                     break;
 
                 case 7:
-                    sb.Append(value.ToString("0.000000"));
+                    sb.Append(value.ToString("0.000000", culture));
                     break;
 
                 case 8:
-                    sb.Append(value.ToString("00000000"));
+                    sb.Append(value.ToString("00000000", culture));
                     break;
 
                 default:
-                    sb.Append(value.ToString("###0.0###"));
+                    sb.Append(value.ToString("###0.0###", culture));
                     break;
             }
 
