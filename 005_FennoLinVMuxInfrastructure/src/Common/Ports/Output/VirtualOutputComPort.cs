@@ -33,6 +33,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports.Output
         private bool _shouldRun;
         private DateTime _lastMessageReceived;
         private StringBuilder _portMessageBuilder;
+        private Task _messageHandlerTask = Task.FromResult(0);
 		#endregion
 
 		public VirtualOutputComPort(IPortConfig portConfig)
@@ -212,7 +213,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports.Output
 
 				lock (_theLock)
 				{
-                    if (_shouldRun)
+                    if (_shouldRun || _comportReceiveThread != Thread.CurrentThread)
 					{
 						break;
 					}
@@ -226,7 +227,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports.Output
                         var messageBytes = new byte[size];
                         Port.Read(messageBytes, 0, size);
 
-                        Task.Factory.StartNew(() => PortBytesReceivedMessageHandler(messageBytes));
+                        _messageHandlerTask = _messageHandlerTask.ContinueWith(_ => PortBytesReceivedMessageHandler(messageBytes));
 					}
 					else
 					{
