@@ -67,8 +67,8 @@ namespace FennoLin.VMux.Infrastructure.Common
         }
 
         /// <summary>
-        /// Parity is always reset to None in the clone rather than copied, so a copy of an Even or
-        /// Odd config comes back as None.
+        /// Parity is copied into the clone, so a copy of an Even or
+        /// Odd config keeps the same parity.
         /// </summary>
         public object Clone()
         {
@@ -79,7 +79,7 @@ namespace FennoLin.VMux.Infrastructure.Common
                 PortName = this.PortName, 
                 DataBits = this.DataBits,
                 DataBaud = this.DataBaud, 
-                Parity = Parity.None,
+                Parity = this.Parity,
                 ReadTimeOut = this.ReadTimeOut, 
                 WriteTimeOut = this.WriteTimeOut, 
                 NewLineCharStringOut = this.NewLineCharStringOut,
