@@ -249,8 +249,9 @@ namespace FennoLin.VMux.Tests
 
             handOn.Invoke(channel, new object[] { channel, "00-00-00-10-01-00-00-00-00" });
             handOn.Invoke(channel, new object[] { channel, "00-00-00-DB-30-34-12-00-00" });
+            handOn.Invoke(channel, new object[] { channel, "00-00-00-DB-30-34-12-00-01" });
 
-            Assert.Equal(new[] { "01MW +0001.234" }, _output);
+            Assert.Equal(new[] { "01MW +0001.234", "01MW +1001.234" }, _output);
         }
 
         [Fact]

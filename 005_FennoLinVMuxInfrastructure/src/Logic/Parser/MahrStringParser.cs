@@ -37,10 +37,10 @@ namespace FennoLin.VMux.Infrastructure.Logic.Parser
 
         public override string Parse(IDevice device, string message)
         {
-            // A message with fewer than four fields throws IndexOutOfRangeException when field 3
-            // is read. ParseResponseString also needs at least nine fields.
+            // A message with fewer than four fields is no valid data. ParseResponseString also
+            // needs at least nine fields.
             var splitResIndividualGotBoxLue = message.Trim(' ').Split('-');
-            if (!string.Equals(splitResIndividualGotBoxLue[3], "DB"))
+            if (splitResIndividualGotBoxLue.Length < 4 || !string.Equals(splitResIndividualGotBoxLue[3], "DB"))
             {
                 return Resources.NoValidData;
             }
@@ -165,10 +165,10 @@ namespace FennoLin.VMux.Infrastructure.Logic.Parser
                     throw new NotImplementedException(Resources.CheckResponseBytes);
             }
 
-            // Drops the character at index 1 after the sign and point are placed. Example: fields
-            // 8..5 = "0","1","2","3" with code "2" give "0123", then "01.23", then "0.23". With
-            // code "A" they give "-01.23", then "-1.23".
-            stringBuilder.Remove(1, 1);
+            // Drops the first digit (index 0, or index 1 after a minus sign) after the sign and
+            // point are placed. Example: fields 8..5 = "0","1","2","3" with code "2" give "0123",
+            // then "01.23", then "1.23". With code "A" they give "-01.23", then "-1.23".
+            stringBuilder.Remove(stringBuilder[0] == '-' ? 1 : 0, 1);
             return stringBuilder.ToString();
         }
 
@@ -186,7 +186,7 @@ namespace FennoLin.VMux.Infrastructure.Logic.Parser
             }
 
             var splitResIndividualGotBoxLue = message.Trim(' ').Split('-');
-            if (!string.Equals(splitResIndividualGotBoxLue[3], "DB"))
+            if (splitResIndividualGotBoxLue.Length < 4 || !string.Equals(splitResIndividualGotBoxLue[3], "DB"))
             {
                 return Resources.NoValidData;
             }
