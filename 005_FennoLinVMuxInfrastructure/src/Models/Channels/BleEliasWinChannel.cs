@@ -77,12 +77,14 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                         new Exception("Subscribe characteristic for notification"),
                         nameof(InitializeTxCharacteristicAsync), DeviceName,
                         $"Can not subscribe tx characteristic for indication. ");
+                    throw new InvalidOperationException("Can not subscribe tx characteristic for indication.");
                 }
             }
             catch (Exception ie)
             {
                 MessageLogger<BleEliasWinChannel>.LogError(ie,
                     nameof(InitializeTxCharacteristicAsync), DeviceName, $"InitializeTxCharacteristicAsync Exception Handling. ");
+                throw;
             }
         }
 
@@ -171,11 +173,19 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             {
                 // A single byte 0x01 confirms receipt to the instrument.
                 var buffer = CryptographicBuffer.CreateFromByteArray(new byte[] { 0x01 });
-                var ackWriteResult = await _acknowledgeCharacteristic.WriteValueAsync(buffer).AsTask();
-                if (ackWriteResult != GattCommunicationStatus.Success)
+                try
                 {
-                    MessageLogger<BleEliasWinChannel>.LogWarning(nameof(TxCharacteristicOnValueChanged), DeviceName,
-                        "Write ack to device does not work. Result : " + ackWriteResult);
+                    var ackWriteResult = await _acknowledgeCharacteristic.WriteValueAsync(buffer).AsTask();
+                    if (ackWriteResult != GattCommunicationStatus.Success)
+                    {
+                        MessageLogger<BleEliasWinChannel>.LogWarning(nameof(TxCharacteristicOnValueChanged), DeviceName,
+                            "Write ack to device does not work. Result : " + ackWriteResult);
+                    }
+                }
+                catch (Exception ie)
+                {
+                    MessageLogger<BleEliasWinChannel>.LogError(ie,
+                        nameof(TxCharacteristicOnValueChanged), DeviceName, $"Write ack Exception Handling. ");
                 }
             }
         }
