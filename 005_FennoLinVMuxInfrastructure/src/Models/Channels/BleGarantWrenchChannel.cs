@@ -205,11 +205,14 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             // set back flag  if it is not manual
             if (!IsManualSendData)
             {
+                bool sendMeasurement;
                 lock (LockObject)
                 {
+                    sendMeasurement = _isLiveDataAvailable;
                     _isLiveDataAvailable = false;
                 }
-                await FireSendMeasurementAsync();
+                if (sendMeasurement)
+                    await FireSendMeasurementAsync();
             }
 
             
