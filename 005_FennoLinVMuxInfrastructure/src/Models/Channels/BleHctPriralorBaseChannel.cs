@@ -57,6 +57,11 @@ public abstract class BleHctPriralorBaseChannel : BleWinChannel
         
     protected readonly HctProtocolDcDgParser ProtocolDcDgParser;
 
+    // Notifications are parsed one after another, in the order they arrived.
+    protected readonly object ParseLock = new object();
+
+    protected Task ParseTask = Task.CompletedTask;
+
     #endregion
 
     #endregion

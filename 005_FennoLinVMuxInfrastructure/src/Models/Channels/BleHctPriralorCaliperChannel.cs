@@ -240,10 +240,13 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 		        // Parsing runs on the thread pool so the GATT notification callback returns at
 		        // once. Parser events therefore arrive off the UI thread, which is why every
 		        // handler marshals through the dispatcher.
-		        Task.Run(() =>
+		        lock (ParseLock)
 		        {
-			        ((HctProtocolMainParser) ProtocolDcDgParser).Parse(s);
-		        });
+			        ParseTask = ParseTask.ContinueWith(_ =>
+			        {
+				        ((HctProtocolMainParser) ProtocolDcDgParser).Parse(s);
+			        }, TaskScheduler.Default);
+		        }
 	        }
 	        catch (Exception ex)
 	        {

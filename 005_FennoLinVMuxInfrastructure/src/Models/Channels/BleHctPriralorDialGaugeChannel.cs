@@ -298,7 +298,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             try
             {
                 // send to parser
-                _ = System.Threading.Tasks.Task.Run(() => ((HctProtocolMainParser)ProtocolDcDgParser).Parse(data));
+                lock (ParseLock)
+                {
+                    ParseTask = ParseTask.ContinueWith(_ => ((HctProtocolMainParser)ProtocolDcDgParser).Parse(data), TaskScheduler.Default);
+                }
             }
             catch (Exception ex)
             {

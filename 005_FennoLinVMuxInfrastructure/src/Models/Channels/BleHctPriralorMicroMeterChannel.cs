@@ -341,10 +341,13 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 // Parsing runs on the thread pool so the Bluetooth notification callback returns
                 // at once. The parser events then fire on a pool thread, which is why every
                 // handler above marshals onto the dispatcher.
-                Task.Run(() =>
+                lock (ParseLock)
                 {
-                    ((HctProtocolMainParser)ProtocolDcDgParser).Parse(buffer);
-                });
+                    ParseTask = ParseTask.ContinueWith(_ =>
+                    {
+                        ((HctProtocolMainParser)ProtocolDcDgParser).Parse(buffer);
+                    }, TaskScheduler.Default);
+                }
             }
             catch (Exception e)
             {
