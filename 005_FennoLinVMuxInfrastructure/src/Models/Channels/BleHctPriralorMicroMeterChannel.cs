@@ -174,7 +174,6 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             catch (Exception e)
             {
                 MessageLogger<BleHctPriralorMicroMeterChannel>.LogError(e, "OnMeasurementResultEvent");
-                throw;
             }
         }
 
