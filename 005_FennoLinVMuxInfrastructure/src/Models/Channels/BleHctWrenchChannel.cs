@@ -140,7 +140,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 				this.LowerLimit = e.LowerTolerance;
 				this.SnugTorque = e.SnugTorqueValue;
 				// Setting MeasureMode is expected to reach OnMeasureModeChanged, which switches
-				// the angle channel and toggles mFirstSeqInitialized.
+				// the angle channel and sets mFirstSeqInitialized.
 				this.MeasureMode = e.MeasMode;
 				this.SuperVisionLowerValue = e.SuperVisionLowerValue;
 				this.SuperVisionUpperValue = e.SuperVisionUpperValue;
@@ -364,10 +364,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     throw new ArgumentOutOfRangeException(nameof(measureMode), measureMode, null);
             }
 
-            // Toggles the flag instead of setting it. Two mode changes in a row bring it back to
-            // its old value, so whether the next control event forwards a measurement depends on
-            // how many mode changes came before it.
-            this.mFirstSeqInitialized = !this.mFirstSeqInitialized;
+            // A mode change starts a new sequence, so the next control event does not forward
+            // a measurement of values that were just reset.
+            this.mFirstSeqInitialized = true;
 
             MessageLogger<BleHctWrenchChannel>.LogVerbose(nameof(OnMeasureModeChanged), this.DeviceName, $"... END");
         }
