@@ -177,8 +177,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
           return;
 
         // The Tx13 characteristic is optional. A failed lookup returns early, leaving
-        // _tx13Characteristic null, and the notification setup below then throws, so
-        // InitializeChannelAsync fails on a device without it.
+        // _tx13Characteristic null, and the notification setup below is skipped while it is
+        // null, so InitializeChannelAsync still succeeds on a device without it.
         var _tx13CharacteristicResult = await GetCharacteristicByService(MainService, SylvacBleGlobals.Tx13CharacteristicUuid);
 
         if(_tx13CharacteristicResult.Status != GattCommunicationStatus.Success)
@@ -195,9 +195,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         MessageLogger<BleSylvacWinChannel>.LogError(_getTx13CharacteristicException, nameof(InitializeChannelAsync), DeviceName, $"InitializeChannelAsync Exception Handling.");
       }
 
-      // This runs outside the try block above, so its NullReferenceException reaches the caller of
-      // InitializeChannelAsync.
-      await InitializeTxNotificationCharacteristic();
+      // This runs outside the try block above, so it is only called when the optional Tx13
+      // characteristic was found.
+      if (_tx13Characteristic != null)
+        await InitializeTxNotificationCharacteristic();
 
       MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(InitializeChannelAsync), DeviceName, $" ... END");
     }
@@ -518,9 +519,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         MessageLogger<BleSylvacWinChannel>.LogVerbose(nameof(TxCharacteristicOnValueChanged), DeviceName, $"received message: {result}");
 
         // Replies carry no tag saying which request they answer, so the last command sent decides
-        // how the text is handled. Once the connect loop has run, the field keeps the last
-        // information command, and later "?\r" replies are only logged until the field is
-        // Measurement again.
+        // how the text is handled. While the connect loop runs, the field holds the last
+        // information command; the loop sets it back to Measurement when it ends.
         switch (_lastSendedDeviceInformationCommand)
         {
           case DeviceInformationCommands.Measurement:
