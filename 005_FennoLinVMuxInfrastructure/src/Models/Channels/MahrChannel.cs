@@ -223,19 +223,22 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
         private void CheckChannelNumber()
         {
-            if ((ChannelDictionary.ContainsKey((byte)ChannelNumber)) == false)
+            if ((ChannelDictionary.ContainsKey((byte)ChannelNumber)) == false
+                || ReferenceEquals(ChannelDictionary[(byte)ChannelNumber], _antChannel))
                 return;
 
             // Only numbers below the requested one are searched. If none of them is free, the
-            // channel keeps its original number even though that slot is already registered.
+            // channel cannot be initialized because that slot is already registered.
             for (byte i = 0; i < ChannelNumber; i++)
             {
                 if (!ChannelDictionary.TryGetValue(i, out var channel) || channel == null)
                 {
                     ChannelNumber = i;
-                    break;
+                    return;
                 }
             }
+
+            throw new ANT_Exception(string.Format("Channel {0} is already in use and no free channel was found", ChannelNumber));
         }
 
         private void StartTimer()
