@@ -461,9 +461,8 @@ namespace FennoLin.VMux.Infrastructure.Logic
                     break;
                 case ComportMonitorEventType.Removal:
 
-                    // This is a substring match: a removed name that contains the configured name
-                    // also triggers the disconnect.
-                    if (obj.DifferentComPortList.Any(port => port.Contains(communicationOutputPort.PortName)))
+                    // Only a removed name equal to the configured name triggers the disconnect.
+                    if (obj.DifferentComPortList.Any(port => string.Equals(port, communicationOutputPort.PortName, StringComparison.OrdinalIgnoreCase)))
                     {
                         try
                         {

@@ -73,10 +73,9 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
                 case ComportMonitorEventType.Removal:
                     foreach (var compotName in e.DifferentComPortList)
                     {
-                        // Matching is by substring of the registered port name, so every
-                        // registered port whose name contains the removed name qualifies. Only the
-                        // first match is removed on each pass.
-                        var removeItem = _usbPortRegistry.FirstOrDefault(p => p.Key.PortName.Contains(compotName));
+                        // Matching is by the whole registered port name, so COM1 does not match
+                        // COM10. Only the first match is removed on each pass.
+                        var removeItem = _usbPortRegistry.FirstOrDefault(p => string.Equals(p.Key.PortName, compotName, StringComparison.OrdinalIgnoreCase));
                         if (removeItem.Key != null)
                         {
                             _usbPortRegistry.Remove(removeItem.Key);

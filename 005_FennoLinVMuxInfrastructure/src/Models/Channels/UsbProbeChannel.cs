@@ -63,9 +63,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             if (PortConfig == null || string.IsNullOrEmpty(PortConfig.PortName)) return;
             switch (obj.ComportMonitorEventType) {
                 case ComportMonitorEventType.Insertion:
-                    // Only reacts when one of the changed port names contains this channel's
+                    // Only reacts when one of the changed port names equals this channel's
                     // configured port name; other devices' ports are ignored.
-                    if (!obj.DifferentComPortList.Any(b=>b.Contains(PortConfig.PortName)))return;
+                    if (!obj.DifferentComPortList.Any(b=>string.Equals(b, PortConfig.PortName, StringComparison.OrdinalIgnoreCase)))return;
                     // Registration and Connect run on the UI thread because they raise
                     // PropertyChanged on bound properties; failures are logged rather than thrown
                     // back into the port monitor.
@@ -83,7 +83,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     break;
 
                 case ComportMonitorEventType.Removal:
-                    if (!obj.DifferentComPortList.Any(b=>b.Contains(PortConfig.PortName)))return;
+                    if (!obj.DifferentComPortList.Any(b=>string.Equals(b, PortConfig.PortName, StringComparison.OrdinalIgnoreCase)))return;
                     // Disconnect runs before the port reference is cleared, otherwise the handlers
                     // could not be detached from the old port.
                     Disconnect();
