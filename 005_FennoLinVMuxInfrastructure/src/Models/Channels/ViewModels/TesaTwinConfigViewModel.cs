@@ -128,6 +128,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
             // Searching is paused before the channels are copied, so no new cap events change
             // NewChannels during Apply.
             _manageCommunication.SearchBase_Pause();
+            _manageCommunication.Communication -= ManageCommunicationOnCommunication;
             lock (_threadLock)
             {
                 foreach (var channel in NewChannels)
@@ -159,6 +160,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
         private void OnCancelExecute(object obj)
         {
             _manageCommunication.SearchBase_Pause();
+            _manageCommunication.Communication -= ManageCommunicationOnCommunication;
             DestroyViewToWindow();
             // This is reset after the view is removed. An outside-triggered close has already used
             // the flag to skip reactivating the device view, and the next close should reactivate
