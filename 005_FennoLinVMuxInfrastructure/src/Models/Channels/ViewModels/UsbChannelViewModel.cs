@@ -496,6 +496,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
         private void Update_comport_names()
         {
             ComportNames = new ObservableCollection<string>(this._portFactory.GetPortNames().OrderBy(i => i));
+            this.ComportNames.Insert(0, _defaultComName);
             // Raised again so the view reselects the current name in the replaced list.
             OnPropertyChanged("ComportName");
         }
