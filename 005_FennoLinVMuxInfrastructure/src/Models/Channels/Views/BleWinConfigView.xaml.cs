@@ -38,14 +38,14 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.Views
         public event EventHandler Closed;
 
         /// <summary>
-        /// A click on the channel list clears its whole selection unless the hit test result's own
-        /// type is ListViewItem. Only the channel list is affected, not the message list.
+        /// A click on the channel list clears its whole selection unless the hit lands inside a
+        /// ListViewItem. Only the channel list is affected, not the message list.
         /// </summary>
         private void ListViewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             HitTestResult result = VisualTreeHelper.HitTest(this, e.GetPosition(this));
 
-            if (result.GetType() == typeof(ListViewItem))
+            if (ItemsControl.ContainerFromElement(BleChannelListView, result.VisualHit) is ListViewItem)
             {
                 return;
             }

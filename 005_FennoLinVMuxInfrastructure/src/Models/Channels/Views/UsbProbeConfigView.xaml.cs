@@ -19,14 +19,14 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.Views
         #region Selection
 
         /// <summary>
-        /// A click on the channel list clears its whole selection unless the hit test result's own
-        /// type is ListViewItem.
+        /// A click on the channel list clears its whole selection unless the hit lands inside a
+        /// ListViewItem.
         /// </summary>
         private void ListViewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             HitTestResult result = VisualTreeHelper.HitTest(this, e.GetPosition(this));
 
-            if (result.GetType() == typeof(ListViewItem))
+            if (ItemsControl.ContainerFromElement(UsbChannelListView, result.VisualHit) is ListViewItem)
             {
                 return;
             }
