@@ -180,7 +180,7 @@ namespace FennoLin.VMux.Tests
         {
             var executor = NewExecutor();
             executor.ChangePort(OutputPortType.Keyboard);
-            AddFischer(executor);
+            AddFischer(executor).DataBaud = 115200;
             Channel(executor, 0).VirtualChannelNumber = 7;
             executor.SerializeVMux();
 
@@ -189,6 +189,7 @@ namespace FennoLin.VMux.Tests
             Assert.True(SpinWait.SpinUntil(() => restored.VirtualChannels.Count == 1, 5000));
             Assert.Equal(7, restored.VirtualChannels[0].DeviceChannel.VirtualChannelNumber);
             Assert.Equal("DeltaScope", restored.VirtualChannels[0].DeviceName);
+            Assert.Equal(115200, restored.Devices[0].PortConfig.DataBaud);
             Assert.IsType<VirtualOutputKeyBoardPort>(restored.Port);
         }
 

@@ -112,7 +112,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                 }
             }
 
-            // This uses the local GetPortConfig, which reads DataBaud as Int16 and does not read
+            // This uses the local GetPortConfig, which reads DataBaud as Int32 and does not read
             // Parity, unlike JsonObjectRecoverHelper.
             vmuxDevice.PortConfig = GetPortConfig(root, "PortConfig") ?? DefaultPortConfig();
 
@@ -126,7 +126,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                         vmuxDevice.PortConfig.PortName = p1.GetString();
 
                     if (vmuxPortConfig.TryGetProperty("DataBaud", out var p2))
-                        vmuxDevice.PortConfig.DataBaud = p2.GetInt16();
+                        vmuxDevice.PortConfig.DataBaud = p2.GetInt32();
 
                     if (vmuxPortConfig.TryGetProperty("DataBits", out var p3))
                         vmuxDevice.PortConfig.DataBits = p3.GetInt16();
@@ -196,7 +196,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                     config.PortName = portName.GetString();
 
                 if (vmuxPortConfig.TryGetProperty("DataBaud", out var dataBaud))
-                    config.DataBaud = dataBaud.GetInt16();
+                    config.DataBaud = dataBaud.GetInt32();
 
                 if (vmuxPortConfig.TryGetProperty("DataBits", out var dataBits))
                     config.DataBits = dataBits.GetInt16();
