@@ -57,6 +57,8 @@ public class MainDeviceFactory : IDeviceFactory
     /// </summary>
     public async void RecoverDevices()
     {
+        try
+        {
         //foreach file in serialization path directory
         foreach (var fileName in Directory.EnumerateFiles(_appSettings.SerializationPath, "*.json"))
         {
@@ -91,6 +93,11 @@ public class MainDeviceFactory : IDeviceFactory
             {
                 MessageLogger<MainDeviceFactory>.LogError(ex, "Recover Devices Exception Handling");
             }
+        }
+        }
+        catch (Exception ex)
+        {
+            MessageLogger<MainDeviceFactory>.LogError(ex, "Recover Devices Exception Handling");
         }
     }
 
