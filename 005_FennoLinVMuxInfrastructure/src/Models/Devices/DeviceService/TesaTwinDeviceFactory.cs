@@ -69,6 +69,7 @@ public class TesaTwinDeviceFactory : ITesaTwinDeviceFactory
         // Expects the view's DataContext to be a TesaTwinDeviceFactoryViewModel; any other type
         // throws InvalidCastException.
         _viewModel = (TesaTwinDeviceFactoryViewModel) view.DataContext;
+        _viewModel.CancelAction -= OnCancelAction;
         _viewModel.CancelAction += OnCancelAction;
 
         //activate selected (new resolved) childview

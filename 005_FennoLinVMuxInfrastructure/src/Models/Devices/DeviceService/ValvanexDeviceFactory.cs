@@ -75,8 +75,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             }
 
             valvanexDeviceFactoryViewModel = (ValvanexDeviceFactoryViewModel)view.DataContext;
-            // Each Build call adds another handler, and OnCancelAction removes one of them when it
-            // runs.
+            // Any earlier handler is removed before adding, so only one is attached, and
+            // OnCancelAction removes it when it runs.
+            valvanexDeviceFactoryViewModel.CancelAction -= OnCancelAction;
             valvanexDeviceFactoryViewModel.CancelAction += OnCancelAction;
 
             deviceDetailRegion.Activate(view);
@@ -195,9 +196,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                 if (vmuxPortConfig.TryGetProperty("PortName", out var p1))
                     vmuxDevice.PortConfig.PortName = p1.GetString();
 
-                // Read as Int16, so a stored baud rate above 32767, such as 115200, throws.
+                // Read as Int32, so common baud rates such as 115200 are accepted.
                 if (vmuxPortConfig.TryGetProperty("DataBaud", out var p2))
-                    vmuxDevice.PortConfig.DataBaud = p2.GetInt16();
+                    vmuxDevice.PortConfig.DataBaud = p2.GetInt32();
 
                 if (vmuxPortConfig.TryGetProperty("DataBits", out var p3))
                     vmuxDevice.PortConfig.DataBits = p3.GetInt16();
