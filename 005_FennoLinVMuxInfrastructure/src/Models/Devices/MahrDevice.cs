@@ -174,7 +174,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
 
             // Channel handlers are detached and the port event subscription dropped before the
             // port itself is disposed.
-            CommunicationPort.Dispose();
+            CommunicationPort?.Dispose();
         }
     }
 }
