@@ -303,6 +303,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             CommunicationPort.VirtualMuxExecutorReceivedEventHandler -= OnVirtualMuxExecutorReceivedData;
             CommunicationPort.ComportDataReceived -= OnCommunicationPortDataReceived;
             CommunicationPort.Disconnect();
+            IsConnected = false;
 
             MessageLogger<TesaTwinDevice>.LogVerbose("Disconnect", DeviceName, "Device disconnected !");
         }
