@@ -87,8 +87,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             switch (obj.ComportMonitorEventType)
             {
                 case ComportMonitorEventType.Insertion:
-                    // The match uses Contains, so a name like COM1 also matches COM10 or COM11.
-                    if (obj.DifferentComPortList.Any(x => x.Contains(PortConfig.PortName)))
+                    // The match compares whole port names, so COM1 does not match COM10 or COM11.
+                    if (obj.DifferentComPortList.Any(x => string.Equals(x, PortConfig.PortName, StringComparison.OrdinalIgnoreCase)))
                     {
                         // Port registration and connection run on the UI thread, and Invoke blocks
                         // this handler until they finish.
@@ -113,7 +113,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
 
                     break;
                 case ComportMonitorEventType.Removal:
-                    if (obj.DifferentComPortList.Any(x => x.Contains(PortConfig.PortName)))
+                    if (obj.DifferentComPortList.Any(x => string.Equals(x, PortConfig.PortName, StringComparison.OrdinalIgnoreCase)))
                     {
                         // Disconnect runs on the calling thread before the port reference is
                         // cleared on the UI thread, so it still sees the old port.
@@ -164,9 +164,12 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             var text = $"Port {CommunicationPort?.PortName} is open {CommunicationPort?.IsPortOpen} after {attempts} attempts ";
             MessageLogger<ValvanexDevice>.Log(text);
 
-            // Goes through the property, so the enable load command is sent only if the load was
-            // previously disabled.
-            IsLoadEnabled = true;
+            // The enable load command is sent to the port on every connect, even if the load was
+            // already enabled.
+            if (IsLoadEnabled)
+                SetIsLoadEnabled(true);
+            else
+                IsLoadEnabled = true;
             //To enable Communication
             foreach (var ch in Channels.OfType<ValvanexChannel>())
             {
