@@ -484,7 +484,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
             this.Disconnect();
             // The device is re-registered only if the port was changed during the edit; otherwise
             // the device is left as it is.
-            if (this._effComPort != null)
+            if (this._effComPort != null || this._portName != this._initPortConfig?.PortName)
             {
                 try
                 {
