@@ -97,7 +97,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
         /// </summary>
         private void OnApplyExecute(object obj)
         {
-            foreach (var valvanexDevice in ValvanexDevices)
+            foreach (var valvanexDevice in ValvanexDevices.ToList())
             {
                 if (!valvanexDevice.SelectedDevice)
                 {
@@ -105,6 +105,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
                     // port-list changes and is not kept alive by that subscription.
                     valvanexDevice.Device.Dispose();
                     valvanexDevice.Dispose();
+                    ValvanexDevices.Remove(valvanexDevice);
                     continue;
                 }
 
@@ -139,6 +140,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.ViewModels
                 // the user last chose.
                 valvanexDevice.Device.PortConfig.PortName = valvanexDevice.PortName;
                 _virtualMuxExecutor.AddDevices(valvanexDevice.Device);
+                ValvanexDevices.Remove(valvanexDevice);
             }
 
             UnsubscribeAggregatorEvents();
