@@ -20,9 +20,9 @@ namespace FennoLin.VMux.Protocols.Garant.Events
 
         public string WorkflowName
         {
-            // Reads bytes 2-5 whether or not IsWholeMessage is set. An array under 6 bytes makes
-            // GetString throw, and bytes above 0x7F become '?'.
-            get { return Encoding.ASCII.GetString(DataArray, 2, 4); }
+            // Reads bytes 2-5 whether or not IsWholeMessage is set. An array under 6 bytes yields
+            // an empty name, and bytes above 0x7F become '?'.
+            get { return DataArray.Length < 6 ? string.Empty : Encoding.ASCII.GetString(DataArray, 2, 4); }
         }
 
         public bool IsPasswordProtected
