@@ -30,6 +30,12 @@ namespace FennoLin.VMux.Protocols.Garant
 
             GarantProtocolAddresses protocolAddress = (GarantProtocolAddresses) BitConverter.ToInt32(payload, 0);
             short payloadLength = BitConverter.ToInt16(payload, 4);
+            if (payloadLength < 0 || payloadLength > payload.Length - 7)
+            {
+                MessageLogger<GarantProtocolParser>.LogWarning("Parse", "payload length field does not fit the " +
+                    "message. PAYLOAD = " + payload.ByteArrayToHexString());
+                return;
+            }
             int payloadLocation = payload.Length - payloadLength;
             MessageFlag messageFlag = (MessageFlag) payload[6];
 

@@ -44,6 +44,12 @@ namespace FennoLin.VMux.Protocols.HctDcDg
             // The length is read as a signed 16-bit value, so a field of 0x8000 or above becomes
             // negative. That would put payloadLocation past the end of the message.
             short payloadLength = BitConverter.ToInt16(payloadLengthBuffer, 0);
+            if(payloadLength < 0 || payloadLength > payload.Length - 7)
+            {
+                MessageLogger<HctProtocolDcDgParser>.LogWarning("Parse", "payload length field does not fit the " +
+                    "message. PAYLOAD = " + payload.ByteArrayToHexString());
+                return;
+            }
 
             // The attribute data is taken to be the trailing payloadLength bytes of the message.
             // For example, a 10-byte message with a length field of 3 gives a location of 7, so
