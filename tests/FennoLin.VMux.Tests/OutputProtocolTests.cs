@@ -70,6 +70,9 @@ namespace FennoLin.VMux.Tests
         [InlineData(OutputProtocolType.Dmx16, " 1 MW +1.25 mm", " 5 MW +1.25 mm")]
         [InlineData(OutputProtocolType.Dmx16, " 9 MW +1.25 mm", " 0 TO 999999.99 mm    ")]
         [InlineData(OutputProtocolType.Dmx16, "TO", " 0 TO 999999.99 mm    ")]
+        [InlineData(OutputProtocolType.Mux10, "1 MW 1.25", "05A+00001.25")]
+        [InlineData(OutputProtocolType.Mux50, "1 MW 1.25", "5 MW +00001.25 mm    ")]
+        [InlineData(OutputProtocolType.Dmx16, " 1 MW 1.25", " 5 MW +00001.25 mm    ")]
         public void ReplyThroughTheDeviceFindsItsChannelOrAnswersTimeout(OutputProtocolType type, string reply, string expected)
         {
             var device = Fake<IDevice>.Create(("get_Channels", new ObservableCollection<object> { Channel(5) })).Object;

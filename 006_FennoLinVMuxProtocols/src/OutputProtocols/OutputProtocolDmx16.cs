@@ -198,14 +198,16 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
 
             if (ValidMeasurement.Match(message).Success)
             {
-                var outputString = new StringBuilder(message);
+                var markerIndex = message.IndexOf("MW");
+                var value = markerIndex >= 0 ? message.Substring(markerIndex + 2).Trim(' ') : message;
+                var outputString = new StringBuilder(value);
                 // The signed number always ends up MeasurementOutputLength + 1 characters wide.
                 // For "1,5", a '+' is added and zeros are then inserted after the sign until that
                 // width is reached. A longer input is left as is.
                 var outputCharactersToAdd = Dmx16Globals.MeasurementOutputLength - outputString.Length + 1;
-                // This looks for a sign anywhere in the message, not only at its start.
-                if (!message.Contains("-")
-                    && !message.Contains("+"))
+                // This looks for a sign anywhere in the value, not only at its start.
+                if (!value.Contains("-")
+                    && !value.Contains("+"))
                 {
                     outputString.Insert(0, "+");
                     outputCharactersToAdd--;

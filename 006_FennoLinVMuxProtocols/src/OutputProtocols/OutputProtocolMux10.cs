@@ -168,13 +168,15 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             //Measurement received
             if (ValidMeasurement.Match(message).Success)
             {
-                var sb = new StringBuilder(message);
+                var markerIndex = message.IndexOf("MW");
+                var measurement = markerIndex >= 0 ? message.Substring(markerIndex + 2).Trim(' ') : message;
+                var sb = new StringBuilder(measurement);
 
                 // Pads the value to MeasurementOutputLength; the extra one allows for the sign
                 // added below. With a length of 8 and "1.25" (4 chars), value is 5, a '+' is
                 // inserted and 4 zeros follow, giving "+00001.25".
                 var value = (Mux10Globals.MeasurementOutputLength - sb.Length) + 1;
-                if (!message.Contains("-") && !message.Contains("+"))
+                if (!measurement.Contains("-") && !measurement.Contains("+"))
                 {
                     sb.Insert(0, "+");
                     value--;

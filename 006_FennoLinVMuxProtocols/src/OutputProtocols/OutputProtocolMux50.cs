@@ -157,12 +157,14 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             }
             if (ValidMeasurement.Match(message).Success)
             {
-                var sb = new StringBuilder(message);
+                var markerIndex = message.IndexOf("MW");
+                var measurement = markerIndex >= 0 ? message.Substring(markerIndex + 2).Trim(' ') : message;
+                var sb = new StringBuilder(measurement);
 
                 // Same padding rule as Mux10, with the sign counted in MeasurementOutputLength.
                 var value = (Mux50Globals.MeasurementOutputLength - sb.Length) + 1;
 
-                if (!message.Contains("-") && !message.Contains("+"))
+                if (!measurement.Contains("-") && !measurement.Contains("+"))
                 {
                     sb.Insert(0, "+");
                     value--;
