@@ -124,6 +124,7 @@ namespace FennoLin.VMux.Tests
         [InlineData(OutputProtocolType.EuroMux, "\u0003", MessageType.Reset, 0)]
         [InlineData(OutputProtocolType.EuroMux, "F", MessageType.FootSwitchCheck, 0)]
         [InlineData(OutputProtocolType.EuroMux, "EXY", MessageType.UnknownMessage, 0)]
+        [InlineData(OutputProtocolType.EuroMux, "E-5", MessageType.UnknownMessage, 0)]
         [InlineData(OutputProtocolType.EuroMux, "xyz", MessageType.UnknownMessage, 0)]
         [InlineData(OutputProtocolType.Dmx16, "I", MessageType.MinorInformation, 0)]
         [InlineData(OutputProtocolType.Dmx16, "O", MessageType.DisableLoadButton, 0)]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -69,12 +70,12 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
                 return;
             }
 
-            // The two characters after the first are parsed without checking them against
-            // MaxChannels. int.TryParse accepts a sign, so "E-5" raises an enable event for
-            // channel -5.
+            // The two characters after the first must be plain digits and must not exceed
+            // MaxChannels.
             if (receivedString.Contains(EuroMuxGlobals.EnableChannel) && receivedString.Length == 3)
             {
-                if (int.TryParse(receivedString.Substring(1, 2), out var result))
+                if (int.TryParse(receivedString.Substring(1, 2), NumberStyles.None, CultureInfo.InvariantCulture, out var result)
+                    && result <= MaxChannels)
                 {
                     OnVmuxMainEvent(new VmuxEnableChannelEventArgs(MessageType.EnableChannel, result));
                 }
@@ -89,7 +90,8 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
 
             if (receivedString.Contains(EuroMuxGlobals.DisableChannel) && receivedString.Length == 3)
             {
-                if (int.TryParse(receivedString.Substring(1, 2), out var result))
+                if (int.TryParse(receivedString.Substring(1, 2), NumberStyles.None, CultureInfo.InvariantCulture, out var result)
+                    && result <= MaxChannels)
                 {
                     OnVmuxMainEvent(new VmuxDisableChannelEventArgs(MessageType.DisableChannel, result));
                 }
@@ -102,10 +104,11 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
                 return;
             }
 
-            // Any integer string of any length becomes a single-channel measurement request, with
-            // no range check. The load, reset and foot-switch commands below are only reached when
-            // they do not parse as a number.
-            if (int.TryParse(receivedString, out var measureChannel))
+            // An unsigned digit string not exceeding MaxChannels becomes a single-channel
+            // measurement request. The load, reset and foot-switch commands below are only reached
+            // when they do not parse as such a number.
+            if (int.TryParse(receivedString, NumberStyles.None, CultureInfo.InvariantCulture, out var measureChannel)
+                && measureChannel <= MaxChannels)
             {
                 OnVmuxMainEvent(new VmuxGetMeasurementEventArgs(MessageType.GetMeasurement, measureChannel));
                 return;
