@@ -17,12 +17,11 @@ namespace FennoLin.VMux.Protocols.Testo.Events {
         public TestoBatteryLevelEventArgs(byte[] dataArray, int payloadLength, MessageType messageType) : base(dataArray, payloadLength, messageType) {
             // The name length is read only when the payload is non-empty; otherwise it is zero.
             this.stringLength = ((base.PayloadLength > 0) ? dataArray[0] : 0);
-            // Bounds are checked against the buffer, not the payload length, so stale buffer bytes
-            // can still be read.
-            this.description = ((this.StringLength > 0 && 4 + this.StringLength <= dataArray.Length) ? Encoding.ASCII.GetString(dataArray, 4, this.StringLength) : string.Empty);
+            // Bounds are checked against the payload length, so bytes beyond the payload are not read.
+            this.description = ((this.StringLength > 0 && 4 + this.StringLength <= base.PayloadLength) ? Encoding.ASCII.GetString(dataArray, 4, this.StringLength) : string.Empty);
             // For example, a name length of 5 puts the float at bytes 9-12; the value is NaN when
-            // there is no name or the buffer is too short.
-            this.value = ((this.StringLength > 0 && 8 + this.StringLength <= dataArray.Length) ? BitConverter.ToSingle(dataArray, 4 + this.StringLength) : double.NaN);
+            // there is no name or the payload is too short.
+            this.value = ((this.StringLength > 0 && 8 + this.StringLength <= base.PayloadLength) ? BitConverter.ToSingle(dataArray, 4 + this.StringLength) : double.NaN);
         }
 
         private readonly double value;
