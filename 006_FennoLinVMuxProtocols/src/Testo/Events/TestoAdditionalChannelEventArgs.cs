@@ -16,10 +16,10 @@ namespace FennoLin.VMux.Protocols.Testo.Events {
 
         public TestoAdditionalChannelEventArgs(byte[] dataArray, int payloadLength, MessageType messageType) : base(dataArray, payloadLength, messageType) {
             this.stringLength = ((base.PayloadLength > 0) ? dataArray[0] : 0);
-            this.description = ((this.StringLength > 0 && 4 + this.StringLength <= dataArray.Length) ? Encoding.ASCII.GetString(dataArray, 4, this.StringLength) : string.Empty);
+            this.description = ((this.StringLength > 0 && 4 + this.StringLength <= base.PayloadLength) ? Encoding.ASCII.GetString(dataArray, 4, this.StringLength) : string.Empty);
             // The float is read directly after the name; the value is NaN if there is no name or
             // too few bytes remain.
-            this.value = ((this.StringLength > 0 && 8 + this.StringLength <= dataArray.Length) ? BitConverter.ToSingle(dataArray, 4 + this.StringLength) : double.NaN);
+            this.value = ((this.StringLength > 0 && 8 + this.StringLength <= base.PayloadLength) ? BitConverter.ToSingle(dataArray, 4 + this.StringLength) : double.NaN);
         }
 
         private readonly double value;

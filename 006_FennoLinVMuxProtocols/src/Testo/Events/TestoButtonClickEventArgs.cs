@@ -13,8 +13,8 @@ namespace FennoLin.VMux.Protocols.Testo.Events {
         public TestoButtonClickEventArgs(byte[] dataArray, int payloadLength, MessageType messageType)
             : base(dataArray, payloadLength, messageType) {
             this.stringLength = ((base.PayloadLength > 0) ? dataArray[0] : 0);
-            // The text is empty when the length is zero or the name would run past the buffer.
-            this.description = ((this.StringLength > 0 && 4 + this.StringLength <= dataArray.Length) ? Encoding.ASCII.GetString(dataArray, 4, this.StringLength) : string.Empty);
+            // The text is empty when the length is zero or the name would run past the payload.
+            this.description = ((this.StringLength > 0 && 4 + this.StringLength <= base.PayloadLength) ? Encoding.ASCII.GetString(dataArray, 4, this.StringLength) : string.Empty);
         }
 
         private readonly string description;
