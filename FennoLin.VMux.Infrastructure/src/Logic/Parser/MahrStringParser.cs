@@ -39,14 +39,13 @@ namespace FennoLin.VMux.Infrastructure.Logic.Parser
         {
             // A message with fewer than four fields is no valid data. ParseResponseString also
             // needs at least nine fields.
-            var splitResIndividualGotBoxLue = message.Trim(' ').Split('-');
-            if (splitResIndividualGotBoxLue.Length < 4 || !string.Equals(splitResIndividualGotBoxLue[3], "DB"))
+            var fields = message.Trim(' ').Split('-');
+            if (fields.Length < 4 || !string.Equals(fields[3], "DB"))
             {
                 return Resources.NoValidData;
             }
 
-            var res = ParseResponseString(splitResIndividualGotBoxLue);
-            return res;
+            return ParseResponseString(fields);
         }
 
         /// <summary>
@@ -181,17 +180,16 @@ namespace FennoLin.VMux.Infrastructure.Logic.Parser
             //parse channel timeout
             if (message.Contains(GlobalStrings.ChannelTimeOutString))
             {
-                var parsedTimeOut = base.OutputProtocol.ParseChannel(channel, message);
-                return parsedTimeOut;
+                return base.OutputProtocol.ParseChannel(channel, message);
             }
 
-            var splitResIndividualGotBoxLue = message.Trim(' ').Split('-');
-            if (splitResIndividualGotBoxLue.Length < 4 || !string.Equals(splitResIndividualGotBoxLue[3], "DB"))
+            var fields = message.Trim(' ').Split('-');
+            if (fields.Length < 4 || !string.Equals(fields[3], "DB"))
             {
                 return Resources.NoValidData;
             }
 
-            var res = ParseResponseString(splitResIndividualGotBoxLue);
+            var res = ParseResponseString(fields);
             // Unlike Parse, the decoded value is run through the output protocol for the channel.
             return base.OutputProtocol.ParseChannel(channel, res);
         }
