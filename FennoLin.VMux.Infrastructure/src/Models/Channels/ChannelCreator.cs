@@ -123,8 +123,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     }
                 case ParserTypes.TesaTwin:
                     {
-                        var tesaTwinConfiViewModelg = new TesaTwinConfigViewModel(device, _regionManager, _executor, _eventAggregator);
-                        tesaTwinConfiViewModelg.CloseActionEvent += () => tesaTwinConfiViewModelg.Dispose();
+                        var tesaTwinConfigViewModel = new TesaTwinConfigViewModel(device, _regionManager, _executor, _eventAggregator);
+                        tesaTwinConfigViewModel.CloseActionEvent += () => tesaTwinConfigViewModel.Dispose();
                         break;
                     }
                 case ParserTypes.BleWin:
