@@ -38,10 +38,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
         #region public
         public void Build()
         {
-            // Only one Bluetooth receiver may exist per executor. Every device in the list is cast
-            // to IConnect, so a device that does not implement it makes this check throw
-            // InvalidCastException.
-            if(_virtualMuxExecutor.Devices.Any(d => ((IConnect)d).DeviceType == ParserTypes.BleWin))
+            // Only one Bluetooth receiver may exist per executor.
+            if(_virtualMuxExecutor.Devices.Any(d => d.DeviceType == ParserTypes.BleWin))
                 throw new BluetoothDeviceAlreadyInUseException();
 
             var dev = new BleWinDevice(_portFactory, _deviceStringParseFactory, _appSettings, _eventAggregator);
@@ -111,9 +109,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
                         // the wrench, for example "Wrench 1" gives "Wrench 1 Angle of rotation". This must run
                         // after GetBleWinChannels has set DeviceName, or the suffix would go onto
                         // the constructor default.
-                        var chanHctPriralor = ch as BleHctWrenchBaseChannel;
-                        if (chanHctPriralor != null)
-                            chanHctPriralor.AngleChannel.DeviceName = chanHctPriralor.DeviceName + " " + Resources.AngleOfRotation;
+                        var wrenchChannel = ch as BleHctWrenchBaseChannel;
+                        if (wrenchChannel != null)
+                            wrenchChannel.AngleChannel.DeviceName = wrenchChannel.DeviceName + " " + Resources.AngleOfRotation;
                         
                     }
                     catch (ArgumentOutOfRangeException e)
@@ -142,58 +140,58 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
         /// Maps one saved channel entry to a channel of the given parser type. It then applies the
         /// common settings. Returns null when a sub-factory rejects the entry.
         /// </summary>
-        private IChannel GetBleWinChannels(JsonElement b, ParserTypes c, BleWinDevice d)
+        private IChannel GetBleWinChannels(JsonElement channelObject, ParserTypes parserType, BleWinDevice device)
         {
             BleWinChannel channel;
-            switch (c)
+            switch (parserType)
             {
                 case ParserTypes.BleElias:
-                    channel = new BleEliasWinChannel(_deviceStringParseFactory) {ParentDevice = d};
+                    channel = new BleEliasWinChannel(_deviceStringParseFactory) {ParentDevice = device};
                     break;
                 case ParserTypes.BleTesa:
-                    channel = new BleTesaWinChannel(_deviceStringParseFactory) {ParentDevice = d};
+                    channel = new BleTesaWinChannel(_deviceStringParseFactory) {ParentDevice = device};
                     break;
                 case ParserTypes.Sylvac:
-                    channel = new BleSylvacWinChannel(_deviceStringParseFactory) {ParentDevice = d};
+                    channel = new BleSylvacWinChannel(_deviceStringParseFactory) {ParentDevice = device};
                     break;
                 case ParserTypes.Hct:
-                    channel = new BleHctCaliperChannel(_deviceStringParseFactory) {ParentDevice = d};
+                    channel = new BleHctCaliperChannel(_deviceStringParseFactory) {ParentDevice = device};
                     break;
                 case ParserTypes.HctBle:
-                    channel = GetHctPriralorBleWin(b, d);
+                    channel = GetHctPriralorBleWin(channelObject, device);
                     break;
                 case ParserTypes.Mitutoyo:
-                    channel = new BleMitutoyoWinChannel(_deviceStringParseFactory) {ParentDevice = d};
+                    channel = new BleMitutoyoWinChannel(_deviceStringParseFactory) {ParentDevice = device};
                     break;
                 case ParserTypes.Testo:
-                    channel = GetBleTestoSmartProbeWinChannel(b, d);
+                    channel = GetBleTestoSmartProbeWinChannel(channelObject, device);
                     break;
                 
                 default:
-                    throw new ArgumentOutOfRangeException("parserType", c, null);
+                    throw new ArgumentOutOfRangeException("parserType", parserType, null);
             }
             // Common settings apply only after the type-specific construction has succeeded.
             if (channel is null) return null;
-            if (b.TryGetProperty("Address", out JsonElement ad))
+            if (channelObject.TryGetProperty("Address", out JsonElement ad))
                 channel.Address = ad.GetUInt64();
             // The name falls back from DeviceName to Description, and then to the fixed text
             // "N.N.", so a recovered channel always has a name.
-            if (b.TryGetProperty("DeviceName", out JsonElement dn))
+            if (channelObject.TryGetProperty("DeviceName", out JsonElement dn))
                 channel.DeviceName = dn.GetString();
-            else if (b.TryGetProperty("Description", out JsonElement desc))
+            else if (channelObject.TryGetProperty("Description", out JsonElement desc))
                 channel.DeviceName = desc.GetString();
             else
                 channel.DeviceName = "N.N.";
-            if (b.TryGetProperty("IsActive", out JsonElement ca))
-                channel.IsActive = ca.GetBoolean();
+            if (channelObject.TryGetProperty("IsActive", out JsonElement isActive))
+                channel.IsActive = isActive.GetBoolean();
             // VirtualChannelNumber and MeasureUnit are stored as 16-bit integers. MeasureUnit is
             // cast to Unit without a range check.
-            if (b.TryGetProperty("VirtualChannelNumber", out JsonElement vict))
-                channel.VirtualChannelNumber = vict.GetInt16();
-            if (b.TryGetProperty("MeasureUnit", out JsonElement priv))
-                channel.MeasureUnit = (Unit) priv.GetInt16();
-            if (b.TryGetProperty("SerialNumber", out JsonElement hjk))
-                channel.SerialNumber = hjk.GetString();
+            if (channelObject.TryGetProperty("VirtualChannelNumber", out JsonElement virtualChannelNumber))
+                channel.VirtualChannelNumber = virtualChannelNumber.GetInt16();
+            if (channelObject.TryGetProperty("MeasureUnit", out JsonElement measureUnit))
+                channel.MeasureUnit = (Unit) measureUnit.GetInt16();
+            if (channelObject.TryGetProperty("SerialNumber", out JsonElement serialNumber))
+                channel.SerialNumber = serialNumber.GetString();
             
             return channel;
         }
@@ -207,11 +205,11 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             {
                 ParentDevice = bleWinDevice
             };
-            if (channelObject.TryGetProperty("HasAdditionalChannel", out JsonElement dv))
-                bleTestoSmartProbeChannel.HasAdditionalChannel = dv.GetBoolean();
+            if (channelObject.TryGetProperty("HasAdditionalChannel", out JsonElement hasAdditionalChannel))
+                bleTestoSmartProbeChannel.HasAdditionalChannel = hasAdditionalChannel.GetBoolean();
 
-            if (channelObject.TryGetProperty("AdditionalChannelEnum", out JsonElement ads))
-                bleTestoSmartProbeChannel.AdditionalChannelEnum = (ClimateElements) ads.GetInt16();
+            if (channelObject.TryGetProperty("AdditionalChannelEnum", out JsonElement additionalChannelEnum))
+                bleTestoSmartProbeChannel.AdditionalChannelEnum = (ClimateElements) additionalChannelEnum.GetInt16();
 
             // This runs after both optional properties are read. The extra channel is then active
             // exactly when HasAdditionalChannel is true, whether that value was loaded or kept as
@@ -226,9 +224,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
         /// The HCT/Priralor parser covers several tool kinds, and ToolType selects one. A missing
         /// ToolType, Unknown, or any number outside the listed cases returns null.
         /// </summary>
-        private BleWinChannel GetHctPriralorBleWin(JsonElement b, BleWinDevice c)
+        private BleWinChannel GetHctPriralorBleWin(JsonElement channelObject, BleWinDevice device)
         {
-            if (!b.TryGetProperty("ToolType", out JsonElement toolTypeElement))
+            if (!channelObject.TryGetProperty("ToolType", out JsonElement toolTypeElement))
                 return null;
 
             var toolType = (ToolType) toolTypeElement.GetInt16();
@@ -237,19 +235,19 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             switch (toolType)
             {
                 case ToolType.GarantTw:
-                    channel = GetGarantTorqueWrench(b, c);
+                    channel = GetGarantTorqueWrench(channelObject, device);
                     break;
                 case ToolType.PriralorTw:
-                    channel = GetPriralorTorqueWrench(b, c);
+                    channel = GetPriralorTorqueWrench(channelObject, device);
                     break;
                 case ToolType.Caliper:
-                    channel = GetHctPriralorCaliper(b, c);
+                    channel = GetHctPriralorCaliper(channelObject, device);
                     break;
                 case  ToolType.DialGauge:
-                    channel = GetHctPriralorDialGauge(b, c);
+                    channel = GetHctPriralorDialGauge(channelObject, device);
                     break;
                 case ToolType.MicroMeter:
-                    channel = GetHctPriralorMicrometer(b, c);
+                    channel = GetHctPriralorMicrometer(channelObject, device);
                     break;
                 
                 case ToolType.Unknown:
@@ -265,10 +263,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
         /// </summary>
         private BleWinChannel GetHctPriralorMicrometer(JsonElement channelObject, BleWinDevice bleWinDevice)
         {
-            if (!channelObject.TryGetProperty("HctPriralorMicroMeterType", out JsonElement ab))
+            if (!channelObject.TryGetProperty("HctPriralorMicroMeterType", out JsonElement typeElement))
                 return null;
 
-            var microMeterType = (HctPriralorMicroMeterType) ab.GetInt16();
+            var microMeterType = (HctPriralorMicroMeterType) typeElement.GetInt16();
             
             var bleHctPriralorMicroMeterChannel =
                 new BleHctPriralorMicroMeterChannel(_deviceStringParseFactory) {ParentDevice = bleWinDevice};
@@ -323,10 +321,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
         
         private BleWinChannel GetHctPriralorDialGauge(JsonElement channelObject, BleWinDevice bleWinDevice)
         {
-            if (!channelObject.TryGetProperty("HctPriralorDialGaugeType", out JsonElement ab))
+            if (!channelObject.TryGetProperty("HctPriralorDialGaugeType", out JsonElement typeElement))
                 return null;
 
-            var gaugeType = (HctPriralorDialGaugeType) ab.GetInt16();
+            var gaugeType = (HctPriralorDialGaugeType) typeElement.GetInt16();
             
             var bleHctPriralorDialGaugeChannel =
                 new BleHctPriralorDialGaugeChannel(_deviceStringParseFactory) {ParentDevice = bleWinDevice};
@@ -369,10 +367,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
 
         private BleWinChannel GetHctPriralorCaliper(JsonElement channelObject, BleWinDevice bleWinDevice)
         {
-            if (!channelObject.TryGetProperty("HctPriralorCaliperType", out JsonElement ab))
+            if (!channelObject.TryGetProperty("HctPriralorCaliperType", out JsonElement typeElement))
                 return null;
 
-            var caliper = (HctPriralorCaliperType) ab.GetInt16();
+            var caliper = (HctPriralorCaliperType) typeElement.GetInt16();
             
             var bleHctPriralorCaliperChannel =
                 new BleHctPriralorCaliperChannel(_deviceStringParseFactory) {ParentDevice = bleWinDevice};
@@ -423,25 +421,25 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
         /// Priralor and Garant wrenches read the same HctTorqueWrenchType property. They differ only
         /// in the channel class created.
         /// </summary>
-        private BleWinChannel GetPriralorTorqueWrench(JsonElement b, BleWinDevice c)
+        private BleWinChannel GetPriralorTorqueWrench(JsonElement channelObject, BleWinDevice device)
         {
-            if (!b.TryGetProperty("HctTorqueWrenchType", out JsonElement torqueWrenchTypeElement))
+            if (!channelObject.TryGetProperty("HctTorqueWrenchType", out JsonElement torqueWrenchTypeElement))
                 return null;
             
             var torqueWrenchTypeNumber = torqueWrenchTypeElement.GetInt16();
 
-            var bleHctWrenchChannel = new BleHctWrenchChannel(_deviceStringParseFactory) {ParentDevice = c};
+            var bleHctWrenchChannel = new BleHctWrenchChannel(_deviceStringParseFactory) {ParentDevice = device};
             // SetTorqueWrench throws for an unknown mode and catches nothing here. The exception
             // reaches Recover, which logs it and skips the entry.
-            SetTorqueWrench((HctTorqueWrenchType) torqueWrenchTypeNumber, bleHctWrenchChannel, b);
+            SetTorqueWrench((HctTorqueWrenchType) torqueWrenchTypeNumber, bleHctWrenchChannel, channelObject);
             return bleHctWrenchChannel;
         }
         private BleWinChannel GetGarantTorqueWrench(JsonElement channelObject, BleWinDevice bleWinDevice)
         {
-            if (!channelObject.TryGetProperty("HctTorqueWrenchType", out JsonElement ab))
+            if (!channelObject.TryGetProperty("HctTorqueWrenchType", out JsonElement torqueWrenchTypeElement))
                 return null;
 
-            var torqueWrenchTypeNumber = ab.GetInt16();
+            var torqueWrenchTypeNumber = torqueWrenchTypeElement.GetInt16();
             var gTw = new BleGarantWrenchChannel(_deviceStringParseFactory) {ParentDevice = bleWinDevice};
             SetTorqueWrench((HctTorqueWrenchType) torqueWrenchTypeNumber, gTw, channelObject);
             return gTw;
@@ -498,8 +496,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             
             // IsManualSendData is read only after a valid mode. A mode outside the enum throws before
             // this line.
-            if (channelObject.TryGetProperty("IsManualSendData", out JsonElement mdf))
-                wrench.IsManualSendData = mdf.GetBoolean();
+            if (channelObject.TryGetProperty("IsManualSendData", out JsonElement isManualSendData))
+                wrench.IsManualSendData = isManualSendData.GetBoolean();
         }
         #endregion
 
