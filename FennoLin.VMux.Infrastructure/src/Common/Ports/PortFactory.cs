@@ -205,10 +205,10 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
                     port = RegisterTesaTwinPort(device);
                     break;
                 case ParserTypes.BleWin:
-                    port = RegisterCommunicationIrp(device);
+                    port = RegisterBleWinPort(device);
                     break;
                 case ParserTypes.UsbDevice:
-                    port = RegisterCommunicationIrg(device);
+                    port = RegisterUsbDevicePort(device);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException($"Device Type {device.DeviceType} is not defined");
@@ -217,7 +217,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
             return port;
         }
 
-        private ICommunication RegisterCommunicationIrg(IConnect device)
+        private ICommunication RegisterUsbDevicePort(IConnect device)
         {
             // The port config is overwritten here, so any name the caller set is ignored. The
             // fixed name lets the duplicate check below allow only one instance.
@@ -237,10 +237,10 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
             return port;
         }
 
-        private ICommunication RegisterCommunicationIrp(IConnect device)
+        private ICommunication RegisterBleWinPort(IConnect device)
         {
             // The fixed Bluetooth name applies the same one-instance rule as in
-            // RegisterCommunicationIrg.
+            // RegisterUsbDevicePort.
             device.PortConfig = new VirtualPortConfig { PortName = Resources.IntegratedBle };
 
             var existingPort = _usbPortRegistry.FirstOrDefault(pair => pair.Key.PortName.Contains(device.PortConfig.PortName));
@@ -314,7 +314,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
         private ICommunication RegisterTesaTwinPort(IConnect device)
         {
             // The fixed name from TesaTwinGlobals limits this device type to one instance, as in
-            // RegisterCommunicationIrg.
+            // RegisterUsbDevicePort.
             device.PortConfig = new VirtualPortConfig { PortName = TesaTwinGlobals.TesaTwinPortName };
 
             var existingPort = _usbPortRegistry.FirstOrDefault(pair => pair.Key.PortName.Contains(device.PortConfig.PortName));
@@ -388,7 +388,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
             // above the current candidate, clamped at 0. Example: count 2 with positions {0,1}
             // gives 2. Count 2 with positions {2,3} gives 1 after the first entry and 0 after the
             // second. The result depends on the order in which the dictionary is enumerated.
-            var notFree = 0;
+            var freePosition = 0;
 
             // The lock covers only this scan. Additions and removals elsewhere rely on the
             // concurrent dictionary alone.
@@ -407,10 +407,10 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
                     }
                 }
 
-                notFree = positionOrDefault;
+                freePosition = positionOrDefault;
             }
 
-            return notFree;
+            return freePosition;
         }
 
         public int GetAntUsbListCount()
