@@ -11,7 +11,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
     public class WinUSBComPort : PortBase, IDisposable
     {
         /// <summary>
-        /// Stays null when one of the constructors without a serial number is used. QueryCountryUsc
+        /// Stays null when one of the constructors without a serial number is used. OpenAndConfigureDevice
         /// opens the device by this value, not by PortName.
         /// </summary>
         private string _serialNumber;
@@ -58,7 +58,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
 
                 // Errors inside this call are caught and logged there. Only exceptions escaping it
                 // reach the catch below and raise ErrorStateChangedHandler.
-                QueryCountryUsc();
+                OpenAndConfigureDevice();
             }
             catch (Exception ex)
             {
@@ -120,7 +120,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
             GC.SuppressFinalize(this);
         }
 
-        private void QueryCountryUsc()
+        private void OpenAndConfigureDevice()
         {
             try
             {
