@@ -921,8 +921,8 @@ namespace FennoLin.VMux.Infrastructure.Logic
             // reaches the default handler.
             TypeSwitch.Do(e, new TypeSwitch.CaseInfo[]
             {
-                TypeSwitch.Case<VmuxMajorInformationEventArgs>(() => path_End(sender, e as VmuxMajorInformationEventArgs)),
-                TypeSwitch.Case<VmuxMinorInformationEventArgs>(() => path_End(sender, e as VmuxMinorInformationEventArgs)),
+                TypeSwitch.Case<VmuxMajorInformationEventArgs>(() => SendInformation(sender, e as VmuxMajorInformationEventArgs)),
+                TypeSwitch.Case<VmuxMinorInformationEventArgs>(() => SendInformation(sender, e as VmuxMinorInformationEventArgs)),
                 TypeSwitch.Case<VmuxDisableAllChannelEventArgs>(() => disableAllChannel(sender, e as VmuxDisableAllChannelEventArgs)),
                 TypeSwitch.Case<VmuxDisableChannelEventArgs>(() => disableChannel(sender, e as VmuxDisableChannelEventArgs)),
                 TypeSwitch.Case<VmuxEnableAllChannelEventArgs>(() => enableAllChannel(sender, e as VmuxEnableAllChannelEventArgs)),
@@ -934,12 +934,12 @@ namespace FennoLin.VMux.Infrastructure.Logic
                 TypeSwitch.Case<VmuxEnableLoadEventArgs>(() => EnableLoad(sender, e as VmuxEnableLoadEventArgs)),
                 TypeSwitch.Case<VmuxResetEventArgs>(() => Reset(sender, e as VmuxResetEventArgs)),
                 TypeSwitch.Case<VmuxFootSwitchCheckEventArgs>(() => footSwitchCheck(sender, e as VmuxFootSwitchCheckEventArgs)),
-                TypeSwitch.Case<VmuxUnknownMessageEventArgs>(() => path_End(e as VmuxUnknownMessageEventArgs)),
+                TypeSwitch.Case<VmuxUnknownMessageEventArgs>(() => LogUnknownMessage(e as VmuxUnknownMessageEventArgs)),
                 TypeSwitch.Default(() => unknownMessageReceived(sender, e))
             });
         }
 
-        private void path_End(VmuxUnknownMessageEventArgs vmuxMainEventArgs)
+        private void LogUnknownMessage(VmuxUnknownMessageEventArgs vmuxMainEventArgs)
         {
             ConsoleLogInformation(vmuxMainEventArgs.MessageType+vmuxMainEventArgs.Message);
         }
@@ -1194,7 +1194,7 @@ namespace FennoLin.VMux.Infrastructure.Logic
         /// <summary>
         /// Implementation for minor information messages
         /// </summary>
-        private void path_End(object sender, VmuxMinorInformationEventArgs eventArgs)
+        private void SendInformation(object sender, VmuxMinorInformationEventArgs eventArgs)
         {
             // Information messages go straight back to the host port without passing through the
             // devices.
@@ -1204,7 +1204,7 @@ namespace FennoLin.VMux.Infrastructure.Logic
         /// <summary>
         /// Implementation for major information messages
         /// </summary>
-        private void path_End(object sender, VmuxMajorInformationEventArgs eventArgs)
+        private void SendInformation(object sender, VmuxMajorInformationEventArgs eventArgs)
         {
             Port.SendMessageToPort(eventArgs.Message);
         }
