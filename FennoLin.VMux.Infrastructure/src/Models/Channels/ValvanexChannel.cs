@@ -30,7 +30,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 
         private readonly object _timerLockObject;
 
-        private readonly object _measurementByOptLock;
+        private readonly object _timeoutFlagLock;
 
         /// <summary>
         /// Set when a reply arrives so the next timer tick swallows its timeout instead of
@@ -49,8 +49,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         public ValvanexChannel()
         {
             _timerLockObject = new object();
-            _measurementByOptLock = new object();
-            // Setting IsActive runs OnBool, but ParentDevice is not set yet, so the resulting
+            _timeoutFlagLock = new object();
+            // Setting IsActive runs ConnectOrDisconnect, but ParentDevice is not set yet, so the resulting
             // Connect sends nothing and attaches no handler.
             IsActive = true;
             DeviceName = string.Empty;
@@ -114,7 +114,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 OnPropertyChanged(nameof(IsActive));
                 // Every assignment, even to the same value, sends an enable or disable telegram
                 // and re-wires the data handler.
-                OnBool(_isActive);
+                ConnectOrDisconnect(_isActive);
             }
         }
 
@@ -184,7 +184,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 _channelTimeoutTimer.Enabled = false;
             }
 
-            lock (_measurementByOptLock)
+            lock (_timeoutFlagLock)
             {
                 // A reply already arrived for this cycle, so the flag is cleared and no timeout is
                 // reported.
@@ -212,7 +212,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
         /// Enable or Disable...
         /// </summary>
         /// <param name="isEnabled"></param>
-        private void OnBool(bool isEnabled)
+        private void ConnectOrDisconnect(bool isEnabled)
         {
             if (isEnabled.Equals(true))
             {
@@ -275,7 +275,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             MessageLogger<ValvanexChannel>.LogVerbose("CommunicationPortOnComportDataReceived", DeviceName ,$"ParentDevice: { ParentDevice.DeviceName } received original: {e} <=> {channelMessage}");
             if (string.IsNullOrEmpty(channelMessage))
                 return;
-            lock (_measurementByOptLock)
+            lock (_timeoutFlagLock)
                   _channelTimeoutMessageSendToVMux = true;
             IsMeasurementRequested = false;
             MessageLogger<ValvanexChannel>.LogVerbose("CommunicationPortOnComportDataReceived", DeviceName, "Fire measure result: " + channelMessage);
