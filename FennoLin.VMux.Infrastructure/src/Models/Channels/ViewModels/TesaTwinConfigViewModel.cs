@@ -171,58 +171,58 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
         private void DrawnViewToWindow()
         {
-            var zone = _regionManager.Regions["DeviceDetailRegion"];
+            var region = _regionManager.Regions["DeviceDetailRegion"];
             // The config view must implement ITesaTwinConfigView so it can be bound to this view
             // model. Otherwise setup fails here.
-            var newView = GetView(zone, "TwinTesaConfigView") as ITesaTwinConfigView;
+            var newView = GetView(region, "TwinTesaConfigView") as ITesaTwinConfigView;
             if (newView == null)
             {
                 throw new NullReferenceException();
             }
             newView.DataContext = this;
-            zone.Activate(newView);
+            region.Activate(newView);
         }
 
         private void DestroyViewToWindow()
         {
-            var zone = _regionManager.Regions["DeviceDetailRegion"];
-            var oldView = GetView(zone, "TwinTesaConfigView");
+            var region = _regionManager.Regions["DeviceDetailRegion"];
+            var oldView = GetView(region, "TwinTesaConfigView");
             if (oldView == null) { return; }
-            zone.Remove(oldView);
+            region.Remove(oldView);
             // When the close comes from a selection or port change, the device view is not brought
             // back, because another view is taking over the region.
             if (IsOutSideEvent)
             {
                 return;
             }
-            var vwo = GetView(zone, "TwinTesaView");
-            zone.Activate(vwo);
+            var deviceView = GetView(region, "TwinTesaView");
+            region.Activate(deviceView);
         }
 
         /// <summary>
         /// This returns the named view from the region, creating and registering it on first use.
         /// Names other than the two known ones give null when they are missing.
         /// </summary>
-        private static object GetView(IRegion zone, string name)
+        private static object GetView(IRegion region, string name)
         {
-            var viewWhatToShow = zone.GetView(name);
-            if (viewWhatToShow == null)
+            var view = region.GetView(name);
+            if (view == null)
             {
                 switch (name)
                 {
                     case "TwinTesaView":
-                        viewWhatToShow = ServiceLocator.Current.GetInstance<ITesaTwinDeviceView>();
-                        zone.Add(viewWhatToShow, "TwinTesaView");
+                        view = ServiceLocator.Current.GetInstance<ITesaTwinDeviceView>();
+                        region.Add(view, "TwinTesaView");
                         break;
 
                     case "TwinTesaConfigView":
-                        viewWhatToShow = ServiceLocator.Current.GetInstance<ITesaTwinConfigView>();
-                        zone.Add(viewWhatToShow, "TwinTesaConfigView");
+                        view = ServiceLocator.Current.GetInstance<ITesaTwinConfigView>();
+                        region.Add(view, "TwinTesaConfigView");
                         break;
                 }
             }
 
-            return viewWhatToShow;
+            return view;
         }
 
         private bool CanDisconnectCommandExecute(object b)
@@ -351,7 +351,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                     }
                     return;
                 }
-                if (!(param is List<string> info1))
+                if (!(param is List<string> entries))
                 {
                     return;
                 }
@@ -359,16 +359,16 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                 {
                     case EVENT_ID.BOX_ADDED:
                         NewMessage($"Box {Resources.Recognized} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
-                        DescriptionExtendOrChange(info1);
+                        DescriptionExtendOrChange(entries);
                         break;
 
                     case EVENT_ID.BOX_REMOVED:
                         NewMessage($"Box {Resources.Removed} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -376,7 +376,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                     case EVENT_ID.SYNC_START:
                         NewMessage($"Sync {Resources.Started} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -384,7 +384,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                     case EVENT_ID.SYNC_END:
                         NewMessage($"Sync {Resources.Terminated} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -392,7 +392,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                     case EVENT_ID.SYNC_FAILED:
                         NewMessage($"Sync {Resources.Failed} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -400,7 +400,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                     case EVENT_ID.IND_INPUT:
                         NewMessage($"Ind {Resources.Input} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -408,7 +408,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                     case EVENT_ID.MEASURED_VALUE:
                         NewMessage($"{Resources.MeasuredValue} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -416,7 +416,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                     case EVENT_ID.BATTERY_LOW:
                         NewMessage($"{Resources.BatteryLow}");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -424,7 +424,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                     case EVENT_ID.TIMEOUT:
                         NewMessage($"Timeout ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -432,7 +432,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                     case EVENT_ID.ERROR:
                         Messages.Add($"{Resources.Error} {Resources.Recognized} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -440,7 +440,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                     case EVENT_ID.SLOT_ATTACHED:
                         Messages.Add($"Slot {Resources.Recognized} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -448,7 +448,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                     case EVENT_ID.SLOT_DETACHED:
                         Messages.Add($"Slot {Resources.Removed} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -457,7 +457,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                     //LIST Callback
                     case EVENT_ID.CAP_ADDED:
                         Messages.Add($"LIST: CAP {Resources.Added} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -470,9 +470,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                         lock (_threadLock)
                         {
                             // This matches the removed probe by slot, not by ID. The slot is read
-                            // from info1[1], so the list must hold at least two entries. The last
+                            // from entries[1], so the list must hold at least two entries. The last
                             // match wins if several channels share a slot.
-                            foreach (var x in NewChannels.Where(x => Conversions.ByteToSlot(BASE.TWIN_CAP, x.ChannelNumber) == Conversions.StringToSlot(info1[1])))
+                            foreach (var x in NewChannels.Where(x => Conversions.ByteToSlot(BASE.TWIN_CAP, x.ChannelNumber) == Conversions.StringToSlot(entries[1])))
                             {
                                 search = x;
                             }
@@ -486,7 +486,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                             }
 
                             NewMessage($"LIST: CAP {Resources.Removed} ...");
-                            foreach (var t in info1)
+                            foreach (var t in entries)
                             {
                                 NewMessage(t);
                             }
@@ -496,7 +496,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
                     //LIST Callback
                     case EVENT_ID.CAP_DATA:
                         Messages.Add($"LIST:  CAP {Resources.Data} ...");
-                        foreach (var t in info1)
+                        foreach (var t in entries)
                         {
                             NewMessage(t);
                         }
@@ -512,29 +512,29 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
             }));
         }
 
-        private void NewMessage(string d)
+        private void NewMessage(string text)
         {
             // Newest entries go to the top. The time is UTC with milliseconds, for example
             // "14:03:07.250 => text".
-            Messages.Insert(0, $"{DateTime.UtcNow:HH:mm:ss.fff} => {d}");
+            Messages.Insert(0, $"{DateTime.UtcNow:HH:mm:ss.fff} => {text}");
         }
 
         /// <summary>
         /// The first box seen names the device if it has no description yet. A different box name
-        /// does not overwrite it; the user is told instead. instance must not be empty.
+        /// does not overwrite it; the user is told instead. entries must not be empty.
         /// </summary>
-        private void DescriptionExtendOrChange(List<string> instance)
+        private void DescriptionExtendOrChange(List<string> entries)
         {
             if (string.IsNullOrEmpty(Device.Description))
             {
-                Description = instance[0];
+                Description = entries[0];
                 Device.Description = Description;
                 return;
             }
 
             // The comparison is ordinal and case-sensitive, so names that differ only in case
             // count as a new box.
-            if (string.CompareOrdinal(Device.Description, instance[0]) != 0)
+            if (string.CompareOrdinal(Device.Description, entries[0]) != 0)
             {
                 _virtualMuxDialogs.ShowMessage($"{Resources.AddNewTesaTwinDevice}", $"{Resources.New} Box {Resources.Recognized}", DialogButton.Ok, DialogImage.Information);
             }
