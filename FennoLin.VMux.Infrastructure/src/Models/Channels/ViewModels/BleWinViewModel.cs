@@ -218,8 +218,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
 					// Removing first keeps the handler attached exactly once if the same channel
 					// object is added again.
-					device.PropertyChanged -= AlreadyKnownsChangedClick;
-					device.PropertyChanged += AlreadyKnownsChangedClick;
+					device.PropertyChanged -= OnChannelIsAlreadyKnownChanged;
+					device.PropertyChanged += OnChannelIsAlreadyKnownChanged;
 				}
 			});
 		}
@@ -261,8 +261,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 				KnownChannels.Add(bleChannel);
 
 				//unsubscribe to avoid multiple instances of events
-				bleChannel.PropertyChanged -= AlreadyKnownsChangedClick;
-				bleChannel.PropertyChanged += AlreadyKnownsChangedClick;
+				bleChannel.PropertyChanged -= OnChannelIsAlreadyKnownChanged;
+				bleChannel.PropertyChanged += OnChannelIsAlreadyKnownChanged;
 			}
 
 			ErrorMessage = _currentChannelCount >= _maxChannels ? MaxChannelsErrorMessage : string.Empty;
@@ -272,11 +272,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 		/// Keeps CurrentChannels in step as the user checks or unchecks channels; any property name
 		/// containing "IsAlreadyKnown" counts.
 		/// </summary>
-		private void AlreadyKnownsChangedClick(object? sender, PropertyChangedEventArgs e)
+		private void OnChannelIsAlreadyKnownChanged(object? sender, PropertyChangedEventArgs e)
 		{
-			var item = sender as BleWinChannel;
-
-			if (item is not BleWinChannel bleChannel || bleChannel is BleHctWrenchAngleChannel)
+			if (sender is not BleWinChannel bleChannel || bleChannel is BleHctWrenchAngleChannel)
 			{
 				return;
 			}
