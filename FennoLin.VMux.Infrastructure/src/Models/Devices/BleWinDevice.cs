@@ -21,11 +21,11 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
     public sealed partial class BleWinDevice : DeviceBase
     {
         private readonly int _samplingInterval;
-        private readonly int _out;
+        private readonly int _outOfRangeTimeoutMs;
 
         private readonly short _outThreshold;
 
-        private readonly short _threshold;
+        private readonly short _inRangeThreshold;
 
         private readonly IPortFactory _portFactory;
         private readonly IAppSettings _appSettings;
@@ -50,9 +50,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             DeviceName = "Bluetooth";
             Description = "Bluetooth";
             _samplingInterval = _appSettings.SamplingInterval;
-            _out = _appSettings.OutOfRangeTimeout;
+            _outOfRangeTimeoutMs = _appSettings.OutOfRangeTimeout;
             _outThreshold = _appSettings.OutRangeThresholdInDBm;
-            _threshold = _appSettings.InRangeThresholdInDBm;
+            _inRangeThreshold = _appSettings.InRangeThresholdInDBm;
 
             Channels = new ObservableCollection<object>();
             Parser = deviceStringParseFactory.GetParserByParserType(DeviceType);
@@ -151,10 +151,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
                     continue;
                 }
 
-                var t = testoSmartProbeChannel;
-                if (t.HasAdditionalChannel)
+                if (testoSmartProbeChannel.HasAdditionalChannel)
                 {
-                    testoChannels.Add(t);
+                    testoChannels.Add(testoSmartProbeChannel);
                 }
             }
 
@@ -197,10 +196,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
 
             foreach (var c in Channels.Cast<BleWinChannel>())
             {
-                c.DataReceivedEvent -= OnCDataReceivedEvent;
-                c.DataReceivedEvent += OnCDataReceivedEvent;
-                c.IsAliveChangedEvent -= OnCIsChangedEvent;
-                c.IsAliveChangedEvent += OnCIsChangedEvent;
+                c.DataReceivedEvent -= OnChannelDataReceived;
+                c.DataReceivedEvent += OnChannelDataReceived;
+                c.IsAliveChangedEvent -= OnChannelIsAliveChanged;
+                c.IsAliveChangedEvent += OnChannelIsAliveChanged;
             }
 
             StartWatching();
@@ -211,7 +210,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
         /// channelWatchingList is not alive, and stops when all of them are alive or the list is
         /// empty.
         /// </summary>
-        private void OnCIsChangedEvent(object sender, bool isAlive)
+        private void OnChannelIsAliveChanged(object sender, bool isAlive)
         {
             lock (sync)
             {
@@ -248,9 +247,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             if (m_watcher == null)
             {
                 m_watcher = new BluetoothLEAdvertisementWatcher { ScanningMode = BluetoothLEScanningMode.Active };
-                m_watcher.SignalStrengthFilter.InRangeThresholdInDBm = _threshold;
+                m_watcher.SignalStrengthFilter.InRangeThresholdInDBm = _inRangeThreshold;
                 m_watcher.SignalStrengthFilter.OutOfRangeThresholdInDBm = _outThreshold;
-                m_watcher.SignalStrengthFilter.OutOfRangeTimeout = TimeSpan.FromMilliseconds(_out);
+                m_watcher.SignalStrengthFilter.OutOfRangeTimeout = TimeSpan.FromMilliseconds(_outOfRangeTimeoutMs);
                 m_watcher.SignalStrengthFilter.SamplingInterval = TimeSpan.FromMilliseconds(_samplingInterval);
                 m_watcher.Received += Watcher_Received;
                 m_watcher.Stopped += m_Watcher_Stopped;
@@ -311,7 +310,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
 
             MessageLogger<BleWinDevice>.LogVerbose(
                 $"Device watcher {m_watcher?.GetHashCode()} try connect known channel {candidate.DeviceName} RSSI: {args.RawSignalStrengthInDBm}");
-            // Awaited outside sync so that a slow connection does not block OnCIsChangedEvent or
+            // Awaited outside sync so that a slow connection does not block OnChannelIsAliveChanged or
             // other advertisements.
             await candidate.ConnectAsync();
         }
@@ -320,7 +319,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
         /// With extended messages on, the sending channel's serial number is appended after a
         /// space, e.g. "12.5" becomes "12.5 A123".
         /// </summary>
-        private void OnCDataReceivedEvent(object sender, string e)
+        private void OnChannelDataReceived(object sender, string e)
         {
             var extendedMessage = _appSettings.IsMessageExtended;
             if (extendedMessage)
@@ -346,8 +345,8 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
 
             foreach (var c in Channels.Cast<BleWinChannel>())
             {
-                c.DataReceivedEvent -= OnCDataReceivedEvent;
-                c.IsAliveChangedEvent -= OnCIsChangedEvent;
+                c.DataReceivedEvent -= OnChannelDataReceived;
+                c.IsAliveChangedEvent -= OnChannelIsAliveChanged;
                 c.Disconnect();
             }
         }
