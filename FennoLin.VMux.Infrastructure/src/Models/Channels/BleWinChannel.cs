@@ -611,12 +611,12 @@ public abstract class BleWinChannel : ChannelBase
 
         try
         {
-            var batteryServiceResultc = await GetCharacteristicByService(BatterService, GattCharacteristicUuids.BatteryLevel);
+            var batteryLevelCharacteristicResult = await GetCharacteristicByService(BatterService, GattCharacteristicUuids.BatteryLevel);
 
-            if(batteryServiceResultc.Status != GattCommunicationStatus.Success)
+            if(batteryLevelCharacteristicResult.Status != GattCommunicationStatus.Success)
                 return;
 
-            BatteryCharacteristic = batteryServiceResultc.Characteristics.FirstOrDefault();
+            BatteryCharacteristic = batteryLevelCharacteristicResult.Characteristics.FirstOrDefault();
 
             if (BatteryCharacteristic == null)
             {
