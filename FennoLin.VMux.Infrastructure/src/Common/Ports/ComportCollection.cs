@@ -180,11 +180,11 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
         /// Every port gets the app-wide baud, data bits and timeouts. Parity is fixed to None and
         /// stop bits are left at the config's default.
         /// </summary>
-        private IPortConfig CreatePortConfig(string diffName) => new VirtualPortConfig()
+        private IPortConfig CreatePortConfig(string portName) => new VirtualPortConfig()
         {
             DataBaud = _appSettings.DataBaud,
             DataBits = _appSettings.DataBits,
-            PortName = diffName,
+            PortName = portName,
             ReadTimeOut = _appSettings.ReadTimeOut,
             WriteTimeOut = _appSettings.WriteTimeOut,
             Parity = Parity.None
@@ -196,14 +196,14 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
 
             var arrayDiff = diff as string[] ?? diff.ToArray();
 
-            foreach (var variable in arrayDiff)
+            foreach (var portName in arrayDiff)
             {
-                var comport = GetComPort(variable);
+                var comport = GetComPort(portName);
                 // A name with no matching ComPort is skipped but still reported to listeners
                 // below.
                 if (comport == null) continue;
 
-                ((IDisposable)comport).Dispose();
+                comport.Dispose();
                 // The port is disposed before it leaves the collection, so observers of ComPorts
                 // never see a live port removed.
                 ComPorts.Remove( comport );
