@@ -249,14 +249,14 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 {
                     // Trailing spaces are trimmed before parsing; an empty parse result is dropped
                     // without raising DataReceivedEvent.
-                    var gettingMeas = Parser.ParseChannel(this, e.ToString().TrimEnd(' '));
-                    if (string.IsNullOrEmpty(gettingMeas))
+                    var parsedMeasurement = Parser.ParseChannel(this, e.ToString().TrimEnd(' '));
+                    if (string.IsNullOrEmpty(parsedMeasurement))
                         return;
 
                     // Measurement is updated asynchronously on the UI thread while the event is
                     // raised immediately on the receiving thread.
-                    Application.Current.Dispatcher.InvokeAsync(() => Measurement = gettingMeas);
-                    OnDataReceived(this, gettingMeas);
+                    Application.Current.Dispatcher.InvokeAsync(() => Measurement = parsedMeasurement);
+                    OnDataReceived(this, parsedMeasurement);
 
                 }
             } catch (Exception ex) {
