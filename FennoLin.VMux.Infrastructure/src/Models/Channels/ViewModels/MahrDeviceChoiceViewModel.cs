@@ -99,7 +99,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
             while (instrumentsList.MoveNext())
             {
-                var hidDevice = instrumentsList.Current;
+                var instrumentEntry = instrumentsList.Current;
 
                 var mahrChannel = new MahrChannel
                 {
@@ -115,14 +115,14 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels.ViewModels
 
                 // ChannelType and DeviceName are optional in the file; entries without them keep
                 // the defaults of MahrChannel.
-                if (hidDevice.TryGetProperty("ChannelType", out var chType))
+                if (instrumentEntry.TryGetProperty("ChannelType", out var chType))
                 {
                     // ChannelType is read as a 16-bit value and narrowed to a byte before the enum
                     // cast, so only its low byte counts.
                     mahrChannel.ChannelType = (MahrDeviceType)(byte)chType.GetInt16();
                 }
 
-                if (hidDevice.TryGetProperty("DeviceName", out var devName))
+                if (instrumentEntry.TryGetProperty("DeviceName", out var devName))
                 {
                     mahrChannel.DeviceName = devName.GetString();
                 }
