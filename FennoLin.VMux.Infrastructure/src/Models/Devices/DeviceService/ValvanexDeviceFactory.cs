@@ -193,27 +193,27 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices.DeviceService
             // and "NewLineCharOut".
             if (root.TryGetProperty("CommunicationPort", out var vmuxPortConfig) && string.IsNullOrEmpty(vmuxDevice.PortConfig.PortName))
             {
-                if (vmuxPortConfig.TryGetProperty("PortName", out var p1))
-                    vmuxDevice.PortConfig.PortName = p1.GetString();
+                if (vmuxPortConfig.TryGetProperty("PortName", out var portName))
+                    vmuxDevice.PortConfig.PortName = portName.GetString();
 
                 // Read as Int32, so common baud rates such as 115200 are accepted.
-                if (vmuxPortConfig.TryGetProperty("DataBaud", out var p2))
-                    vmuxDevice.PortConfig.DataBaud = p2.GetInt32();
+                if (vmuxPortConfig.TryGetProperty("DataBaud", out var dataBaud))
+                    vmuxDevice.PortConfig.DataBaud = dataBaud.GetInt32();
 
-                if (vmuxPortConfig.TryGetProperty("DataBits", out var p3))
-                    vmuxDevice.PortConfig.DataBits = p3.GetInt16();
+                if (vmuxPortConfig.TryGetProperty("DataBits", out var dataBits))
+                    vmuxDevice.PortConfig.DataBits = dataBits.GetInt16();
 
-                if (vmuxPortConfig.TryGetProperty("WriteTimeout", out var p4))
-                    vmuxDevice.PortConfig.WriteTimeOut = p4.GetInt16();
+                if (vmuxPortConfig.TryGetProperty("WriteTimeout", out var writeTimeout))
+                    vmuxDevice.PortConfig.WriteTimeOut = writeTimeout.GetInt16();
 
-                if (vmuxPortConfig.TryGetProperty("ReadTimeOut", out var p5))
-                    vmuxDevice.PortConfig.ReadTimeOut = p5.GetInt16();
+                if (vmuxPortConfig.TryGetProperty("ReadTimeOut", out var readTimeOut))
+                    vmuxDevice.PortConfig.ReadTimeOut = readTimeOut.GetInt16();
 
-                if (vmuxPortConfig.TryGetProperty("NewLineCharOut", out var p6))
-                    vmuxDevice.PortConfig.NewLineCharStringOut = p6.GetString();
+                if (vmuxPortConfig.TryGetProperty("NewLineCharOut", out var newLineCharOut))
+                    vmuxDevice.PortConfig.NewLineCharStringOut = newLineCharOut.GetString();
 
-                if (vmuxPortConfig.TryGetProperty("NewLineChar", out var p7))
-                    vmuxDevice.PortConfig.NewLineCharString = p7.GetString();
+                if (vmuxPortConfig.TryGetProperty("NewLineChar", out var newLineChar))
+                    vmuxDevice.PortConfig.NewLineCharString = newLineChar.GetString();
             }
 
             // A failed registration is logged and the device is still added without a port, so one
