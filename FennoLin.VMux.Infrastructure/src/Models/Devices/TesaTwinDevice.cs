@@ -102,9 +102,9 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             IsConnected = true;
         }
 
-        private void OnCommunicationPortDataReceived(object o, object o1)
+        private void OnCommunicationPortDataReceived(object o, object data)
         {
-            var sb = new StringBuilder(o1.ToString());
+            var sb = new StringBuilder(data.ToString());
             // In extended message mode the serial number of the sending cap channel is appended;
             // other senders pass through unchanged.
             if (_appSettings.IsMessageExtended)
@@ -118,16 +118,16 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
             OnDataReceived(sb.ToString());
         }
 
-        private void CommunicationEvent(EVENT_ID eventId, object host)
+        private void CommunicationEvent(EVENT_ID eventId, object payload)
         {
-            // A host is either a single cap or a list of strings; any other type is silently
+            // A payload is either a single cap or a list of strings; any other type is silently
             // ignored.
-            if (host is Cap cap)
+            if (payload is Cap cap)
             {
                 ProcessCapData(eventId, cap);
             }
 
-            if (host is List<string> list)
+            if (payload is List<string> list)
             {
                 ProcessListData(eventId, list);
             }
