@@ -146,7 +146,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Devices
         public override void AddNewChannel(IChannel channel)
         {
             // A channel reports a request it could not send through the device's parser.
-            ((IConnect)channel).Parser = Parser;
+            channel.Parser = Parser;
             Channels.Add(channel);
             OnDeviceChannelsChanged();
         }
