@@ -244,7 +244,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 		        {
 			        ParseTask = ParseTask.ContinueWith(_ =>
 			        {
-				        ((HctProtocolMainParser) ProtocolDcDgParser).Parse(s);
+				        ProtocolDcDgParser.Parse(s);
 			        }, TaskScheduler.Default);
 		        }
 	        }

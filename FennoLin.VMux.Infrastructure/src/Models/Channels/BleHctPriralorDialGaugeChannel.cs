@@ -300,7 +300,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 // send to parser
                 lock (ParseLock)
                 {
-                    ParseTask = ParseTask.ContinueWith(_ => ((HctProtocolMainParser)ProtocolDcDgParser).Parse(data), TaskScheduler.Default);
+                    ParseTask = ParseTask.ContinueWith(_ => ProtocolDcDgParser.Parse(data), TaskScheduler.Default);
                 }
             }
             catch (Exception ex)

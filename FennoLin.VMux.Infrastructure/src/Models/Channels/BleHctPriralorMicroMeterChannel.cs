@@ -344,7 +344,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 {
                     ParseTask = ParseTask.ContinueWith(_ =>
                     {
-                        ((HctProtocolMainParser)ProtocolDcDgParser).Parse(buffer);
+                        ProtocolDcDgParser.Parse(buffer);
                     }, TaskScheduler.Default);
                 }
             }
