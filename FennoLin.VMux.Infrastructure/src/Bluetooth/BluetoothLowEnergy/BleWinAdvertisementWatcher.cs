@@ -8,6 +8,8 @@ using FennoLin.VMux.Core.Extensions;
 using FennoLin.VMux.Core.Interfaces;
 using FennoLin.VMux.Infrastructure.Extensions;
 using FennoLin.VMux.Infrastructure.Models.Channels;
+using FennoLin.VMux.Protocols.Globals;
+using FennoLin.VMux.Protocols.Hct.Globals;
 using FennoLin.VMux.Protocols.Testo.Globals;
 using Windows.Devices.Bluetooth;
 using Windows.Devices.Bluetooth.Advertisement;
@@ -228,7 +230,7 @@ namespace FennoLin.VMux.Infrastructure.Bluetooth.BluetoothLowEnergy
             if (localName.ToLower().Contains("sy"))
                 discoveredChannel = new BleSylvacWinChannel(deviceStringParseFactory);
             else if (localName.ToLower().Contains("blue-dat") || localName.ToLower().Contains("infra-dat"))
-                manufacturerId = 660; //Elias Workaround
+                manufacturerId = EliasBleGlobals.CompanyId; //Elias Workaround
             else if (localName.ToLower().Contains("hct-dc") || localName.ToLower().Contains("hct-dg"))
                 discoveredChannel = new BleHctCaliperChannel(deviceStringParseFactory);
             else if (TestoGlobals.SmartProbes.Keys.Any(s => localName.ToLower().Contains(s.ToLower())))
@@ -249,7 +251,7 @@ namespace FennoLin.VMux.Infrastructure.Bluetooth.BluetoothLowEnergy
                 // HCT channels come back from their own factory, so they skip the
                 // BluetoothLEDevice lookup below and take only the timestamp and signal strength
                 // here.
-                case 2211: // HCT
+                case HctBleGlobals.CompanyId: // HCT
                     MessageLogger<BleWinAdvertisementWatcher>.LogVerbose($"HCT Device found MANUFACTURERDATA length: {length} data: {manufacturerData}");
                     var hctChannel = await bleHctChannelFactory.GetChannelByAdvertisement(args);
                     if (hctChannel == null)
@@ -259,11 +261,11 @@ namespace FennoLin.VMux.Infrastructure.Bluetooth.BluetoothLowEnergy
                     discoveredChannel.SignalStrengthInDb = args.RawSignalStrengthInDBm;
                     return discoveredChannel;
 
-                case 660: //Elias Mute
+                case EliasBleGlobals.CompanyId: //Elias Mute
                     discoveredChannel = new BleEliasWinChannel(deviceStringParseFactory);
                     break;
 
-                case 1341: //Tesa 
+                case TesaBleGlobals.CompanyId: //Tesa 
                     var discoveredChannelBleTesa = new BleTesaWinChannel(deviceStringParseFactory);
                     var serviceData = args.Advertisement.DataSections
                         .Where(c => c.DataType == 0xFF).ToList();
@@ -306,7 +308,7 @@ namespace FennoLin.VMux.Infrastructure.Bluetooth.BluetoothLowEnergy
 
                     discoveredChannel = discoveredChannelBleTesa;
                     break;
-                case 2090: //Mitutoyo
+                case MitutoyoBleGlobals.CompanyId: //Mitutoyo
                     discoveredChannel = new BleMitutoyoWinChannel(deviceStringParseFactory);
                     break;
             }
