@@ -1,3 +1,5 @@
+using FennoLin.VMux.Protocols.Globals;
+using FennoLin.VMux.Protocols.Hct.Globals;
 using Windows.Devices.Bluetooth.Advertisement;
 
 namespace FennoLin.VMux.Infrastructure.Bluetooth.BluetoothLowEnergy
@@ -9,11 +11,11 @@ namespace FennoLin.VMux.Infrastructure.Bluetooth.BluetoothLowEnergy
             //only known measurement device manufacturers by Company ID
             //https://www.bluetooth.com/specifications/assigned-numbers/company-identifiers/
 
-            filter.Advertisement.ManufacturerData.Add(new BluetoothLEManufacturerData { CompanyId = 0x08A3 });
+            filter.Advertisement.ManufacturerData.Add(new BluetoothLEManufacturerData { CompanyId = HctBleGlobals.CompanyId });
             // Each entry adds another accepted company ID, so a device matches if it advertises
             // any of them.
-            filter.Advertisement.ManufacturerData.Add(new BluetoothLEManufacturerData { CompanyId = 0x053D });
-            filter.Advertisement.ManufacturerData.Add(new BluetoothLEManufacturerData { CompanyId = 0x0294 });
+            filter.Advertisement.ManufacturerData.Add(new BluetoothLEManufacturerData { CompanyId = TesaBleGlobals.CompanyId });
+            filter.Advertisement.ManufacturerData.Add(new BluetoothLEManufacturerData { CompanyId = EliasBleGlobals.CompanyId });
         }
 
         public static void AddLocalNameAdvertisementFilter(BluetoothLEAdvertisementFilter filter)
