@@ -1,4 +1,5 @@
 using FennoLin.VMux.Protocols.BluetoothLowEnergy;
+using FennoLin.VMux.Protocols.Globals;
 using FennoLin.VMux.Protocols.Sylvac;
 using FennoLin.VMux.Protocols.Sylvac.Enums;
 using System;
@@ -35,7 +36,7 @@ namespace FennoLin.VMux.Infrastructure.Bluetooth.Sylvac
                         case MeasurementUnit.Inch:
                             // Converts the millimetre result to inches; 25.4 mm becomes 1.0 inch
                             // before rounding.
-                            result = Math.Round(value * Math.Pow(10, measureExponent) / 0.001 * 0.0393700787401575, decimalPlaces);
+                            result = Math.Round(value * Math.Pow(10, measureExponent) / 0.001 * MathGlobals.MillimeterToInch, decimalPlaces);
                             break;
                     }
                     break;
