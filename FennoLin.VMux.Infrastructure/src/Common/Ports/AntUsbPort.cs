@@ -208,7 +208,7 @@ namespace FennoLin.VMux.Infrastructure.Common.Ports
             if (AntDevice == null) return;
             // Network 0 is set with a 500 ms timeout. A false result becomes an exception, which
             // InitializePort's catch turns into a closed port.
-            if (!AntDevice.setNetworkKey(0, MahrGlobals.NetWorkKey, 500))
+            if (!AntDevice.setNetworkKey(0, MahrGlobals.NetWorkKey, MahrGlobals.ResponseWaitTime))
             {
                 throw new AntUsbDeviceException(Resources.CannotSetNetworkKey ?? "");
             }
