@@ -13,9 +13,9 @@ namespace FennoLin.VMux.Protocols.Hct
     public class HctProtocolParser : HctProtocolMainParser
     {
         /// <summary>
-        /// Message layout: bytes 0-3 hold the address, bytes 4-5 give the offset where the data
-        /// begins, byte 6 holds the flag, and the data runs from that offset to the end of the
-        /// array. Payloads that are too short or have an out-of-range offset are logged and
+        /// Message layout: bytes 0-3 hold the address, bytes 4-5 give the data length, byte 6 holds
+        /// the flag, and the data are that many trailing bytes, from offset Length minus that length.
+        /// Payloads that are too short or have an out-of-range length are logged and
         /// dropped. A null payload, or an unexpected flag on a known address, throws to the caller.
         /// </summary>
         public override void Parse(byte[] payload)
@@ -47,23 +47,25 @@ namespace FennoLin.VMux.Protocols.Hct
             // value. An address the enum does not name still gets through here and is dealt with
             // at the switch.
             var address = (HctProtocolAddresses)BitConverter.ToInt32(rawAddress, 0);
-            // The two bytes are read as a signed 16-bit value and used as the offset where the
-            // data begins. On a little-endian host, 07 00 reads as 7. Anything from 00 80 to FF FF
-            // reads as negative, so the largest offset that can pass the next check is 32767.
-            var payloadStart = BitConverter.ToInt16(rawDataLength, 0);
+            // The two bytes are read as a signed 16-bit value and used as the length of the data,
+            // which are the trailing bytes of the payload. On a little-endian host, 07 00 reads as 7.
+            // Anything from 00 80 to FF FF reads as negative, so the largest length that can pass
+            // the next check is 32767.
+            var dataLength = BitConverter.ToInt16(rawDataLength, 0);
 
-            // The accepted range is 0 up to and including payload.Length. An offset equal to the
-            // length is allowed and produces empty data rather than a rejection. Negative values,
+            // The accepted range is 0 up to and including payload.Length. A length of 0 is
+            // allowed and produces empty data rather than a rejection. Negative values,
             // which come from a set top bit, are dropped here.
-            if (payloadStart < 0 || payloadStart > payload.Length)
+            if (dataLength < 0 || dataLength > payload.Length)
             {
                 MessageLogger<HctProtocolParser>.LogWarning("payload data start is outside of the payload");
                 return;
             }
 
-            // This is never negative, because of the check above. For example, a 20-byte payload
-            // with offset 7 gives 13 data bytes, and with offset 20 it gives 0.
-            var payloadLength = payload.Length - payloadStart;
+            // The offset is Length minus the data length. This is never negative, because of the
+            // check above. For example, a 20-byte payload with length 7 gives offset 13, and with
+            // length 0 it gives offset 20.
+            var dataOffset = payload.Length - dataLength;
 
             // As with the address, this cast is not checked. Flag values the enum does not name
             // reach the default branch of whichever address case matches.
@@ -87,10 +89,10 @@ namespace FennoLin.VMux.Protocols.Hct
                         // an event.
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
-                            // GetPayloadData receives the offset and count worked out above, so an
-                            // empty data section is passed on as a count of 0.
+                            // GetPayloadData receives the length and offset worked out above, so an
+                            // empty data section is passed on as a length of 0.
                             var deviceClassEventArgs = new DeviceClassEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             // If there are no subscribers, the message is decoded and then
                             // dropped. Handlers run synchronously on the thread that calls Parse.
@@ -120,7 +122,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var deviceSubTypeEventArgs = new DeviceSubTypeEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, deviceSubTypeEventArgs);
                             break;
@@ -140,7 +142,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var bleProtocolTypeEventArgs = new BleProtocolTypeEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, bleProtocolTypeEventArgs);
                             break;
@@ -160,7 +162,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var bleProtocolVersionEventArgs = new BleProtocolVersionEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, bleProtocolVersionEventArgs);
                             break;
@@ -180,7 +182,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var deviceHwVersionEventArgs = new DeviceHwVersionEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, deviceHwVersionEventArgs);
                             break;
@@ -200,7 +202,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var deviceSwVersionEventArgs = new DeviceSwVersionEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, deviceSwVersionEventArgs);
                             break;
@@ -220,7 +222,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var deviceStateBatteryLevelEventArgs = new DeviceStateBatteryLevelEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, deviceStateBatteryLevelEventArgs);
                             break;
@@ -240,7 +242,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var batteryStateEventArgs = new BatteryStateEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, batteryStateEventArgs);
                             break;
@@ -260,7 +262,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var factoryCalibrationStateEventArgs = new FactoryCalibrationStateEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, factoryCalibrationStateEventArgs);
                             break;
@@ -280,7 +282,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var measurementLifetimeCounterEventArgs = new MeasurementLifetimeCounterEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementLifetimeCounterEventArgs);
                             break;
@@ -300,7 +302,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var externalConfigActiveEventArgs = new ExternalConfigActiveEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, externalConfigActiveEventArgs);
                             break;
@@ -320,7 +322,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var toolConfigActiveEventArgs = new ToolConfigActiveEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, toolConfigActiveEventArgs);
                             break;
@@ -340,7 +342,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var timerAutoPowerOffEventArgs = new TimerAutoPowerOffEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, timerAutoPowerOffEventArgs);
                             break;
@@ -360,7 +362,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var timeDimmingInSecondsEventArgs = new TimeDimmingInSecondsEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, timeDimmingInSecondsEventArgs);
                             break;
@@ -380,7 +382,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var displayBrightnessEventArgs = new DisplayBrightnessEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, displayBrightnessEventArgs);
                             break;
@@ -402,7 +404,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var deviceResetEventArgs = new DeviceResetEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, deviceResetEventArgs);
                             break;
@@ -422,7 +424,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var systemLanguageEventArgs = new SystemLanguageEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, systemLanguageEventArgs);
                             break;
@@ -444,7 +446,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var adminPasswordEventArgs = new AdminPasswordEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, adminPasswordEventArgs);
                             break;
@@ -464,7 +466,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var measureCasePasswordEventArgs = new MeasureCasePasswordEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measureCasePasswordEventArgs);
                             break;
@@ -484,7 +486,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var workflowPasswordEventArgs = new WorkflowPasswordEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, workflowPasswordEventArgs);
                             break;
@@ -503,7 +505,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var setDateEventArgs = new SetDateEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, setDateEventArgs);
                             break;
@@ -523,7 +525,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var setTimeEventArgs = new SetTimeEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, setTimeEventArgs);
                             break;
@@ -543,7 +545,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var calibrationStateEventArgs = new CalibrationStateEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, calibrationStateEventArgs);
                             break;
@@ -563,7 +565,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var measureActionUntilRecalibrationEventArgs = new MeasureActionUntilRecalibrationEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measureActionUntilRecalibrationEventArgs);
                             break;
@@ -583,7 +585,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var measurementsSinceRecalibrationEventArgs = new MeasurementsSinceRecalibrationEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementsSinceRecalibrationEventArgs);
                             break;
@@ -603,7 +605,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var dateLastCalibrationEventArgs = new DateLastCalibrationEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, dateLastCalibrationEventArgs);
                             break;
@@ -623,7 +625,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var dateNextCalibrationEventArgs = new DateNextCalibrationEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, dateNextCalibrationEventArgs);
                             break;
@@ -643,7 +645,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var traceabilityModeEventArgs = new TraceabilityModeEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, traceabilityModeEventArgs);
                             break;
@@ -663,7 +665,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var sessionIdEventArgs = new SessionIdEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, sessionIdEventArgs);
                             break;
@@ -683,7 +685,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var standardMeasurementUnitEventArgs = new StandardMeasurementUnitEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, standardMeasurementUnitEventArgs);
                             break;
@@ -703,7 +705,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var enabledActuatorsEventArgs = new EnabledActuatorsEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, enabledActuatorsEventArgs);
                             break;
@@ -723,7 +725,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var sequenceCounterBehaviorEventArgs = new SequenceCounterBehaviorEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, sequenceCounterBehaviorEventArgs);
                             break;
@@ -743,7 +745,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var actuatorSignalizationThresholdEventArgs = new ActuatorSignalizationThresholdEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, actuatorSignalizationThresholdEventArgs);
                             break;
@@ -763,7 +765,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var evaluationTimeFactorEventArgs = new EvaluationTimeFactorEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, evaluationTimeFactorEventArgs);
                             break;
@@ -783,7 +785,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var effectiveLengthEventArgs = new EffectiveLengthEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, effectiveLengthEventArgs);
                             break;
@@ -803,7 +805,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var deviceMeasurementControlEventArgs = new DeviceMeasurementControlEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, deviceMeasurementControlEventArgs);
                             break;
@@ -823,7 +825,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var operatingModeEventArgs = new OperatingModeEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, operatingModeEventArgs);
                             break;
@@ -843,7 +845,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var measurementJodIdEventArgs = new MeasurementJodIdEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementJodIdEventArgs);
                             break;
@@ -863,7 +865,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var activePosInWorkflowEventArgs = new ActivePosInWorkflowEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, activePosInWorkflowEventArgs);
                             break;
@@ -883,7 +885,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var sequenceCounterEventArgs = new SequenceCounterEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, sequenceCounterEventArgs);
                             break;
@@ -903,7 +905,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var measurementCaseConfigurationEventArgs = new MeasurementCaseConfigurationEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementCaseConfigurationEventArgs);
                             break;
@@ -923,7 +925,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var measurementModeEventArgs = new MeasurementModeEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementModeEventArgs);
                             break;
@@ -943,7 +945,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var superVisionUpperValueEventArgs = new SuperVisionUpperValueEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, superVisionUpperValueEventArgs);
                             break;
@@ -963,7 +965,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var superVisionLowerValueEventArgs = new SuperVisionLowerValueEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, superVisionLowerValueEventArgs);
                             break;
@@ -983,7 +985,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var valueSetPointEventArgs = new ValueSetPointEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, valueSetPointEventArgs);
                             break;
@@ -1003,7 +1005,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var upperToleranceEventArgs = new UpperToleranceEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, upperToleranceEventArgs);
                             break;
@@ -1023,7 +1025,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var lowerToleranceEventArgs = new LowerToleranceEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, lowerToleranceEventArgs);
                             break;
@@ -1043,7 +1045,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var snugTorqueValueEventArgs = new SnugTorqueValueEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, snugTorqueValueEventArgs);
                             break;
@@ -1063,7 +1065,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var measurementUnitEventArgs = new MeasurementUnitEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementUnitEventArgs);
                             break;
@@ -1083,7 +1085,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var directionOfRotationEventArgs = new DirectionOfRotationEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, directionOfRotationEventArgs);
                             break;
@@ -1103,7 +1105,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var passwordProtectionEventArgs = new PasswordProtectionEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, passwordProtectionEventArgs);
                             break;
@@ -1123,7 +1125,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var measurementCaseNameEventArgs = new MeasurementCaseNameEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementCaseNameEventArgs);
                             break;
@@ -1143,7 +1145,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var workflowIdEventArgs = new WorkflowIdEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, workflowIdEventArgs);
                             break;
@@ -1163,7 +1165,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var workflowNameEventArgs = new WorkflowNameEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, workflowNameEventArgs);
                             break;
@@ -1185,7 +1187,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var workflowMeasurementCaseIdArrayEventArgs = new WorkflowMeasurementCaseIdArrayEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, workflowMeasurementCaseIdArrayEventArgs);
                             break;
@@ -1205,7 +1207,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var workflowPasswordProtectedFlagEventArgs = new WorkflowPasswordProtectedFlagEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, workflowPasswordProtectedFlagEventArgs);
                             break;
@@ -1228,7 +1230,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var measurementResultDataStateEventArgs = new MeasurementResultDataStateEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementResultDataStateEventArgs);
                             break;
@@ -1249,7 +1251,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.PublishData:
                             var measurementResultDataFactoryCalibrationStateEventArgs =
                                 new MeasurementResultDataFactoryCalibrationStateEventArgs(
-                                    GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                    GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementResultDataFactoryCalibrationStateEventArgs);
                             break;
@@ -1269,7 +1271,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var measurementResultDataCountEventArgs = new MeasurementResultDataCountEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementResultDataCountEventArgs);
                             break;
@@ -1290,7 +1292,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.PublishData:
                             var measurementResultDataSequenceCountEventArgs =
                                 new MeasurementResultDataSequenceCountEventArgs(
-                                    GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                    GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementResultDataSequenceCountEventArgs);
                             break;
@@ -1311,7 +1313,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.PublishData:
                             var measurementResultDataActualTorqueInSelectedUnitEventArgs =
                                 new MeasurementResultDataActualTorqueInSelectedUnitEventArgs(
-                                    GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                    GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementResultDataActualTorqueInSelectedUnitEventArgs);
                             break;
@@ -1332,7 +1334,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.PublishData:
                             var measurementResultDataPeakTorqueInSelectedUnitEventArgs =
                                 new MeasurementResultDataPeakTorqueInSelectedUnitEventArgs(
-                                    GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                    GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementResultDataPeakTorqueInSelectedUnitEventArgs);
                             break;
@@ -1353,7 +1355,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.PublishData:
                             var measurementResultDataActualTighteningAngleEventArgs =
                                 new MeasurementResultDataActualTighteningAngleEventArgs(
-                                    GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                    GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementResultDataActualTighteningAngleEventArgs);
                             break;
@@ -1374,7 +1376,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.PublishData:
                             var measurementResultDataPeakAngleEventArgs =
                                 new MeasurementResultDataPeakAngleEventArgs(
-                                    GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                    GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, measurementResultDataPeakAngleEventArgs);
                             break;
@@ -1397,7 +1399,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var errorWarningIdEventArgs = new ErrorWarningIdEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, errorWarningIdEventArgs);
                             break;
@@ -1416,7 +1418,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var errorCodeEventArgs = new ErrorCodeEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, errorCodeEventArgs);
                             break;
@@ -1435,7 +1437,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var errorResponsibleValueEventArgs = new ErrorResponsibleValueEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, errorResponsibleValueEventArgs);
                             break;
@@ -1455,7 +1457,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var errorDateEventArgs = new ErrorDateEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, errorDateEventArgs);
                             break;
@@ -1475,7 +1477,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var errorTimeEventArgs = new ErrorTimeEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, errorTimeEventArgs);
                             break;
@@ -1495,7 +1497,7 @@ namespace FennoLin.VMux.Protocols.Hct
                         case MessageFlag.ResponseDataRequest:
                         case MessageFlag.PublishData:
                             var errorDirectionOfRotationEventArgs = new ErrorDirectionOfRotationEventArgs(
-                                GetPayloadData(payload, payloadStart, payloadLength), address, messageFlag);
+                                GetPayloadData(payload, dataLength, dataOffset), address, messageFlag);
 
                             HctMainEvent?.Invoke(this, errorDirectionOfRotationEventArgs);
                             break;
