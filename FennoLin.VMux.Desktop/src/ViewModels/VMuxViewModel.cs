@@ -109,7 +109,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
 
                 // The executor call runs on a worker thread so the UI thread is not blocked by the
                 // executor; settings are saved without waiting for it.
-                Task.Run(UpdateVirtualChannel);
+                Task.Run(ApplyVirtualLoadButtonState);
 
                 _appSettings.SaveSettings();
             }
@@ -183,7 +183,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
         }
 
         private bool _isAutoStart;
-        private readonly bool _initialized;
+        private readonly bool _isInitializing;
 
         /// <summary>
         ///     Value detects whether auto start is enabled
@@ -201,7 +201,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
 
                 // During construction the value only mirrors the registry, so the key is left
                 // untouched.
-                if (_initialized)
+                if (_isInitializing)
                     return;
 
                 SetAutostartRegistryKey();
@@ -245,7 +245,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
 
                     // The stored path is built from the program's own base directory, so it points
                     // at the executable whatever the working directory is.
-                    key?.SetValue("ValvanexVMUX_AutoStart", Convert.ToString(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Valvanex VMUX.exe")),
+                    key?.SetValue("ValvanexVMUX_AutoStart", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Valvanex VMUX.exe"),
                                                          RegistryValueKind.String);
                     
                 }
@@ -294,7 +294,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
             // While this flag is true the constructor is running, so the setters below update
             // their fields and raise notifications but skip writing back to the settings store or
             // the registry.
-            _initialized = true;
+            _isInitializing = true;
 
             // The stored separator is either "." or ","; any value other than "." turns IsPoint
             // off, which the setter then writes back as ",".
@@ -326,7 +326,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
             if (_virtualMuxExecutor.Port != null)
                 OutputPortType = _virtualMuxExecutor.Port.OutputPortType;
 
-            // Set after _initialized is true, but this setter has no guard, so assigning a
+            // Set after _isInitializing is true, but this setter has no guard, so assigning a
             // different protocol here still saves settings and switches the executor's strategy.
             OutputProtocolType = appSettings.OutputProtocolType;
 
@@ -338,13 +338,13 @@ namespace FennoLin.VMux.Desktop.ViewModels
             _virtualMuxExecutor.PortOpenChanged += VirtualControllerOnPortOpenChanged;
             _virtualMuxExecutor.OutPutPortChanged += OnOutputPortUpdateEvent;
 
-            // Runs while _initialized is true, so setting IsAutoStart here only reflects the
+            // Runs while _isInitializing is true, so setting IsAutoStart here only reflects the
             // registry state and does not rewrite the key.
             RetrieveAutoStartIsActive();
 
             // From here on, setter calls come from the user or from events, so each change is
             // written to the settings store again.
-            _initialized = false;
+            _isInitializing = false;
             // Called after the flag is cleared so the hint reflects the loaded protocol and
             // channels.
             UpdateChannelInfoMessage();
@@ -620,7 +620,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
                 _virtualMuxExecutor.Port.DataBaud = _dataBaud;
                 OnPropertyChanged(nameof(DataBaud));
                 // During construction the port is updated but the settings store is not.
-                if (_initialized)
+                if (_isInitializing)
                     return;
 
                 _appSettings.DataBaud = _dataBaud;
@@ -658,7 +658,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
 
                 _virtualMuxExecutor.Port.DataBits = _dataBits;
                 OnPropertyChanged(nameof(DataBits));
-                if (_initialized)
+                if (_isInitializing)
                     return;
 
                 _appSettings.DataBits = _dataBits;
@@ -677,7 +677,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
                 _serializeFilePath = value;
                 OnPropertyChanged(nameof(SerializationFilePath));
 
-                if (_initialized)
+                if (_isInitializing)
                     return;
 
                 _appSettings.SerializationPath = _serializeFilePath;
@@ -727,12 +727,12 @@ namespace FennoLin.VMux.Desktop.ViewModels
                 _language = value;
                 OnPropertyChanged(nameof(Language));
 
-                if (_initialized)
+                if (_isInitializing)
                     return;
 
                 _appSettings.LanguageType = _language.ToString();
                 _appSettings.SaveSettings();
-                LanguageMessageTooltip();
+                UpdateLanguageMessage();
             }
         }
 
@@ -740,7 +740,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
         /// Shows a restart hint in the newly chosen language only when it differs from the language
         /// in use at start-up; returning to that language clears the hint.
         /// </summary>
-        private void LanguageMessageTooltip()
+        private void UpdateLanguageMessage()
         {
             if (_languageSelectionOnStart != _language)
             {
@@ -1167,7 +1167,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
 
         #region Set data to Executioner
 
-        private void UpdateVirtualChannel()
+        private void ApplyVirtualLoadButtonState()
         {
             _virtualMuxExecutor?.EnableDisableVirtualLoadButton(_isVirtualKeyLoadButtonEnabled);
         }
@@ -1187,8 +1187,8 @@ namespace FennoLin.VMux.Desktop.ViewModels
         private void UpdateChannelInfoMessage()
         {
             InfoMessage = string.Empty;
-            // Channel numbers above 9 together with a BX1 or BXVMUX protocol produce a forwarding
-            // hint, for example a channel numbered 10 under BX1; any other combination leaves the
+            // Channel numbers above 9 together with a Mux10 or Mux50 protocol produce a forwarding
+            // hint, for example a channel numbered 10 under Mux10; any other combination leaves the
             // hint empty.
             if (_virtualMuxExecutor?.VirtualChannels?.Any(ch => ch.DeviceChannel.VirtualChannelNumber > 9) == true
                 && (OutputProtocolType == OutputProtocolType.Mux10 || OutputProtocolType == OutputProtocolType.Mux50))
