@@ -1,4 +1,3 @@
-using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -151,24 +150,24 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
         /// </summary>
         public override string Parse(IDevice device, string message)
         {
-            int num;
-            var channelNumber = message.IndexOf('M');
+            int channelNumberParsed;
+            var msgIndex = message.IndexOf('M');
             // A reply without 'M' that starts with 'T' becomes a channel-0 timeout line. Any other
             // reply without 'M' is returned unchanged.
-            if (channelNumber == -1)
+            if (msgIndex == -1)
             {
-                channelNumber = message.IndexOf('T');
-                return channelNumber == 0
+                msgIndex = message.IndexOf('T');
+                return msgIndex == 0
                     ? " 0 " + Dmx16Globals.TimeOutTemplateString
                     : message;
             }
 
             IChannel channel = null;
-            // Device.Channels must be an ObservableCollection<object> whose items are IChannel.
-            // Otherwise the casts throw InvalidCastException.
-            if (int.TryParse(message.Substring(0, System.Math.Max(channelNumber - 1, 0)).Trim(' '), out num))
-                channel = (from IChannel tmpChannel in (ObservableCollection<object>)device.Channels
-                    where tmpChannel.ChannelNumber == num
+            // The items of Device.Channels must be IChannel. Otherwise the cast throws
+            // InvalidCastException.
+            if (int.TryParse(message.Substring(0, System.Math.Max(msgIndex - 1, 0)).Trim(' '), out channelNumberParsed))
+                channel = (from IChannel tmpChannel in device.Channels
+                    where tmpChannel.ChannelNumber == channelNumberParsed
                     select tmpChannel).FirstOrDefault();
             if (channel != null)
                 return ParseChannel(channel, message);
@@ -199,15 +198,15 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             if (ValidMeasurement.Match(message).Success)
             {
                 var markerIndex = message.IndexOf("MW");
-                var value = markerIndex >= 0 ? message.Substring(markerIndex + 2).Trim(' ') : message;
-                var outputString = new StringBuilder(value);
+                var measurement = markerIndex >= 0 ? message.Substring(markerIndex + 2).Trim(' ') : message;
+                var outputString = new StringBuilder(measurement);
                 // The signed number always ends up MeasurementOutputLength + 1 characters wide.
                 // For "1,5", a '+' is added and zeros are then inserted after the sign until that
                 // width is reached. A longer input is left as is.
                 var outputCharactersToAdd = Dmx16Globals.MeasurementOutputLength - outputString.Length + 1;
                 // This looks for a sign anywhere in the value, not only at its start.
-                if (!value.Contains("-")
-                    && !value.Contains("+"))
+                if (!measurement.Contains("-")
+                    && !measurement.Contains("+"))
                 {
                     outputString.Insert(0, "+");
                     outputCharactersToAdd--;
