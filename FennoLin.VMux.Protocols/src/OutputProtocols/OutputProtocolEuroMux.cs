@@ -1,5 +1,4 @@
 using System;
-using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -150,15 +149,13 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
         /// <returns></returns>
         public override string Parse(IDevice device, string message)
         {
-            var receivedMessage = message;
-
             // Check if it is a valid measurement, if yes replace the channel number
             // by the virtual channel number.
             // Then return the new message.
-            if (RegexMeasureKey.Match(receivedMessage).Success)
+            if (RegexMeasureKey.Match(message).Success)
             {
-                var measurementStringBuilder = new StringBuilder(receivedMessage);
-                foreach (var channel in ((ObservableCollection<object>)device.Channels)
+                var measurementStringBuilder = new StringBuilder(message);
+                foreach (var channel in device.Channels
                     .Cast<IChannel>().Where(channel => message.Substring(0, 2).Equals(channel.ChannelNumber.ToString("D2"))))
                 {
                     measurementStringBuilder.Remove(0, 2);
@@ -168,13 +165,13 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             }
 
             // Returns timeout message.
-            if (RegexTimeOutKey.Match(receivedMessage).Success)
+            if (RegexTimeOutKey.Match(message).Success)
             {
                 return GlobalStrings.InvalidMessageString;
             }
 
             // Replies matching neither pattern pass through unchanged.
-            return receivedMessage;
+            return message;
         }
 
         /// <summary>
