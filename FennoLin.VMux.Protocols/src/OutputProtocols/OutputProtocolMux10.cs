@@ -152,7 +152,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
         {
             // The reply frames hold a single-digit channel, so virtual channels above 9 produce no
             // reply.
-            if (channel.VirtualChannelNumber > 9)
+            if (channel.VirtualChannelNumber > MaxChannels)
                 return string.Empty;
 
             message = message.Trim(new[] { '\r', '\n' });
@@ -160,7 +160,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             //Send timeout string
             if (GlobalChannelTimeout.Match(message).Success)
             {
-                if (channel.VirtualChannelNumber <= 9)
+                if (channel.VirtualChannelNumber <= MaxChannels)
                     return $"9{channel.VirtualChannelNumber:D1}1";
 
                 return string.Empty;
@@ -173,17 +173,17 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
                 var sb = new StringBuilder(measurement);
 
                 // Pads the value to MeasurementOutputLength; the extra one allows for the sign
-                // added below. With a length of 8 and "1.25" (4 chars), value is 5, a '+' is
+                // added below. With a length of 8 and "1.25" (4 chars), padCount is 5, a '+' is
                 // inserted and 4 zeros follow, giving "+00001.25".
-                var value = (Mux10Globals.MeasurementOutputLength - sb.Length) + 1;
+                var padCount = (Mux10Globals.MeasurementOutputLength - sb.Length) + 1;
                 if (!measurement.Contains("-") && !measurement.Contains("+"))
                 {
                     sb.Insert(0, "+");
-                    value--;
+                    padCount--;
                 }
 
                 // Zeros go in at index 1, after the sign, so the sign always stays first.
-                for (int i = 0; i < value; i++)
+                for (int i = 0; i < padCount; i++)
                     sb.Insert(1, "0");
 
                 //Finalize the data frame

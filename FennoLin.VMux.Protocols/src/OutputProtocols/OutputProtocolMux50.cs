@@ -144,13 +144,13 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
 
         public override string ParseChannel(IChannel channel, string message)
         {
-            if (channel.VirtualChannelNumber > 9) return string.Empty;
+            if (channel.VirtualChannelNumber > MaxChannels) return string.Empty;
 
             message = message.Trim(new[] { '\r', '\n' });
 
             if (GlobalChannelTimeout.Match(message).Success)
             {
-                if (channel.VirtualChannelNumber <= 9)
+                if (channel.VirtualChannelNumber <= MaxChannels)
                     return $"{channel.VirtualChannelNumber:D1} {Mux50Globals.TimeoutString}";
 
                 return string.Empty;
@@ -162,15 +162,15 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
                 var sb = new StringBuilder(measurement);
 
                 // Same padding rule as Mux10, with the sign counted in MeasurementOutputLength.
-                var value = (Mux50Globals.MeasurementOutputLength - sb.Length) + 1;
+                var padCount = (Mux50Globals.MeasurementOutputLength - sb.Length) + 1;
 
                 if (!measurement.Contains("-") && !measurement.Contains("+"))
                 {
                     sb.Insert(0, "+");
-                    value--;
+                    padCount--;
                 }
 
-                for (int i = 0; i < value; i++)
+                for (int i = 0; i < padCount; i++)
                     sb.Insert(1, "0");
 
                 //Finalize the data frame
