@@ -144,7 +144,7 @@ namespace FennoLin.VMux.Desktop
 
             //output port register
             Container.RegisterType<ICommunicationOutputFactory, CommunicationOutputFactory>(
-                new ContainerControlledLifetimeManager(), new InjectionConstructor(CreateDictionaryDictionary()));
+                new ContainerControlledLifetimeManager(), new InjectionConstructor(CreateOutputPorts()));
 
             //device model/view register
             Container.RegisterType<DeviceRepositoryHelper>();
@@ -249,7 +249,7 @@ namespace FennoLin.VMux.Desktop
         /// while sent lines end with "\r\n". Unknown is mapped so that a lookup for that type still
         /// finds a port object.
         /// </summary>
-        private static Dictionary<OutputPortType, ICommunication> CreateDictionaryDictionary()
+        private static Dictionary<OutputPortType, ICommunication> CreateOutputPorts()
         {
             return new Dictionary<OutputPortType, ICommunication>
             {
