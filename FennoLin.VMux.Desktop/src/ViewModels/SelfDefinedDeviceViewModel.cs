@@ -126,7 +126,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
             ChannelNumbers = new ObservableCollection<int>();
 
             SubmitCommand = new ActionCommand(OnSubmited, OnCheckConditionSubmited);
-            CancelCommand = new ActionCommand(OnCancel, OnCheckFalseCondition);
+            CancelCommand = new ActionCommand(OnCancel, CanCancel);
 
             FillChannelNumbers();
         }
@@ -150,7 +150,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
             }
         }
 
-        private bool OnCheckFalseCondition(object o)
+        private bool CanCancel(object o)
         {
             return true;
         }
