@@ -64,10 +64,10 @@ namespace FennoLin.VMux.Desktop.ViewModels
         /// The executor is used right away to subscribe and to read the port state, so passing null
         /// throws here.
         /// </summary>
-        public NotifyIconViewModel(IVirtualMuxExecutor virtualMuxExecutor, IDialogService dialogService, IAppSettings _appSettings, IComportRepository comportRepository)
+        public NotifyIconViewModel(IVirtualMuxExecutor virtualMuxExecutor, IDialogService dialogService, IAppSettings appSettings, IComportRepository comportRepository)
         {
             _dialogService = dialogService;
-            this._appSettings = _appSettings;
+            _appSettings = appSettings;
             _comportRepository = comportRepository;
             _virtualMuxExecutor = virtualMuxExecutor;
             // Subscribe first, then copy the current state, so a port change raised during
@@ -172,7 +172,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
                 {
                     // A failed availability check has already shown its own dialog, so this
                     // returns without touching IsPortOpen.
-                    if (CheckIfAnyDevicesAreConnectedOnPort() == false) return;
+                    if (CheckPortsAvailable() == false) return;
                     VirtualMuxExecutor.Connect();
                 }
 
@@ -210,7 +210,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
         /// Returns false and shows every message when the helper reports a problem. A null or empty
         /// list counts as all ports available.
         /// </summary>
-        private bool CheckIfAnyDevicesAreConnectedOnPort()
+        private bool CheckPortsAvailable()
         {
             List<string> portAvailableMessage =
                 CommunicationPortHelper.CheckArePortsAvailable(VirtualMuxExecutor, _comportRepository);
