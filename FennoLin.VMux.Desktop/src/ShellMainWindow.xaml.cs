@@ -174,13 +174,13 @@ namespace FennoLin.VMux.Desktop
 
         private void OnPropertyChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            SaveIsVisibleState();
+            UpdateTrayIconVisibility();
         }
 
         /// <summary>
-        /// Saves the visible state
+        /// Shows the tray icon when the window is hidden and hides it otherwise
         /// </summary>
-        private void SaveIsVisibleState()
+        private void UpdateTrayIconVisibility()
         {
             // The tray icon is shown exactly when the window is hidden.
             ApplyIconVisibility(!IsVisible);
