@@ -100,7 +100,7 @@ namespace FennoLin.VMux.Desktop
 		{
 			// Both handlers are attached before the bootstrapper runs, so a crash or power event
 			// during start-up is already covered.
-			AppDomain.CurrentDomain.UnhandledException += OnUnhandledTaskException;
+			AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
 			SystemEvents.PowerModeChanged += SystemEventsOnPowerModeChanged;
 
 			try
@@ -181,7 +181,7 @@ namespace FennoLin.VMux.Desktop
 			Environment.Exit(1);
 		}
 
-		private void OnUnhandledTaskException(object sender, UnhandledExceptionEventArgs e)
+		private void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
 		{            
             HandleCurrentException(e.ExceptionObject as Exception);
 		}
