@@ -77,11 +77,10 @@ namespace FennoLin.Common.Logger
                     break;
             }
 
-            // TraceEventCache gives UTC; it is converted to local time although the variable is
-            // named for UTC.
-            string utcTimestampString = eventCache.DateTime.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture);
+            // TraceEventCache gives UTC; it is converted to local time.
+            string localTimestamp = eventCache.DateTime.ToLocalTime().ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture);
 
-            AppendItem(sbMessage, utcTimestampString);
+            AppendItem(sbMessage, localTimestamp);
             AppendItem(sbMessage, threadId.ToString());
             AppendItem(sbMessage, publisher);
             AppendItem(sbMessage, source);
