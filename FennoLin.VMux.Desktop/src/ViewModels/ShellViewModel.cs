@@ -166,7 +166,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
             });
         }
 
-        private void OnVmErrorHandlerErrorMessageChanged(object sender, string errorMessage)
+        private void OnExecutorErrorMessageChanged(object sender, string errorMessage)
         {
             // Marshals to the UI thread because the executor may report errors from worker
             // threads.
@@ -185,8 +185,8 @@ namespace FennoLin.VMux.Desktop.ViewModels
 
             // Removing before adding keeps one subscription even if HandleEvents runs more than
             // once.
-            VirtualMuxExecutor.ErrorMessageChanged -= OnVmErrorHandlerErrorMessageChanged;
-            VirtualMuxExecutor.ErrorMessageChanged += OnVmErrorHandlerErrorMessageChanged;
+            VirtualMuxExecutor.ErrorMessageChanged -= OnExecutorErrorMessageChanged;
+            VirtualMuxExecutor.ErrorMessageChanged += OnExecutorErrorMessageChanged;
         }
 
         /// <summary>
@@ -397,7 +397,7 @@ namespace FennoLin.VMux.Desktop.ViewModels
                 _validationHelper.TrialDaysVisibleChangedEvent -= OnTrialDaysVisibleChanged;
             }
 
-            VirtualMuxExecutor.ErrorMessageChanged -= OnVmErrorHandlerErrorMessageChanged;
+            VirtualMuxExecutor.ErrorMessageChanged -= OnExecutorErrorMessageChanged;
             VMuxViewModel.Dispose();
             VirtualMuxExecutor.Dispose();
         }
