@@ -249,28 +249,28 @@ namespace ZalroLio.CM
         {
             staParam = new StandAloneParams();
 
-            TULApi.STANDALONE_MODE val1 = TULApi.STANDALONE_MODE.TUL_DISABLED;
-            TULApi.RANGE_VALUES val2 = TULApi.RANGE_VALUES.TUL_NO_CHANGE;
-            TULApi.RANGE_VALUES val3 = TULApi.RANGE_VALUES.TUL_NO_CHANGE;
-            TULApi.INT_EXT__MODE val4 = TULApi.INT_EXT__MODE.TUL_INT;
-            TULApi.MEASURE_MODE val5 = TULApi.MEASURE_MODE.TUL_STATIC;
+            TULApi.STANDALONE_MODE standaloneMode = TULApi.STANDALONE_MODE.TUL_DISABLED;
+            TULApi.RANGE_VALUES rangeAb = TULApi.RANGE_VALUES.TUL_NO_CHANGE;
+            TULApi.RANGE_VALUES rangeCd = TULApi.RANGE_VALUES.TUL_NO_CHANGE;
+            TULApi.INT_EXT__MODE intExtMode = TULApi.INT_EXT__MODE.TUL_INT;
+            TULApi.MEASURE_MODE measureMode = TULApi.MEASURE_MODE.TUL_STATIC;
 
-            bool retour = TULApi.TUL_BPWXGetStandalone(SerialNumber, ref val1,
+            bool retour = TULApi.TUL_BPWXGetStandalone(SerialNumber, ref standaloneMode,
                 ref staParam.probecoefficient_a, ref staParam.probecoefficient_b, ref staParam.probecoefficient_c, ref staParam.probecoefficient_d,
                 ref staParam.limitplus, ref staParam.limitminus, ref staParam.masterdeviation,
-                ref val2, ref val3, ref val4, ref val5,
+                ref rangeAb, ref rangeCd, ref intExtMode, ref measureMode,
                 ref staParam.interval, ref staParam.delay);
 
             // On failure the enum fields keep their defaults and are not mapped.
             if (!retour) return false;
 
             // A mode with no mapping leaves the matching field at its default value.
-            switch (val1)
+            switch (standaloneMode)
             {
                 case TULApi.STANDALONE_MODE.TUL_DISABLED: staParam.standAloneMode = STANDALONE_MODE.DISABLED; break;
                 case TULApi.STANDALONE_MODE.TUL_ENABLED: staParam.standAloneMode = STANDALONE_MODE.ENABLED; break;
             }
-            switch (val2)
+            switch (rangeAb)
             {
                 case TULApi.RANGE_VALUES.TUL_2MM_RANGE: staParam.rangeab = RANGE_VALUES._2MM_RANGE; break;
                 case TULApi.RANGE_VALUES.TUL_02MM_RANGE: staParam.rangeab = RANGE_VALUES._02MM_RANGE; break;
@@ -278,7 +278,7 @@ namespace ZalroLio.CM
                 case TULApi.RANGE_VALUES.TUL_PROBE_SUPPLY_LESS_OSC: staParam.rangeab = RANGE_VALUES.PROBE_SUPPLY_LESS_OSC; break;
                 case TULApi.RANGE_VALUES.TUL_NO_CHANGE: staParam.rangeab = RANGE_VALUES.NO_CHANGE; break;
             }
-            switch (val3)
+            switch (rangeCd)
             {
                 case TULApi.RANGE_VALUES.TUL_2MM_RANGE: staParam.rangecd = RANGE_VALUES._2MM_RANGE; break;
                 case TULApi.RANGE_VALUES.TUL_02MM_RANGE: staParam.rangecd = RANGE_VALUES._02MM_RANGE; break;
@@ -286,12 +286,12 @@ namespace ZalroLio.CM
                 case TULApi.RANGE_VALUES.TUL_PROBE_SUPPLY_LESS_OSC: staParam.rangecd = RANGE_VALUES.PROBE_SUPPLY_LESS_OSC; break;
                 case TULApi.RANGE_VALUES.TUL_NO_CHANGE: staParam.rangecd = RANGE_VALUES.NO_CHANGE; break;
             }
-            switch (val4)
+            switch (intExtMode)
             {
                 case TULApi.INT_EXT__MODE.TUL_INT: staParam.intextmode = INT_EXT__MODE.INT; break;
                 case TULApi.INT_EXT__MODE.TUL_EXT: staParam.intextmode = INT_EXT__MODE.EXT; break;
             }
-            switch (val5)
+            switch (measureMode)
             {
                 case TULApi.MEASURE_MODE.TUL_STATIC: staParam.measuremode = MEASURE_MODE.STATIC; break;
                 case TULApi.MEASURE_MODE.TUL_DYN_AVG: staParam.measuremode = MEASURE_MODE.DYN_AVG; break;
@@ -309,48 +309,48 @@ namespace ZalroLio.CM
         /// </summary>
         public bool SetStandalone(StandAloneParams staParam)
         {
-            TULApi.STANDALONE_MODE val1 = TULApi.STANDALONE_MODE.TUL_DISABLED;
+            TULApi.STANDALONE_MODE standaloneMode = TULApi.STANDALONE_MODE.TUL_DISABLED;
             switch (staParam.standAloneMode)
             {
-                case STANDALONE_MODE.DISABLED: val1 = TULApi.STANDALONE_MODE.TUL_DISABLED; break;
-                case STANDALONE_MODE.ENABLED: val1 = TULApi.STANDALONE_MODE.TUL_ENABLED; break;
+                case STANDALONE_MODE.DISABLED: standaloneMode = TULApi.STANDALONE_MODE.TUL_DISABLED; break;
+                case STANDALONE_MODE.ENABLED: standaloneMode = TULApi.STANDALONE_MODE.TUL_ENABLED; break;
             }
-            TULApi.RANGE_VALUES val2 = TULApi.RANGE_VALUES.TUL_NO_CHANGE;
+            TULApi.RANGE_VALUES rangeAb = TULApi.RANGE_VALUES.TUL_NO_CHANGE;
             switch (staParam.rangeab)
             {
-                case RANGE_VALUES._2MM_RANGE: val2 = TULApi.RANGE_VALUES.TUL_2MM_RANGE; break;
-                case RANGE_VALUES._02MM_RANGE: val2 = TULApi.RANGE_VALUES.TUL_02MM_RANGE; break;
-                case RANGE_VALUES.PROBE_SUPPLY_OSC: val2 = TULApi.RANGE_VALUES.TUL_PROBE_SUPPLY_OSC; break;
-                case RANGE_VALUES.PROBE_SUPPLY_LESS_OSC: val2 = TULApi.RANGE_VALUES.TUL_PROBE_SUPPLY_LESS_OSC; break;
+                case RANGE_VALUES._2MM_RANGE: rangeAb = TULApi.RANGE_VALUES.TUL_2MM_RANGE; break;
+                case RANGE_VALUES._02MM_RANGE: rangeAb = TULApi.RANGE_VALUES.TUL_02MM_RANGE; break;
+                case RANGE_VALUES.PROBE_SUPPLY_OSC: rangeAb = TULApi.RANGE_VALUES.TUL_PROBE_SUPPLY_OSC; break;
+                case RANGE_VALUES.PROBE_SUPPLY_LESS_OSC: rangeAb = TULApi.RANGE_VALUES.TUL_PROBE_SUPPLY_LESS_OSC; break;
             }
-            TULApi.RANGE_VALUES val3 = TULApi.RANGE_VALUES.TUL_NO_CHANGE;
+            TULApi.RANGE_VALUES rangeCd = TULApi.RANGE_VALUES.TUL_NO_CHANGE;
             switch (staParam.rangecd)
             {
-                case RANGE_VALUES._2MM_RANGE: val3 = TULApi.RANGE_VALUES.TUL_2MM_RANGE; break;
-                case RANGE_VALUES._02MM_RANGE: val3 = TULApi.RANGE_VALUES.TUL_02MM_RANGE; break;
-                case RANGE_VALUES.PROBE_SUPPLY_OSC: val3 = TULApi.RANGE_VALUES.TUL_PROBE_SUPPLY_OSC; break;
-                case RANGE_VALUES.PROBE_SUPPLY_LESS_OSC: val3 = TULApi.RANGE_VALUES.TUL_PROBE_SUPPLY_LESS_OSC; break;
+                case RANGE_VALUES._2MM_RANGE: rangeCd = TULApi.RANGE_VALUES.TUL_2MM_RANGE; break;
+                case RANGE_VALUES._02MM_RANGE: rangeCd = TULApi.RANGE_VALUES.TUL_02MM_RANGE; break;
+                case RANGE_VALUES.PROBE_SUPPLY_OSC: rangeCd = TULApi.RANGE_VALUES.TUL_PROBE_SUPPLY_OSC; break;
+                case RANGE_VALUES.PROBE_SUPPLY_LESS_OSC: rangeCd = TULApi.RANGE_VALUES.TUL_PROBE_SUPPLY_LESS_OSC; break;
             }
-            TULApi.INT_EXT__MODE val4 = TULApi.INT_EXT__MODE.TUL_INT;
+            TULApi.INT_EXT__MODE intExtMode = TULApi.INT_EXT__MODE.TUL_INT;
             switch (staParam.intextmode)
             {
-                case INT_EXT__MODE.INT: val4 = TULApi.INT_EXT__MODE.TUL_INT; break;
-                case INT_EXT__MODE.EXT: val4 = TULApi.INT_EXT__MODE.TUL_EXT; break;
+                case INT_EXT__MODE.INT: intExtMode = TULApi.INT_EXT__MODE.TUL_INT; break;
+                case INT_EXT__MODE.EXT: intExtMode = TULApi.INT_EXT__MODE.TUL_EXT; break;
             }
-            TULApi.MEASURE_MODE val5 = TULApi.MEASURE_MODE.TUL_STATIC;
+            TULApi.MEASURE_MODE measureMode = TULApi.MEASURE_MODE.TUL_STATIC;
             switch (staParam.measuremode)
             {
-                case MEASURE_MODE.STATIC: val5 = TULApi.MEASURE_MODE.TUL_STATIC; break;
-                case MEASURE_MODE.DYN_AVG: val5 = TULApi.MEASURE_MODE.TUL_DYN_AVG; break;
-                case MEASURE_MODE.DYN_MAX: val5 = TULApi.MEASURE_MODE.TUL_DYN_MAX; break;
-                case MEASURE_MODE.DYN_MIN: val5 = TULApi.MEASURE_MODE.TUL_DYN_MIN; break;
-                case MEASURE_MODE.DYN_RNG: val5 = TULApi.MEASURE_MODE.TUL_DYN_RNG; break;
-                case MEASURE_MODE.DC_OUTPUT: val5 = TULApi.MEASURE_MODE.TUL_DC_OUTPUT; break;
+                case MEASURE_MODE.STATIC: measureMode = TULApi.MEASURE_MODE.TUL_STATIC; break;
+                case MEASURE_MODE.DYN_AVG: measureMode = TULApi.MEASURE_MODE.TUL_DYN_AVG; break;
+                case MEASURE_MODE.DYN_MAX: measureMode = TULApi.MEASURE_MODE.TUL_DYN_MAX; break;
+                case MEASURE_MODE.DYN_MIN: measureMode = TULApi.MEASURE_MODE.TUL_DYN_MIN; break;
+                case MEASURE_MODE.DYN_RNG: measureMode = TULApi.MEASURE_MODE.TUL_DYN_RNG; break;
+                case MEASURE_MODE.DC_OUTPUT: measureMode = TULApi.MEASURE_MODE.TUL_DC_OUTPUT; break;
             }
 
-            return TULApi.TUL_BPWXSetStandalone(SerialNumber, val1, staParam.probecoefficient_a, staParam.probecoefficient_b, staParam.probecoefficient_c, staParam.probecoefficient_d,
+            return TULApi.TUL_BPWXSetStandalone(SerialNumber, standaloneMode, staParam.probecoefficient_a, staParam.probecoefficient_b, staParam.probecoefficient_c, staParam.probecoefficient_d,
                 staParam.limitplus, staParam.limitminus, staParam.masterdeviation,
-                val2, val3, val4, val5,
+                rangeAb, rangeCd, intExtMode, measureMode,
                 staParam.interval, staParam.delay);
         }
 
