@@ -267,7 +267,7 @@ namespace ZalroLio.CM
                 return;
 
             BPWX bpwx;
-            MeasureTable.TableRow oTable;
+            MeasureTable.TableRow row;
 
             switch ((TULApi.EventId)nEvent)
             {
@@ -317,10 +317,10 @@ namespace ZalroLio.CM
                     break;
 
                 case TULApi.EventId.TUL_EVENT_MEASURED_VALUE:
-                    oTable = new MeasureTable.TableRow();
+                    row = new MeasureTable.TableRow();
 
-                    oTable.timeStamp = 1;
-                    oTable.timeStampEXA = valuesList[0];
+                    row.timeStamp = 1;
+                    row.timeStampEXA = valuesList[0];
 
                     string szBase = string.Empty;
                     // The first value is the timestamp, followed by triples of serial, slot and
@@ -339,15 +339,15 @@ namespace ZalroLio.CM
                         if ( szBase != szSerialNumber )
                         {
                             szBase = szSerialNumber;
-                            oTable.baseInTable.Add(new MeasureTable.BaseInTable());
+                            row.baseInTable.Add(new MeasureTable.BaseInTable());
                         }
 
-                        MeasureTable.BaseInTable baseTable = oTable.baseInTable[oTable.baseInTable.Count -1];
+                        MeasureTable.BaseInTable baseTable = row.baseInTable[row.baseInTable.Count -1];
                         baseTable.serial = szSerialNumber;
                         baseTable.slots.Add(Conversions.StringToSlot(szSlot));
                         baseTable.values.Add(szValue);
                     }
-                    Communication(EVENT_ID.MEASURED_VALUE, new List<MeasureTable.TableRow>() { oTable });
+                    Communication(EVENT_ID.MEASURED_VALUE, new List<MeasureTable.TableRow>() { row });
                     break;
 
                 case TULApi.EventId.TUL_EVENT_BATTERY_LOW:
