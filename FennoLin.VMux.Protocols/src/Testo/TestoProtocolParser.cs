@@ -38,9 +38,9 @@ namespace FennoLin.VMux.Protocols.Testo {
 
                 // A new header starts a fresh frame, so any earlier offset is reset.
                 this.dataOffset = 0;
-                this.addresses = (TestoProtocolAddresses)payload[0];
+                this.address = (TestoProtocolAddresses)payload[0];
                 // The length is a single byte, so a payload never exceeds 255 bytes.
-                this.payloadLength = (int)payload[2];
+                this.payloadLength = payload[2];
                 this.msgType = (MessageType)BitConverter.ToUInt16(payload, 6);
                 // The buffer only grows and is never shrunk, so bytes from earlier, longer frames
                 // may remain past the current payload.
@@ -69,14 +69,13 @@ namespace FennoLin.VMux.Protocols.Testo {
 
             // Events are raised only for complete frames; the buffer is passed along with the
             // stated payload length.
-            switch (this.addresses) {
+            switch (this.address) {
                 case TestoProtocolAddresses.ResponseMessage:
                     if (this.msgType == MessageType.MainFirstConnectionResponse) {
                         var testoMainFirstConnectionResponseEventArgs = new TestoMainFirstConnectionResponseEventArgs(this.dataBuffer, this.payloadLength, this.msgType);
-                        // The handler is copied to a local so that an unsubscribe between the
-                        // check and the call cannot cause a null call.
-                        EventHandler<TestoMainEventArgs> eventHandler = this.TestoMainEvent;
-                        eventHandler?.Invoke(this, testoMainFirstConnectionResponseEventArgs);
+                        // The null-conditional call reads the handler once, so an unsubscribe
+                        // between the check and the call cannot cause a null call.
+                        this.TestoMainEvent?.Invoke(this, testoMainFirstConnectionResponseEventArgs);
                         return;
                     }
                     // An unknown response type is logged with the whole buffer and no event is
@@ -87,33 +86,27 @@ namespace FennoLin.VMux.Protocols.Testo {
                     switch (this.msgType) {
                         case MessageType.AirTemperature:
                             var testoAirTemperatureEventArgs = new TestoTemperatureEventArgs(this.dataBuffer, this.payloadLength, this.msgType);
-                            EventHandler<TestoMainEventArgs> eventHandler2 = this.TestoMainEvent;
-                            eventHandler2?.Invoke(this, testoAirTemperatureEventArgs);
+                            this.TestoMainEvent?.Invoke(this, testoAirTemperatureEventArgs);
                             return;
                         case MessageType.SurfaceTemperature:
                             var testoSurfaceTemperatureEventArgs = new TestoTemperatureEventArgs(this.dataBuffer, this.payloadLength, this.msgType);
-                            EventHandler<TestoMainEventArgs> eventHandler3 = this.TestoMainEvent;
-                            eventHandler3?.Invoke(this, testoSurfaceTemperatureEventArgs);
+                            this.TestoMainEvent?.Invoke(this, testoSurfaceTemperatureEventArgs);
                             return;
                         case MessageType.Temperature:
                             var testoTemperatureEventArgs = new TestoTemperatureEventArgs(this.dataBuffer, this.payloadLength, this.msgType);
-                            EventHandler<TestoMainEventArgs> eventHandler4 = this.TestoMainEvent;
-                            eventHandler4?.Invoke(this, testoTemperatureEventArgs);
+                            this.TestoMainEvent?.Invoke(this, testoTemperatureEventArgs);
                             return;
                         case MessageType.ButtonClick:
                             var testoButtonClickEventArgs = new TestoButtonClickEventArgs(this.dataBuffer, this.payloadLength, this.msgType);
-                            EventHandler<TestoMainEventArgs> eventHandler5 = this.TestoMainEvent;
-                            eventHandler5?.Invoke(this, testoButtonClickEventArgs);
+                            this.TestoMainEvent?.Invoke(this, testoButtonClickEventArgs);
                             return;
                         case MessageType.Humidity:
                             var testoAdditionalChannelEventArgs = new TestoAdditionalChannelEventArgs(this.dataBuffer, this.payloadLength, this.msgType);
-                            EventHandler<TestoMainEventArgs> eventHandler6 = this.TestoMainEvent;
-                            eventHandler6?.Invoke(this, testoAdditionalChannelEventArgs);
+                            this.TestoMainEvent?.Invoke(this, testoAdditionalChannelEventArgs);
                             return;
                         case MessageType.BatteryLevel:
                             var testoBatteryLevelEventArgs = new TestoBatteryLevelEventArgs(this.dataBuffer, this.payloadLength, this.msgType);
-                            EventHandler<TestoMainEventArgs> eventHandler7 = this.TestoMainEvent;
-                            eventHandler7?.Invoke(this, testoBatteryLevelEventArgs);
+                            this.TestoMainEvent?.Invoke(this, testoBatteryLevelEventArgs);
                             return;
                         default:
                             MessageLogger<TestoProtocolParser>.LogWarning("Parse", $"{"PayloadMessage"} => Unknown message type {this.msgType}. Payload: {this.dataBuffer.ByteArrayToHexString()}");
@@ -122,7 +115,7 @@ namespace FennoLin.VMux.Protocols.Testo {
             }
 
             // Reached only when the address is neither a response nor a payload message.
-            MessageLogger<TestoProtocolParser>.LogWarning("Parse", $"Unknown message id: {this.addresses} messageType: {this.msgType}. Payload: {this.dataBuffer.ByteArrayToHexString()}");
+            MessageLogger<TestoProtocolParser>.LogWarning("Parse", $"Unknown message id: {this.address} messageType: {this.msgType}. Payload: {this.dataBuffer.ByteArrayToHexString()}");
         }
 
         public TestoProtocolParser() {
@@ -138,7 +131,7 @@ namespace FennoLin.VMux.Protocols.Testo {
 
         private byte[] dataBuffer;
 
-        private TestoProtocolAddresses addresses;
+        private TestoProtocolAddresses address;
 
         private MessageType msgType;
     }
