@@ -72,7 +72,7 @@ namespace FennoLin.VMux.Desktop
                 VirtualKeyCode = _settings.TabReturnKey;
                 // Setting IsVirtualKeyOutput also rewrites VirtualKeyCode, so Tab gives true and
                 // Enter gives false, which keeps the two values consistent.
-                IsVirtualKeyOutput = (_virtualKeyCode == KeyCode.Tab) ? true : false;
+                IsVirtualKeyOutput = _virtualKeyCode == KeyCode.Tab;
 
             }
             else
@@ -325,10 +325,10 @@ namespace FennoLin.VMux.Desktop
 
         public IPortConfig VPortConfig
         {
-            get { return m_iVPortProxyConfig; }
-            set { m_iVPortProxyConfig = value; }
+            get { return _vPortConfig; }
+            set { _vPortConfig = value; }
         }
-        private IPortConfig m_iVPortProxyConfig;
+        private IPortConfig _vPortConfig;
 
 
         #region IAppSettings Member
