@@ -270,12 +270,12 @@ namespace FennoLin.VMux.Desktop.ViewModels
                     try
                     {
                         var comport = _portFactory.RegisterCommunicationPortByDevice(Device);
-                        // The factory result is only used when it implements ICommunication;
-                        // otherwise CommunicationPort stays null and the combo box goes on showing
+                        // The factory result is only used when it is not null; otherwise
+                        // CommunicationPort stays null and the combo box goes on showing
                         // an empty name.
-                        if (comport is ICommunication)
+                        if (comport != null)
                         {
-                            Device.CommunicationPort = (ICommunication) comport;
+                            Device.CommunicationPort = comport;
                         }
 
                         OnPropertyChanged(nameof(ComportName));
@@ -302,9 +302,9 @@ namespace FennoLin.VMux.Desktop.ViewModels
                             Device.PortConfig.PortName = value;
                             var comport = _portFactory.RegisterCommunicationPortByDevice(Device);
 
-                            if (comport is ICommunication)
+                            if (comport != null)
                             {
-                                Device.CommunicationPort = (ICommunication) comport;
+                                Device.CommunicationPort = comport;
                             }
                         }
                         catch (Exception e)
