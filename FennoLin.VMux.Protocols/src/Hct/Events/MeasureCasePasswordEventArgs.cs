@@ -11,7 +11,7 @@ namespace FennoLin.VMux.Protocols.Hct.Events
         /// <summary>
         /// Gets the password.
         /// </summary>
-        public string Password => BitConverter.ToUInt16(DataArray, 0).ToString("D4") as string;
+        public string Password => BitConverter.ToUInt16(DataArray, 0).ToString("D4");
 
         /// <summary>
         /// Initializes a new instance of the <see cref="MeasureCasePasswordEventArgs"/> class.
