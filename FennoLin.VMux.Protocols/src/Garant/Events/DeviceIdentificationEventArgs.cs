@@ -26,7 +26,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         /// Uses five bytes starting at 12, so the full identity layout extends well past the bytes
         /// read here.
         /// </summary>
-        public ulong SerialNumber => IsWholeMessage ? (ulong)ToUint64(DataArray, 12) : 0;
+        public ulong SerialNumber => IsWholeMessage ? ToUint64(DataArray, 12) : 0;
 
         public DeviceIdentificationEventArgs(byte[] dataArray, GarantProtocolAddresses address, MessageFlag flag) : base(dataArray, address, flag)
         {
