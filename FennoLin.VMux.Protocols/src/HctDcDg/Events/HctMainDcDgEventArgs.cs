@@ -1,7 +1,6 @@
 using FennoLin.VMux.Core.Extensions;
 using FennoLin.VMux.Protocols.Hct.Enums;
 using System;
-using System.Text;
 
 namespace FennoLin.VMux.Protocols.HctDcDg.Events
 {
@@ -30,9 +29,7 @@ namespace FennoLin.VMux.Protocols.HctDcDg.Events
 
         public override string ToString()
         {
-            // The StringBuilder adds nothing here. The interpolated string alone gives the same
-            // result.
-            return new StringBuilder($"IsWholeMessage: {IsWholeMessage}, Address: {Address.ToString()}, Message flag: {Flag.ToString()}, data: {DataArray.ByteArrayToHexString()}").ToString();
+            return $"IsWholeMessage: {IsWholeMessage}, Address: {Address.ToString()}, Message flag: {Flag.ToString()}, data: {DataArray.ByteArrayToHexString()}";
         }
     }
 }
