@@ -29,7 +29,7 @@ namespace FennoLin.VMux.Protocols.Garant
             }
 
             GarantProtocolAddresses protocolAddress = (GarantProtocolAddresses) BitConverter.ToInt32(payload, 0);
-            short payloadLength = BitConverter.ToInt16(payload, 4);
+            short payloadLength = BitConverter.ToInt16(payload, AddressLength);
             if (payloadLength < 0 || payloadLength > payload.Length - 7)
             {
                 MessageLogger<GarantProtocolParser>.LogWarning("Parse", "payload length field does not fit the " +
@@ -37,7 +37,7 @@ namespace FennoLin.VMux.Protocols.Garant
                 return;
             }
             int payloadLocation = payload.Length - payloadLength;
-            MessageFlag messageFlag = (MessageFlag) payload[6];
+            MessageFlag messageFlag = (MessageFlag) payload[FlagPosition];
 
             if (messageFlag == MessageFlag.RequestData || messageFlag == MessageFlag.TransmitData || messageFlag == MessageFlag.Acknowledge)
                 return;

@@ -35,11 +35,11 @@ namespace FennoLin.VMux.Protocols.Hct
 
             // The header fields are copied into separate arrays so that each BitConverter call
             // starts at index 0.
-            var rawAddress = new byte[4];
-            var rawDataLength = new byte[2];
+            var rawAddress = new byte[AddressLength];
+            var rawDataLength = new byte[LengthBytes];
 
             // The two copies do not depend on each other, so their order does not matter.
-            Buffer.BlockCopy(payload, 4, rawDataLength, 0, rawDataLength.Length);
+            Buffer.BlockCopy(payload, AddressLength, rawDataLength, 0, rawDataLength.Length);
             Buffer.BlockCopy(payload, 0, rawAddress, 0, rawAddress.Length);
 
             // BitConverter reads in host byte order, which is little-endian on the Windows
@@ -69,7 +69,7 @@ namespace FennoLin.VMux.Protocols.Hct
 
             // As with the address, this cast is not checked. Flag values the enum does not name
             // reach the default branch of whichever address case matches.
-            var messageFlag = (MessageFlag)payload[6];
+            var messageFlag = (MessageFlag)payload[FlagPosition];
 
             // There is no default branch. An address without a case is ignored silently: no event,
             // no log and no exception, and its flag is never looked at. Any new address needs its

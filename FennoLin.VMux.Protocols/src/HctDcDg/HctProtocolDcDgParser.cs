@@ -30,10 +30,10 @@ namespace FennoLin.VMux.Protocols.HctDcDg
 
             // The two copies are independent and read disjoint ranges, so their order does not
             // matter.
-            byte[] addressBuffer = new byte[4];
-            byte[] payloadLengthBuffer = new byte[2];
+            byte[] addressBuffer = new byte[AddressLength];
+            byte[] payloadLengthBuffer = new byte[LengthBytes];
 
-            Buffer.BlockCopy(payload, 4, payloadLengthBuffer, 0, payloadLengthBuffer.Length);
+            Buffer.BlockCopy(payload, AddressLength, payloadLengthBuffer, 0, payloadLengthBuffer.Length);
             Buffer.BlockCopy(payload, 0, addressBuffer, 0, addressBuffer.Length);
 
             // BitConverter reads in the machine's byte order, which is little-endian on the usual
@@ -59,7 +59,7 @@ namespace FennoLin.VMux.Protocols.HctDcDg
 
             // Like the address, the flag byte is cast without checking. Values that are not named
             // in MessageFlag fall into each inner default branch, where they are logged.
-            MessageFlag messageFlag = (MessageFlag) payload[6];
+            MessageFlag messageFlag = (MessageFlag) payload[FlagPosition];
             // Each region reacts to exactly one address. That address is the only one in its group
             // that raises HctMainEvent. The other addresses of the same group are listed in the
             // silent case list at the bottom. Moving an address into a region therefore also means
