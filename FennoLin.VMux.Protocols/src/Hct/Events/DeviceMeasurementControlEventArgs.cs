@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 
 namespace FennoLin.VMux.Protocols.Hct.Events
 {
@@ -18,9 +19,9 @@ namespace FennoLin.VMux.Protocols.Hct.Events
         /// <summary>
         /// Bytes 2 and 3 are read as signed, while SequenceCount at bytes 5 and 6 is unsigned.
         /// </summary>
-        public int Id => IsWholeMessage ? BitConverter.ToInt16(DataArray, 2) : -999;
-        public int ActiveWorkflowPosition => IsWholeMessage ? DataArray[4] : -999;
-        public int SequenceCount => IsWholeMessage ? BitConverter.ToUInt16(DataArray, 5) : -999;
+        public int Id => IsWholeMessage ? BitConverter.ToInt16(DataArray, 2) : HctBleGlobals.DefaultIntValue;
+        public int ActiveWorkflowPosition => IsWholeMessage ? DataArray[4] : HctBleGlobals.DefaultIntValue;
+        public int SequenceCount => IsWholeMessage ? BitConverter.ToUInt16(DataArray, 5) : HctBleGlobals.DefaultIntValue;
 
 
         public DeviceMeasurementControlEventArgs(byte[] dataArray, HctProtocolAddresses address, MessageFlag flag) : base(dataArray,

@@ -2,6 +2,7 @@ namespace FennoLin.VMux.Protocols.Hct.Events
 {
     using System;
     using System.Text;
+    using FennoLin.VMux.Protocols.Hct.Globals;
 
     /// <summary>
     /// Decodes a measurement case configuration of at least 40 bytes. Shorter or null payloads
@@ -27,17 +28,17 @@ namespace FennoLin.VMux.Protocols.Hct.Events
         /// The five torque values are 32-bit floats at offsets 3, 7, 11, 15 and 19, with the snug
         /// torque at 23. Each starts four bytes after the previous one, e.g. 3 + 4 = 7.
         /// </summary>
-        public double SuperVisionUpperValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 3) : -999.999;
+        public double SuperVisionUpperValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 3) : HctBleGlobals.DefaultDoubleValue;
 
-        public double SuperVisionLowerValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 7) : -999.999;
+        public double SuperVisionLowerValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 7) : HctBleGlobals.DefaultDoubleValue;
 
-        public double SetPoint => IsWholeMessage ? BitConverter.ToSingle(DataArray, 11) : -999.999;
+        public double SetPoint => IsWholeMessage ? BitConverter.ToSingle(DataArray, 11) : HctBleGlobals.DefaultDoubleValue;
 
-        public double UpperTolerance => IsWholeMessage ? BitConverter.ToSingle(DataArray, 15) : -999.999;
+        public double UpperTolerance => IsWholeMessage ? BitConverter.ToSingle(DataArray, 15) : HctBleGlobals.DefaultDoubleValue;
 
-        public double LowerTolerance => IsWholeMessage ? BitConverter.ToSingle(DataArray, 19) : -999.999;
+        public double LowerTolerance => IsWholeMessage ? BitConverter.ToSingle(DataArray, 19) : HctBleGlobals.DefaultDoubleValue;
 
-        public double SnugTorqueValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 23) : -999.999;
+        public double SnugTorqueValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 23) : HctBleGlobals.DefaultDoubleValue;
 
         public Enums.MeasurementUnit Unit => IsWholeMessage ? (Enums.MeasurementUnit)DataArray[27] : Enums.MeasurementUnit.Unknown;
 

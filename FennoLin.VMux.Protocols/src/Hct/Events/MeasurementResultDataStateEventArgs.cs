@@ -2,6 +2,7 @@ namespace FennoLin.VMux.Protocols.Hct.Events
 {
     using System;
     using System.Text;
+    using FennoLin.VMux.Protocols.Hct.Globals;
 
     /// <summary>
     /// MeasurementResultDataState
@@ -58,22 +59,22 @@ namespace FennoLin.VMux.Protocols.Hct.Events
         /// <summary>
         /// Gets the actual torque.
         /// </summary>
-        public double ActualTorque => IsWholeMessage ? BitConverter.ToSingle(DataArray, 8) : -999.999;
+        public double ActualTorque => IsWholeMessage ? BitConverter.ToSingle(DataArray, 8) : HctBleGlobals.DefaultDoubleValue;
 
         /// <summary>
         /// Gets the peak torque.
         /// </summary>
-        public double PeakTorque => IsWholeMessage ? BitConverter.ToSingle(DataArray, 12) : -999.999;
+        public double PeakTorque => IsWholeMessage ? BitConverter.ToSingle(DataArray, 12) : HctBleGlobals.DefaultDoubleValue;
 
         /// <summary>
         /// Gets the tightening angle.
         /// </summary>
-        public double TighteningAngle => IsWholeMessage ? BitConverter.ToSingle(DataArray, 16) : -999.999;
+        public double TighteningAngle => IsWholeMessage ? BitConverter.ToSingle(DataArray, 16) : HctBleGlobals.DefaultDoubleValue;
 
         /// <summary>
         /// Gets the peak angle.
         /// </summary>
-        public double PeakAngle => IsWholeMessage ? BitConverter.ToSingle(DataArray, 20) : -999.999;
+        public double PeakAngle => IsWholeMessage ? BitConverter.ToSingle(DataArray, 20) : HctBleGlobals.DefaultDoubleValue;
 
         #endregion Properties
 

@@ -57,8 +57,8 @@ namespace FennoLin.VMux.Protocols.Hct.Globals
             new Guid("10150124-34bb-41c7-bc33-78855b62d28e");
 
         /// <summary>
-        /// Sentinel values for reads that yield no data; -999 is also returned inline by
-        /// DeviceMeasurementControlEventArgs.
+        /// Sentinel values for reads that yield no data; the Hct event args such as
+        /// DeviceMeasurementControlEventArgs return them.
         /// </summary>
         public const double DefaultDoubleValue = -999.999;
         public const int DefaultIntValue = -999;
