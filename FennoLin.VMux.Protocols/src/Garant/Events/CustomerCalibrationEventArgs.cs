@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using FennoLin.VMux.Protocols.Garant.Enums;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 
 namespace FennoLin.VMux.Protocols.Garant.Events
 {
@@ -17,8 +18,8 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         /// Counters are unsigned 16-bit, so a real value of 0 to 65535 never collides with the -999
         /// fallback.
         /// </summary>
-        public int MaxScrewActionUntilCalibration => IsWholeMessage ? BitConverter.ToUInt16(DataArray, 1) : -999;
-        public int ScrewActionSinceCalibration => IsWholeMessage ? BitConverter.ToUInt16(DataArray, 3) : -999;
+        public int MaxScrewActionUntilCalibration => IsWholeMessage ? BitConverter.ToUInt16(DataArray, 1) : HctBleGlobals.DefaultIntValue;
+        public int ScrewActionSinceCalibration => IsWholeMessage ? BitConverter.ToUInt16(DataArray, 3) : HctBleGlobals.DefaultIntValue;
 
         /// <summary>
         /// Bytes are read in reverse order, 8 down to 5; bytes 0x1E,0x07,0x14,0x0C at 5 to 8 give

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using FennoLin.VMux.Protocols.Garant.Enums;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 using FennoLin.Common.Logger;
 
 namespace FennoLin.VMux.Protocols.Garant.Events
@@ -14,9 +15,9 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         /// <summary>
         /// Read as signed 16-bit, so IDs from 0x8000 upward come out negative.
         /// </summary>
-        public int UsbVid => IsWholeMessage ? BitConverter.ToInt16(DataArray, 0) : -999;
-        public int UsbPid => IsWholeMessage ? BitConverter.ToInt16(DataArray, 2) : -999;
-        public int BleVid => IsWholeMessage ? BitConverter.ToInt16(DataArray, 4) : -999;
+        public int UsbVid => IsWholeMessage ? BitConverter.ToInt16(DataArray, 0) : HctBleGlobals.DefaultIntValue;
+        public int UsbPid => IsWholeMessage ? BitConverter.ToInt16(DataArray, 2) : HctBleGlobals.DefaultIntValue;
+        public int BleVid => IsWholeMessage ? BitConverter.ToInt16(DataArray, 4) : HctBleGlobals.DefaultIntValue;
 
         /// <summary>
         /// D2 formats each byte in decimal, not hex, so 0xAB shows as "171".

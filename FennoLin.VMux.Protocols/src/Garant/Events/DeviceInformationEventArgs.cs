@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using FennoLin.VMux.Protocols.Garant.Enums;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 
 namespace FennoLin.VMux.Protocols.Garant.Events
 {
@@ -20,16 +21,16 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         /// Byte 6 is read separately, so the version starts at an odd offset and overlaps nothing
         /// else.
         /// </summary>
-        public int ProtocolType => IsWholeMessage ? DataArray[6] : -999;
+        public int ProtocolType => IsWholeMessage ? DataArray[6] : HctBleGlobals.DefaultIntValue;
 
-        public int ProtocolVersion => IsWholeMessage ? BitConverter.ToInt16(DataArray, 7) : -999;
+        public int ProtocolVersion => IsWholeMessage ? BitConverter.ToInt16(DataArray, 7) : HctBleGlobals.DefaultIntValue;
 
         /// <summary>
         /// The lifetime counter occupies bytes 9 to 12, right after the version field.
         /// </summary>
-        public int LifeTimeCounter => IsWholeMessage ? BitConverter.ToInt32(DataArray, 9) : -999;
+        public int LifeTimeCounter => IsWholeMessage ? BitConverter.ToInt32(DataArray, 9) : HctBleGlobals.DefaultIntValue;
 
-        public int OverloadCounter => IsWholeMessage ? BitConverter.ToInt32(DataArray, 13) : -999;
+        public int OverloadCounter => IsWholeMessage ? BitConverter.ToInt32(DataArray, 13) : HctBleGlobals.DefaultIntValue;
 
         public DeviceInformationEventArgs(byte[] dataArray, GarantProtocolAddresses address, MessageFlag flag) : base(dataArray, address, flag)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using FennoLin.VMux.Protocols.Garant.Enums;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 
 namespace FennoLin.VMux.Protocols.Garant.Events
 {
@@ -22,13 +23,13 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         /// Each value is a 4-byte single-precision float widened to double, so it carries float
         /// precision only.
         /// </summary>
-        public double ActualTorque => IsWholeMessage ? BitConverter.ToSingle(DataArray, 0) : -999.999;
+        public double ActualTorque => IsWholeMessage ? BitConverter.ToSingle(DataArray, 0) : HctBleGlobals.DefaultDoubleValue;
 
-        public double PeakTorque => IsWholeMessage ? BitConverter.ToSingle(DataArray, 4) : -999.999;
+        public double PeakTorque => IsWholeMessage ? BitConverter.ToSingle(DataArray, 4) : HctBleGlobals.DefaultDoubleValue;
 
-        public double TighteningAngle => IsWholeMessage ? BitConverter.ToSingle(DataArray, 8) : -999.999;
+        public double TighteningAngle => IsWholeMessage ? BitConverter.ToSingle(DataArray, 8) : HctBleGlobals.DefaultDoubleValue;
 
-        public double PeakAngle => IsWholeMessage ? BitConverter.ToSingle(DataArray, 12) : -999.999;
+        public double PeakAngle => IsWholeMessage ? BitConverter.ToSingle(DataArray, 12) : HctBleGlobals.DefaultDoubleValue;
 
         public MeasurementDataBlockEventArgs(byte[] dataArray, GarantProtocolAddresses address, MessageFlag flag) : base(dataArray, address, flag)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using FennoLin.VMux.Protocols.Garant.Enums;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 
 namespace FennoLin.VMux.Protocols.Garant.Events
 {
@@ -10,7 +11,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
     /// </summary>
     public class OverloadContentEventArgs : GarantMainEventArgs
     {
-        public int Id => IsWholeMessage ? BitConverter.ToUInt16(DataArray, 0) : -999;
+        public int Id => IsWholeMessage ? BitConverter.ToUInt16(DataArray, 0) : HctBleGlobals.DefaultIntValue;
         /// <summary>
         /// Date bytes are read from byte 5 down to byte 2, the same reversed layout the calibration
         /// dates use.
@@ -21,7 +22,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         /// Float starts at byte 9, so it is unaligned and ends at byte 12, just before the
         /// direction byte.
         /// </summary>
-        public double PeakTorque => IsWholeMessage ? BitConverter.ToSingle(DataArray, 9) : -999.999;
+        public double PeakTorque => IsWholeMessage ? BitConverter.ToSingle(DataArray, 9) : HctBleGlobals.DefaultDoubleValue;
         public bool IsRightDirection => IsWholeMessage && (DataArray[13] & 0x01) == 0x01;
 
         public OverloadContentEventArgs(byte[] dataArray, GarantProtocolAddresses address, MessageFlag flag) : base(dataArray, address, flag)

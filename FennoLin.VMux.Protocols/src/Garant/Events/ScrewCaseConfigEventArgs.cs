@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using FennoLin.VMux.Protocols.Garant.Enums;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 
 namespace FennoLin.VMux.Protocols.Garant.Events
 {
@@ -11,7 +12,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
     /// </summary>
     public class ScrewCaseConfigEventArgs : GarantMainEventArgs
     {
-        public int Id => IsWholeMessage ? BitConverter.ToUInt16(DataArray, 0) : -999;
+        public int Id => IsWholeMessage ? BitConverter.ToUInt16(DataArray, 0) : HctBleGlobals.DefaultIntValue;
 
         public MeasureMode MeasureMode => IsWholeMessage ? (MeasureMode)DataArray[2] : MeasureMode.UnKnown;
 
@@ -19,17 +20,17 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         /// Six floats are packed back to back from byte 3 at a 4-byte stride, so every one is
         /// unaligned.
         /// </summary>
-        public double SuperVisionUpperValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 3) : -999.999;
+        public double SuperVisionUpperValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 3) : HctBleGlobals.DefaultDoubleValue;
 
-        public double SuperVisionLowerValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 7) : -999.999;
+        public double SuperVisionLowerValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 7) : HctBleGlobals.DefaultDoubleValue;
 
-        public double SetPoint => IsWholeMessage ? BitConverter.ToSingle(DataArray, 11) : -999.999;
+        public double SetPoint => IsWholeMessage ? BitConverter.ToSingle(DataArray, 11) : HctBleGlobals.DefaultDoubleValue;
 
-        public double UpperTolerance => IsWholeMessage ? BitConverter.ToSingle(DataArray, 15) : -999.999;
+        public double UpperTolerance => IsWholeMessage ? BitConverter.ToSingle(DataArray, 15) : HctBleGlobals.DefaultDoubleValue;
 
-        public double LowerTolerance => IsWholeMessage ? BitConverter.ToSingle(DataArray, 19) : -999.999;
+        public double LowerTolerance => IsWholeMessage ? BitConverter.ToSingle(DataArray, 19) : HctBleGlobals.DefaultDoubleValue;
 
-        public double SnugTorqueValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 23) : -999.999;
+        public double SnugTorqueValue => IsWholeMessage ? BitConverter.ToSingle(DataArray, 23) : HctBleGlobals.DefaultDoubleValue;
 
         /// <summary>
         /// Unit sits at byte 27, straight after the last float, which covers bytes 23 to 26.

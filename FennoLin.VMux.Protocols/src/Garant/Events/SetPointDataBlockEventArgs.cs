@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using FennoLin.VMux.Protocols.Garant.Enums;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 
 namespace FennoLin.VMux.Protocols.Garant.Events
 {
@@ -37,7 +38,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         {
             get
             {
-                if (!IsWholeMessage) return -999;
+                if (!IsWholeMessage) return HctBleGlobals.DefaultIntValue;
 
                 // Reads bytes 2-3 as a signed value, so 0xFFFF gives -1, not 65535.
                 return BitConverter.ToInt16(DataArray, 2);
@@ -48,7 +49,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         {
             get
             {
-                if (!IsWholeMessage) return -999;
+                if (!IsWholeMessage) return HctBleGlobals.DefaultIntValue;
 
                 return BitConverter.ToInt16(DataArray, 4);
             }
@@ -58,7 +59,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         {
             get
             {
-                if (!IsWholeMessage) return -999;
+                if (!IsWholeMessage) return HctBleGlobals.DefaultIntValue;
 
                 return DataArray[6];
             }
@@ -68,7 +69,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         {
             get
             {
-                if (!IsWholeMessage) return -999.999;
+                if (!IsWholeMessage) return HctBleGlobals.DefaultDoubleValue;
 
                 // A four-byte float widened to double, so 0.1f shows as 0.100000001490116.
                 return BitConverter.ToSingle(DataArray, 7);
@@ -79,7 +80,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         {
             get
             {
-                if (!IsWholeMessage) return -999.999;
+                if (!IsWholeMessage) return HctBleGlobals.DefaultDoubleValue;
 
                 return BitConverter.ToSingle(DataArray, 11);
             }
@@ -89,7 +90,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         {
             get
             {
-                if (!IsWholeMessage) return -999.999;
+                if (!IsWholeMessage) return HctBleGlobals.DefaultDoubleValue;
 
                 return BitConverter.ToSingle(DataArray, 15);
             }
@@ -99,7 +100,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         {
             get
             {
-                if (!IsWholeMessage) return -999.999;
+                if (!IsWholeMessage) return HctBleGlobals.DefaultDoubleValue;
 
                 return BitConverter.ToSingle(DataArray, 19);
             }
@@ -109,7 +110,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         {
             get
             {
-                if (!IsWholeMessage) return -999.999;
+                if (!IsWholeMessage) return HctBleGlobals.DefaultDoubleValue;
 
                 return BitConverter.ToSingle(DataArray, 23);
             }
@@ -119,7 +120,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         {
             get
             {
-                if (!IsWholeMessage) return -999.999;
+                if (!IsWholeMessage) return HctBleGlobals.DefaultDoubleValue;
 
                 return BitConverter.ToSingle(DataArray, 27);
             }

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using FennoLin.VMux.Protocols.Garant.Enums;
 using FennoLin.VMux.Protocols.Hct.Enums;
+using FennoLin.VMux.Protocols.Hct.Globals;
 
 namespace FennoLin.VMux.Protocols.Garant.Events
 {
@@ -11,7 +12,7 @@ namespace FennoLin.VMux.Protocols.Garant.Events
         {
             get
             {
-                if (!IsWholeMessage) return -999;
+                if (!IsWholeMessage) return HctBleGlobals.DefaultIntValue;
 
                 // Read unsigned, so the id ranges from 0 to 65535.
                 return BitConverter.ToUInt16(DataArray, 0);

@@ -57,7 +57,7 @@ namespace FennoLin.VMux.Protocols.Hct.Globals
             new Guid("10150124-34bb-41c7-bc33-78855b62d28e");
 
         /// <summary>
-        /// Sentinel values for reads that yield no data; the Hct event args such as
+        /// Sentinel values for reads that yield no data; the Hct and Garant event args such as
         /// DeviceMeasurementControlEventArgs return them.
         /// </summary>
         public const double DefaultDoubleValue = -999.999;
