@@ -58,9 +58,9 @@ public abstract class BleHctPriralorBaseChannel : BleWinChannel
     protected readonly HctProtocolDcDgParser ProtocolDcDgParser;
 
     // Notifications are parsed one after another, in the order they arrived.
-    protected readonly object ParseLock = new object();
+    private readonly object parseLock = new object();
 
-    protected Task ParseTask = Task.CompletedTask;
+    private Task parseTask = Task.CompletedTask;
 
     #endregion
 
@@ -94,6 +94,18 @@ public abstract class BleHctPriralorBaseChannel : BleWinChannel
     #endregion
 
     #region ... eventhandler
+
+    /// <summary>
+    /// Queues a notification for the parser behind the ones before it, so the notification
+    /// callback returns at once and the frames are still parsed in the order they arrived.
+    /// </summary>
+    protected void ParseInOrder(byte[] data)
+    {
+        lock (parseLock)
+        {
+            parseTask = parseTask.ContinueWith(_ => ProtocolDcDgParser.Parse(data), TaskScheduler.Default);
+        }
+    }
 
     /// <summary>
     /// Derived channels decode incoming live data packets here. This handler is the one registered

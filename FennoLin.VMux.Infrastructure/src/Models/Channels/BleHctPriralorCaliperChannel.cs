@@ -240,13 +240,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
 		        // Parsing runs on the thread pool so the GATT notification callback returns at
 		        // once. Parser events therefore arrive off the UI thread, which is why every
 		        // handler marshals through the dispatcher.
-		        lock (ParseLock)
-		        {
-			        ParseTask = ParseTask.ContinueWith(_ =>
-			        {
-				        ProtocolDcDgParser.Parse(s);
-			        }, TaskScheduler.Default);
-		        }
+		        ParseInOrder(s);
 	        }
 	        catch (Exception ex)
 	        {

@@ -298,10 +298,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
             try
             {
                 // send to parser
-                lock (ParseLock)
-                {
-                    ParseTask = ParseTask.ContinueWith(_ => ProtocolDcDgParser.Parse(data), TaskScheduler.Default);
-                }
+                ParseInOrder(data);
             }
             catch (Exception ex)
             {

@@ -340,13 +340,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                 // Parsing runs on the thread pool so the Bluetooth notification callback returns
                 // at once. The parser events then fire on a pool thread, which is why every
                 // handler above marshals onto the dispatcher.
-                lock (ParseLock)
-                {
-                    ParseTask = ParseTask.ContinueWith(_ =>
-                    {
-                        ProtocolDcDgParser.Parse(buffer);
-                    }, TaskScheduler.Default);
-                }
+                ParseInOrder(buffer);
             }
             catch (Exception e)
             {
