@@ -51,6 +51,16 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
 
         public abstract string ParseChannel(IChannel channel, string message);
 
+        /// <summary>
+        /// The value of a device reply: the text after its "MW" marker, so a full reply such as
+        /// " 3 MW +1,5" gives "+1,5". A reply without the marker is the value itself.
+        /// </summary>
+        protected static string MeasurementValue(string message)
+        {
+            var markerIndex = message.IndexOf("MW");
+            return markerIndex >= 0 ? message.Substring(markerIndex + 2).Trim(' ') : message;
+        }
+
         protected OutputProtocolBase()
         {
             // The pattern is anchored only at the end, so text may come before the number. It

@@ -197,8 +197,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
 
             if (ValidMeasurement.Match(message).Success)
             {
-                var markerIndex = message.IndexOf("MW");
-                var measurement = markerIndex >= 0 ? message.Substring(markerIndex + 2).Trim(' ') : message;
+                var measurement = MeasurementValue(message);
                 var outputString = new StringBuilder(measurement);
                 // The signed number always ends up MeasurementOutputLength + 1 characters wide.
                 // For "1,5", a '+' is added and zeros are then inserted after the sign until that

@@ -168,8 +168,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             //Measurement received
             if (ValidMeasurement.Match(message).Success)
             {
-                var markerIndex = message.IndexOf("MW");
-                var measurement = markerIndex >= 0 ? message.Substring(markerIndex + 2).Trim(' ') : message;
+                var measurement = MeasurementValue(message);
                 var sb = new StringBuilder(measurement);
 
                 // Pads the value to MeasurementOutputLength; the extra one allows for the sign

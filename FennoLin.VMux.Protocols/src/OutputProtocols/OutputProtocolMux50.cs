@@ -157,8 +157,7 @@ namespace FennoLin.VMux.Protocols.OutputProtocols
             }
             if (ValidMeasurement.Match(message).Success)
             {
-                var markerIndex = message.IndexOf("MW");
-                var measurement = markerIndex >= 0 ? message.Substring(markerIndex + 2).Trim(' ') : message;
+                var measurement = MeasurementValue(message);
                 var sb = new StringBuilder(measurement);
 
                 // Same padding rule as Mux10, with the sign counted in MeasurementOutputLength.
