@@ -432,8 +432,8 @@ namespace FennoLin.VMux.Infrastructure.Logic
 
             CommunicationOutputFactory = communicationOutputFactory;
 
-            // Devices are recovered before the dictionary is built, so the restored channels are
-            // mapped in the call below.
+            // Devices are recovered after this constructor has returned; each restored device is
+            // mapped when it is added.
             RecoverDevices();
 
             /*

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text.Json;
+using System.Threading.Tasks;
 using FennoLin.Common.Logger;
 using FennoLin.VMux.Core.Enums;
 using FennoLin.VMux.Core.Interfaces;
@@ -59,6 +60,9 @@ public class MainDeviceFactory : IDeviceFactory
     {
         try
         {
+        // The factories resolve the executor, whose constructor calls this method: yielding first
+        // lets that construction finish, so the container never builds a second executor.
+        await Task.Yield();
         //foreach file in serialization path directory
         foreach (var fileName in Directory.EnumerateFiles(_appSettings.SerializationPath, "*.json"))
         {
