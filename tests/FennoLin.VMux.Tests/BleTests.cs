@@ -113,6 +113,8 @@ namespace FennoLin.VMux.Tests
         [InlineData(MeasureMode.TorqueTriggeringNoSupervision, false, "4 MW +00012.50")]
         [InlineData(MeasureMode.TorqueIndicating, false, "4 MW +00001.23")]
         [InlineData(MeasureMode.TorqueTriggeringWithAngleSupervision, true, "4 MW +00001.23|5 MW +00090.00")]
+        [InlineData(MeasureMode.AngleNoSupervision, true, "4 MW +00012.50|5 MW +00090.00")]
+        [InlineData(MeasureMode.AngleWithTorqueSupervision, false, "4 MW +00012.50|5 MW +00090.00")]
         [InlineData(MeasureMode.UnKnown, false, "")]
         public void AWrenchSendsTorqueAndAngleAsItsMeasureModeSays(MeasureMode mode, bool angleActive, string expected)
         {

@@ -480,7 +480,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     }
                     case MeasureMode.AngleNoSupervision:
                     {
-                        var value = Parser.ParseChannel(this, ActualTorque.ToString(ValueFormat.ToString(), CultureInfo.InvariantCulture));
+                        var value = Parser.ParseChannel(this, PeakTorque.ToString(ValueFormat.ToString(), CultureInfo.InvariantCulture));
                         if (string.IsNullOrEmpty(value)) return;
                         OnDataReceived(this, value);
                         
@@ -491,7 +491,7 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                     }
                     case MeasureMode.AngleWithTorqueSupervision:
                     {
-                        var value = Parser.ParseChannel(this, ActualTorque.ToString(ValueFormat.ToString(), CultureInfo.InvariantCulture));
+                        var value = Parser.ParseChannel(this, PeakTorque.ToString(ValueFormat.ToString(), CultureInfo.InvariantCulture));
                         if (string.IsNullOrEmpty(value)) return;
                         OnDataReceived(this, value);
 
