@@ -236,10 +236,13 @@ namespace FennoLin.VMux.Tests
             string error = null;
             executor.ErrorMessageChanged += (s, e) => error = e;
 
+            executor.ChangePort(OutputPortType.ComPort);
+
             Channel(executor, 1).VirtualChannelNumber = 1;
-            executor.UpdateChannels();
+            executor.Connect();
 
             Assert.StartsWith("Virtual channel number 1 has been assigned multiple times.!", error);
+            Assert.False(executor.IsPortOpen);
         }
 
         [Fact]

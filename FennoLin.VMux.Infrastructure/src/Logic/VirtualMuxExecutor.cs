@@ -256,7 +256,7 @@ namespace FennoLin.VMux.Infrastructure.Logic
         /// <summary>
         /// Method for updating the channel dictionary
         /// </summary>
-        /// <returns>Returns true; an error message is raised if problems occur 
+        /// <returns>Returns true, or false after an error message is raised if problems occur 
         ///         e.g.
         ///         If the same virtual channel is assigned to more than one device
         ///             </returns>
@@ -266,6 +266,7 @@ namespace FennoLin.VMux.Infrastructure.Logic
             // current devices and channels.
             ChannelDictionary.Clear();
             VirtualChannels.Clear();
+            var isValid = true;
 
             try
             {
@@ -298,9 +299,10 @@ namespace FennoLin.VMux.Infrastructure.Logic
             catch (Exception ex)
             {
                 MessageLogger<VirtualMuxExecutor>.LogError(ex, nameof(UpdateChannelDictionary), "Main exception handling");
-                // The error is reported only through ErrorMessageChanged; the method still returns
-                // true, so Connect continues even after a duplicate.
+                // The error is reported through ErrorMessageChanged, and false is returned, so
+                // Connect stops after a duplicate.
                 OnErrorMessageChanged(ex.Message);
+                isValid = false;
             }
 
             // The sort is copied back into the same collection instance rather than replacing it,
@@ -314,7 +316,7 @@ namespace FennoLin.VMux.Infrastructure.Logic
                 VirtualChannels.Add(c);
             }
 
-            return true;
+            return isValid;
         }
 
         private void OnErrorMessageChanged(string s)
@@ -491,8 +493,6 @@ namespace FennoLin.VMux.Infrastructure.Logic
             if (VirtualChannels.Count < 1)
                 return;
 
-            // UpdateChannelDictionary always returns true in the shown code, so this check never
-            // stops the connect.
             if (!UpdateChannelDictionary())
                 return;
 
