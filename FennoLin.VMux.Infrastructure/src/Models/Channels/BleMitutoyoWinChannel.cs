@@ -184,6 +184,10 @@ namespace FennoLin.VMux.Infrastructure.Models.Channels
                         }
                     }
 
+                    // Without the Tx characteristic the wait below would never end, so this
+                    // attempt fails and the device is disposed before the next one.
+                    if (this.TxCharacteristic == null) throw new Exception("TX characteristic not found!");
+
                     // (6)
                     while (this.ChannelState != BleDeviceState.Connected)
                     {
